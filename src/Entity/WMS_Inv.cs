@@ -1,0 +1,164 @@
+using System;
+using System.ComponentModel;
+using Mirara.DataAccess.Attributes;
+using System.ComponentModel.DataAnnotations;
+using System.Xml.Serialization;
+using Mirara.Entity;
+using Mirara.Contract;
+
+namespace Mirara.Entity
+{
+    /// <summary>
+    /// Header record of a delivery document. The primary key is the document number InvNo, not the
+    /// numeric ID, so Modify targets rows by InvNo.
+    /// </summary>
+    [Description("WMS_Inv")]
+    [PrimaryKey("InvNo")]
+    public class WMS_Inv : E9TrackEntity
+    {
+        /// <summary>
+        ///ID
+        /// </summary>
+        [DisplayName("ID")]
+        public Int32? ID { get; set; }
+        /// <summary>
+        ///编号
+        /// </summary>
+        [DisplayName("编号")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String InvNo { get; set; }
+        /// <summary>
+        ///采购订单号
+        /// </summary>
+        [DisplayName("采购订单号")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String PO { get; set; }
+        /// <summary>
+        ///类型
+        /// </summary>
+        [DisplayName("类型")]
+        public Int32? InvType { get; set; }
+        /// <summary>
+        ///来源单号
+        /// </summary>
+        [DisplayName("来源单号")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String SourceCode { get; set; }
+        /// <summary>
+        ///生产商
+        /// </summary>
+        [DisplayName("生产商")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String Manufacture { get; set; }
+        /// <summary>
+        ///发货方
+        /// </summary>
+        [DisplayName("发货方")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String Sender { get; set; }
+        /// <summary>
+        ///收货方
+        /// </summary>
+        [DisplayName("收货方")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String Reciever { get; set; }
+        /// <summary>
+        ///发运单号
+        /// </summary>
+        [DisplayName("发运单号")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String ShippingNo { get; set; }
+        /// <summary>
+        ///发运时间
+        /// </summary>
+        [DisplayName("发运时间")]
+        public DateTime? ShippingOn { get; set; }
+        /// <summary>
+        ///发运方式
+        /// </summary>
+        [DisplayName("发运方式")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String ShippingType { get; set; }
+        /// <summary>
+        ///发货通知单号
+        /// </summary>
+        [DisplayName("发货通知单号")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String Desadv { get; set; }
+        /// <summary>
+        ///状态
+        /// </summary>
+        [DisplayName("状态")]
+        public Int32? Status { get; set; }
+        /// <summary>
+        ///仓库
+        /// </summary>
+        [DisplayName("仓库")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String DepartmentId { get; set; }
+        /// <summary>
+        ///所属工厂
+        /// </summary>
+        [DisplayName("所属工厂")]
+        [DisplayFormat(ConvertEmptyStringToNull = false)]
+        public String CompanyId { get; set; }
+        /// <summary>
+        ///创建时间
+        /// </summary>
+        [DisplayName("创建时间")]
+        public DateTime? AddOn { get; set; }
+        /// <summary>
+        ///创建人
+        /// </summary>
+        [DisplayName("创建人")]
+        public String AddBy { get; set; }
+        /// <summary>
+        ///编辑时间
+        /// </summary>
+        [DisplayName("编辑时间")]
+        public DateTime? EditOn { get; set; }
+        /// <summary>
+        ///编辑人
+        /// </summary>
+        [DisplayName("编辑人")]
+        public String EditBy { get; set; }
+        /// <summary>
+        ///删除时间
+        /// </summary>
+        [DisplayName("删除时间")]
+        public DateTime? DeleteOn { get; set; }
+        /// <summary>
+        ///删除人
+        /// </summary>
+        [DisplayName("删除人")]
+        public String DeleteBy { get; set; }
+        /// <summary>
+        ///是否删除
+        /// </summary>
+        [DisplayName("是否删除")]
+        public Boolean? IsDeleted { get; set; }
+        /// <summary>
+        ///数量
+        /// </summary>
+        [DisplayName("数量")]
+        public Int32? Quantity { get; set; }
+
+        /// <summary>
+        /// Leaves AddOn unset on create, unlike WMS_Rec and WMS_InvDetail. Any creation time must
+        /// be supplied by the caller.
+        /// </summary>
+        public override void Create()
+        {
+        }
+        /// <summary>
+        /// The key value is taken as the document number as given. An empty or null string is
+        /// stored unchanged, and no integer parse is done.
+        /// </summary>
+        public override void Modify(string KeyValue)
+        {
+            // Must match the PrimaryKey attribute. If this assigned ID instead, updates would
+            // address the wrong column.
+            this.InvNo = KeyValue;
+        }
+    }
+}
