@@ -3,7 +3,6 @@ using Mirara.Repository;
 using Mirara.Entity;
 using Mirara.Utilities;
 using Mirara.DataAccess;
-using Mirara.BusinessProcess;
 using System.Data.Common;
 namespace Mirara.Business
 {

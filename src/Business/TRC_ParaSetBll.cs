@@ -9,7 +9,6 @@ using Mirara.Repository;
 using Mirara.Utilities;
 using Mirara.Entity;
 using Mirara.Business;
-using Mirara.Resource;
 namespace Mirara.Business
 {
     public class TRC_ParaSetBll : RepositoryFactory<TRC_ParaSet>

@@ -1,4 +1,3 @@
-using Mirara.Business.BLL;
 using Mirara.Entity;
 using Mirara.Repository;
 

@@ -1,5 +1,4 @@
 using System.Data.SqlClient;
-using Mirara.Business.BLL;
 using Mirara.Entity;
 using Mirara.Utilities;
 using Mirara.Business;

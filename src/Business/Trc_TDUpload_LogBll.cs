@@ -6,10 +6,7 @@ using System.Data.Common;
 using System.Data;
 using System.Text;
 using Mirara.Utilities;
-using Mirara.Resource;
 using System.Linq;
-using Mirara.ServerforDN;
-using Tamir.SharpSsh;
 
 namespace Mirara.Business
 {

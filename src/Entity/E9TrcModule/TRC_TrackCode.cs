@@ -4,7 +4,6 @@ using Mirara.DataAccess.Attributes;
 using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
 using Mirara.Entity;
-using Mirara.Contract;
 
 namespace Mirara.Entity.E9TrcModule
 {

@@ -1,0 +1,1236 @@
+-- The Track database: a table for each entity under src/Entity (T-SQL for SQL Server; batches end at GO).
+-- TRC_PrintCheck_Detail keeps its rows by ID: a check holds many codes, so CheckNo, its entity's key, is no unique column here.
+
+CREATE TABLE [Trc_Agent] (
+    [ID] int NULL,
+    [AgnetNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [EntityNo] nvarchar(max) NULL,
+    [Name] nvarchar(max) NULL,
+    [AgentType] nvarchar(max) NULL,
+    [RegionNo] nvarchar(max) NULL,
+    [Memo] nvarchar(max) NULL,
+    [Contact] nvarchar(max) NULL,
+    [Phone] nvarchar(max) NULL,
+    [CellPhone] nvarchar(max) NULL,
+    [Email] nvarchar(max) NULL,
+    [PostAddress] nvarchar(max) NULL,
+    [PostCode] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [DeletFlag] bit NULL,
+    [Description] nvarchar(max) NULL,
+    [DeleteOn] datetime NULL,
+    [DeleteBy] nvarchar(max) NULL,
+    [E5] nvarchar(max) NULL,
+    [E4] nvarchar(max) NULL,
+    [E3] nvarchar(max) NULL,
+    [E2] nvarchar(max) NULL,
+    [E1] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [Province] nvarchar(max) NULL,
+    [City] nvarchar(max) NULL,
+    [County] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_AgentSAP_Contact] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [AgentID] int NULL,
+    [ContactID] int NULL
+)
+GO
+
+CREATE TABLE [TRC_AppendCode] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [AppendCode] nvarchar(max) NULL,
+    [Level] int NULL,
+    [RID] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [Status] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [PrintBatchNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [E1] nvarchar(max) NULL,
+    [E2] nvarchar(max) NULL,
+    [E3] nvarchar(max) NULL,
+    [E4] nvarchar(max) NULL,
+    [E5] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_ApplySN] (
+    [ID] int NULL,
+    [ApplyNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [TypeNo] nvarchar(max) NULL,
+    [RCode] nvarchar(max) NULL,
+    [QCount] int NULL,
+    [Status] int NULL,
+    [ApplyOn] datetime NULL,
+    [ApplyBy] nvarchar(max) NULL,
+    [ApprovedBy] nvarchar(max) NULL,
+    [ApprovedOn] datetime NULL,
+    [RCount] int NULL,
+    [ReturnOn] datetime NULL,
+    [SN1] nvarchar(max) NULL,
+    [SN2] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [ApplyToken] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_ApplySN_Log] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ApplyNo] nvarchar(max) NULL,
+    [Action] nvarchar(max) NULL,
+    [Status] int NULL,
+    [Msg] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [OperateBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_ApplyTemplate] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Url] nvarchar(max) NULL,
+    [UserID] nvarchar(max) NULL,
+    [Password] nvarchar(max) NULL,
+    [VendorId] nvarchar(max) NULL,
+    [Name] nvarchar(max) NULL,
+    [Value] nvarchar(max) NULL,
+    [Size] int NULL
+)
+GO
+
+CREATE TABLE [Trc_Bom] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Bom_No] nvarchar(max) NULL,
+    [Bom_Name] nvarchar(max) NULL,
+    [Bom_Unit] nvarchar(max) NULL,
+    [Bom_Parent] int NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_BrandOwner] (
+    [ID] int NULL,
+    [BrandOwnerNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [EidtOn] datetime NULL,
+    [IsDeleted] bit NULL,
+    [RunTimeInv] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_CheckOrder] (
+    [ID] int NULL,
+    [CheckNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [CheckBy] nvarchar(max) NULL,
+    [TaskNo] nvarchar(max) NULL,
+    [Status] int NULL,
+    [CheckOn] datetime NULL,
+    [ReturnOn] datetime NULL,
+    [ReturnBy] nvarchar(max) NULL,
+    [CheckCount] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [BaseCount] int NULL,
+    [SourceNo] nvarchar(max) NULL,
+    [CheckType] nvarchar(max) NULL,
+    [CheckDetil] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_CheckOrder_Detail] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CheckNo] nvarchar(max) NULL,
+    [JCode] nvarchar(max) NULL,
+    [JCode_New] nvarchar(max) NULL,
+    [ParentJCode] nvarchar(max) NULL,
+    [TaskNo] nvarchar(max) NULL,
+    [Level] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [BaseCount] int NULL,
+    [Status] int NULL,
+    [NewJCode] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_Contact] (
+    [ID] int NULL,
+    [ContactNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ContactName] nvarchar(max) NULL,
+    [FullName] nvarchar(max) NULL,
+    [Category] int NULL,
+    [GLN] nvarchar(max) NULL,
+    [Add_Country] nvarchar(max) NULL,
+    [Add_State] nvarchar(max) NULL,
+    [Add_City] nvarchar(max) NULL,
+    [Add_Street] nvarchar(max) NULL,
+    [Add_Street2] nvarchar(max) NULL,
+    [Add_PostCode] nvarchar(max) NULL,
+    [Con_Name] nvarchar(max) NULL,
+    [Con_Phone] nvarchar(max) NULL,
+    [Con_EMail] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [DeleteOn] datetime NULL,
+    [DeleteBy] nvarchar(max) NULL,
+    [IsDeleted] bit NULL,
+    [SGLN] nvarchar(max) NULL,
+    [License] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_CustomReport] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Name] nvarchar(max) NULL,
+    [Code] nvarchar(max) NULL,
+    [Version] nvarchar(max) NULL,
+    [Source] nvarchar(max) NULL,
+    [SourceType] int NULL,
+    [SourceWhere] nvarchar(max) NULL,
+    [Addon] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_CustomReport_Detail] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ReportID] int NULL,
+    [ConType] int NULL,
+    [Content] nvarchar(max) NULL,
+    [ConStyle] nvarchar(max) NULL,
+    [ColumnNum] int NULL,
+    [Source] nvarchar(max) NULL,
+    [SourceType] int NULL,
+    [SourceWhere] nvarchar(max) NULL,
+    [Sort] int NULL,
+    [Addon] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_ExportTemplate] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [SenderCompany] nvarchar(max) NULL,
+    [SenderINV] nvarchar(max) NULL,
+    [SenderPO] nvarchar(max) NULL,
+    [SenderGLN] nvarchar(max) NULL,
+    [SenderLicense] nvarchar(max) NULL,
+    [ManufactureCompany] nvarchar(max) NULL,
+    [ManufactureState] nvarchar(max) NULL,
+    [ManufactureCity] nvarchar(max) NULL,
+    [ManufactureGLN] nvarchar(max) NULL,
+    [ManufactureCountry] nvarchar(max) NULL,
+    [ManufacturePostalCode] nvarchar(max) NULL,
+    [ManufactureStreet] nvarchar(max) NULL,
+    [RecieverCompany] nvarchar(max) NULL,
+    [RecieverGLN] nvarchar(max) NULL,
+    [RecieverCity] nvarchar(max) NULL,
+    [RecieverState] nvarchar(max) NULL,
+    [RecieverPostalCode] nvarchar(max) NULL,
+    [RecieverCountry] nvarchar(max) NULL,
+    [RecieverStreet] nvarchar(max) NULL,
+    [RecieverShippingDate] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [EditBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_ImportCode_Record] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CodeTransLogId] int NULL,
+    [ImportBatchNo] nvarchar(max) NULL,
+    [ImportTime] datetime NULL,
+    [PrintBatchNo] nvarchar(max) NULL,
+    [PrintTime] datetime NULL,
+    [ActiveBatchNo] nvarchar(max) NULL,
+    [ActiveTime] datetime NULL,
+    [OrginFileName] nvarchar(max) NULL,
+    [RealImportTempFile] nvarchar(max) NULL,
+    [Status] int NULL,
+    [E1] nvarchar(max) NULL,
+    [E2] nvarchar(max) NULL,
+    [E3] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_Line_Product] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [LineNo] nvarchar(max) NULL,
+    [ProductID] int NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [FlagDelete] int NULL
+)
+GO
+
+CREATE TABLE [TRC_MaterielProduct] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [MaterielID] int NULL,
+    [ProductID] int NULL
+)
+GO
+
+CREATE TABLE [TRC_Materiel_SAP] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ProductNo] nvarchar(max) NULL,
+    [ProductName] nvarchar(max) NULL,
+    [ProdType] nvarchar(max) NULL,
+    [Spec] nvarchar(max) NULL,
+    [AuthorizedNo] nvarchar(max) NULL,
+    [PackageSpec] nvarchar(max) NULL,
+    [PackUnit] nvarchar(max) NULL,
+    [Status] int NULL
+)
+GO
+
+CREATE TABLE [Trc_MidSkuData_FromRENRIZA] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Customer_Name] nvarchar(max) NULL,
+    [Product_Number] nvarchar(max) NULL,
+    [Custom_Product_Number] nvarchar(max) NULL,
+    [Product_Name] nvarchar(max) NULL,
+    [Product_EN_Name] nvarchar(max) NULL,
+    [Specification] nvarchar(max) NULL,
+    [Registration_Number] nvarchar(max) NULL,
+    [Record_Certificate_No] nvarchar(max) NULL,
+    [Registration_Validity] nvarchar(max) NULL,
+    [Manufacturer_Name] nvarchar(max) NULL,
+    [Manufacturer_Residence] nvarchar(max) NULL,
+    [Origin_Country1] nvarchar(max) NULL,
+    [Origin_Country2] nvarchar(max) NULL,
+    [Origin_Country3] nvarchar(max) NULL,
+    [Production_Address1] nvarchar(max) NULL,
+    [Production_Address2] nvarchar(max) NULL,
+    [Production_Address3] nvarchar(max) NULL,
+    [Approval_Date] nvarchar(max) NULL,
+    [Change_Approval_Date] nvarchar(max) NULL,
+    [Unit] nvarchar(max) NULL,
+    [Storage_Condition] nvarchar(max) NULL,
+    [Manufacturer_Contact] nvarchar(max) NULL,
+    [Classification] nvarchar(max) NULL,
+    [Agent_Name] nvarchar(max) NULL,
+    [Agent_Residence] nvarchar(max) NULL,
+    [Agent_Telephone_Number] nvarchar(max) NULL,
+    [Agent_Office_Address] nvarchar(max) NULL,
+    [Sterilization_Way] nvarchar(max) NULL,
+    [Attention] nvarchar(max) NULL,
+    [Crystal_Type] nvarchar(max) NULL,
+    [Main_Diameter] nvarchar(max) NULL,
+    [Total_Diameter] nvarchar(max) NULL,
+    [Focal_Power] nvarchar(max) NULL,
+    [A_Constant] nvarchar(max) NULL,
+    [Structure_Outline] nvarchar(max) NULL,
+    [Label_Part_Number1] nvarchar(max) NULL,
+    [Specification_Version1] nvarchar(max) NULL,
+    [Specification_Version2] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [BU] nvarchar(max) NULL,
+    [Status] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [Label_Part_Number2] nvarchar(max) NULL,
+    [Label_Part_Number3] nvarchar(max) NULL,
+    [Specification_Version3] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_PackageVendor] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Code] nvarchar(max) NULL,
+    [Name] nvarchar(max) NULL,
+    [Post] nvarchar(max) NULL,
+    [Address] nvarchar(max) NULL,
+    [Contact] nvarchar(max) NULL,
+    [Tel1] nvarchar(max) NULL,
+    [Tel2] nvarchar(max) NULL,
+    [Tel3] nvarchar(max) NULL,
+    [Mail1] nvarchar(max) NULL,
+    [Mail2] nvarchar(max) NULL,
+    [Mail3] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [DeleteBy] nvarchar(max) NULL,
+    [DeleteOn] datetime NULL,
+    [Flag_Delete] bit NULL
+)
+GO
+
+CREATE TABLE [TRC_PackSpec] (
+    [ID] int NULL,
+    [PackSpecNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [LevelCount] int NULL,
+    [PackSpecName] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [Status] int NULL,
+    [PackageCascade] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [LastIsPallet] int NULL
+)
+GO
+
+CREATE TABLE [TRC_PackSpec_Detail] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [PackSpecNo] nvarchar(max) NULL,
+    [Level] int NULL,
+    [Name] nvarchar(max) NULL,
+    [Count] int NULL,
+    [PrintCount] int NULL,
+    [PrintSpec] float NULL,
+    [Remark] nvarchar(max) NULL,
+    [ReportID] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [IsPallet] bit NULL,
+    [ReportID2] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_ParaSet] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ParaCode] nvarchar(max) NULL,
+    [Category] nvarchar(max) NULL,
+    [ParaName] nvarchar(max) NULL,
+    [ParaValue] nvarchar(max) NULL,
+    [ParaParentID] int NULL,
+    [Remark] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_PrintCheck] (
+    [ID] int NULL,
+    [CheckNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [Status] int NULL,
+    [Count] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] bit NULL
+)
+GO
+
+CREATE TABLE [TRC_PrintCheck_Detail] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CheckNo] nvarchar(max) NULL,
+    [JCode] nvarchar(max) NULL,
+    [CheckResult] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] bit NULL
+)
+GO
+
+CREATE TABLE [TRC_Product] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TypeNo] nvarchar(max) NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [ProdType] nvarchar(max) NULL,
+    [Spec] nvarchar(max) NULL,
+    [ProductName] nvarchar(max) NULL,
+    [AuthorizedNo] nvarchar(max) NULL,
+    [PackageSpec] nvarchar(max) NULL,
+    [PackUnit] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [Status] int NULL,
+    [CITICVersion] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [ComeFrom] int NULL,
+    [PhysicDetailType] int NULL,
+    [SourceCode] nvarchar(max) NULL,
+    [ValidityTerm] int NULL,
+    [WeighStart] float NULL,
+    [WeighEnd] float NULL,
+    [ImageUrl] nvarchar(max) NULL,
+    [TotalContent] nvarchar(max) NULL,
+    [ProductCategory] nvarchar(max) NULL,
+    [StandardNo] nvarchar(max) NULL,
+    [ValidUntil] nvarchar(max) NULL,
+    [Toxicity] nvarchar(max) NULL,
+    [PesticideProduceType] nvarchar(max) NULL,
+    [ContactNo] nvarchar(max) NULL,
+    [CountryDrugCode] nvarchar(max) NULL,
+    [CountryDrugCodeType] nvarchar(max) NULL,
+    [Print1] nvarchar(max) NULL,
+    [Print2] nvarchar(max) NULL,
+    [Print3] nvarchar(max) NULL,
+    [Print4] nvarchar(max) NULL,
+    [E2] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_ProductRCode_Log] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [DataName] nvarchar(max) NULL,
+    [ProAddNum] int NULL,
+    [ProUpdateNum] int NULL,
+    [RcodeAddNum] int NULL,
+    [RcodeUpdateNum] int NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_Product_ExtendInfo] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ProductID] int NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [PackageSpec] nvarchar(max) NULL,
+    [ProductSpec] nvarchar(max) NULL,
+    [MinTagUnit] nvarchar(max) NULL,
+    [MinPackUnit] nvarchar(max) NULL,
+    [TagPackRatio] nvarchar(max) NULL,
+    [TagRatio] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL
+)
+GO
+
+CREATE TABLE [Trc_Product_PackSet] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [MainProductId] int NULL,
+    [ProductId] int NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [ProductName] nvarchar(max) NULL,
+    [Count] int NULL,
+    [Level] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [TRC_Product_PackSpec] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ProductID] int NULL,
+    [PackRoleNo] nvarchar(max) NULL,
+    [FlagDelete] int NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [TRC_Product_RCode] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TypeNo] nvarchar(max) NULL,
+    [ProductID] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [Version] nvarchar(max) NULL,
+    [Level] int NULL,
+    [CITICVersion] nvarchar(max) NULL,
+    [PackageSpec] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [PkgRatio] nvarchar(max) NULL,
+    [SubRCode] nvarchar(max) NULL,
+    [SubRCodeCount] nvarchar(max) NULL,
+    [SeedTemplateNo] nvarchar(max) NULL,
+    [SeedTemplateNo2] nvarchar(max) NULL,
+    [IdentityType] int NULL,
+    [PackingType] nvarchar(max) NULL,
+    [AI] nvarchar(max) NULL,
+    [Filter] nvarchar(max) NULL,
+    [SnSource] int NULL,
+    [GCP] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_RawScan] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [RawNo] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_Seed] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CodeType] nvarchar(max) NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [LevelNo] int NULL,
+    [Seed] nvarchar(max) NULL,
+    [MaxSeed] nvarchar(max) NULL,
+    [Leading] nvarchar(max) NULL,
+    [Trailing] nvarchar(max) NULL,
+    [Length] int NULL,
+    [PlaceHolder] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditOn] datetime NULL,
+    [Times] int NULL,
+    [EncryLen] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [SectionID] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_SeedSection] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [SeedID] int NULL,
+    [StrJCode] nvarchar(max) NULL,
+    [EndJCode] nvarchar(max) NULL,
+    [SeedPositionStr] bigint NULL,
+    [SeedLength] int NULL,
+    [MaxSeed] bigint NULL,
+    [MinSeed] bigint NULL,
+    [Leading] nvarchar(max) NULL,
+    [Trailing] nvarchar(max) NULL,
+    [OrderNum] int NULL,
+    [IsValid] int NULL,
+    [Enabled] int NULL,
+    [AddOn] datetime NULL,
+    [EditOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [EditBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_SeedTemplate] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TemplateNo] nvarchar(max) NULL,
+    [Leading] nvarchar(max) NULL,
+    [Trailing] nvarchar(max) NULL,
+    [Length] int NULL,
+    [CharSet] nvarchar(max) NULL,
+    [PlaceHolder] nvarchar(max) NULL,
+    [Encryption] nvarchar(max) NULL,
+    [EncryptionCharset] nvarchar(max) NULL,
+    [EncryLen] int NULL,
+    [PreAppend] nvarchar(max) NULL,
+    [PostAppend] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditOn] datetime NULL
+)
+GO
+
+CREATE TABLE [TRC_TaskOrder] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [OrderNo] nvarchar(max) NULL,
+    [SKU] nvarchar(max) NULL,
+    [PlanCount] int NULL,
+    [OrderStrOn] datetime NULL,
+    [OrderEndOn] datetime NULL,
+    [CompanyCode] nvarchar(max) NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [ProductOn] datetime NULL,
+    [OverdueDate] datetime NULL,
+    [Status] int NULL,
+    [Note] nvarchar(max) NULL,
+    [SKUNote] nvarchar(max) NULL,
+    [LeastCount] int NULL
+)
+GO
+
+CREATE TABLE [Trc_TDUpload] (
+    [ID] int NULL,
+    [JobNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [InvNo] nvarchar(max) NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [DocType] nvarchar(max) NULL,
+    [Status] int NULL,
+    [ApplyOn] datetime NULL,
+    [ApplyBy] nvarchar(max) NULL,
+    [DocFile] nvarchar(max) NULL,
+    [ApprovedBy] nvarchar(max) NULL,
+    [ApprovedOn] datetime NULL,
+    [ReturnID] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [UploadToken] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_TDUpload_Log] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JobNo] nvarchar(max) NULL,
+    [Action] nvarchar(max) NULL,
+    [Status] int NULL,
+    [Msg] nvarchar(max) NULL,
+    [ReturnOn] datetime NULL,
+    [ReturnMsg] nvarchar(max) NULL,
+    [ReturnFile] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [TRC_TrackCode] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JCode] nvarchar(max) NULL,
+    [Level] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [RID] int NULL,
+    [ParentJCode] nvarchar(max) NULL,
+    [Status] int NULL,
+    [PrintCount] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [TaskNo1] nvarchar(max) NULL,
+    [PackFlag] int NULL,
+    [SourceFlag] int NULL,
+    [EquipNo] nvarchar(max) NULL,
+    [ScanNo] int NULL,
+    [ScanNo2] int NULL,
+    [BoxNo] nvarchar(max) NULL,
+    [LineName] nvarchar(max) NULL,
+    [TaskNo] nvarchar(max) NULL,
+    [ActiveBatchNo] nvarchar(max) NULL,
+    [ImportBatchNo] nvarchar(max) NULL,
+    [PrintBatchNo] nvarchar(max) NULL,
+    [PrintBoxNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] nvarchar(max) NULL,
+    [FlagDelete] int NULL,
+    [AppendCode] nvarchar(max) NULL,
+    [BatchNum1] int NULL,
+    [BatchNum2] int NULL,
+    [Fuzzy] int NULL
+)
+GO
+
+CREATE TABLE [TRC_TrackCode_Actived] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JCode] nvarchar(max) NULL,
+    [Level] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [RID] int NULL,
+    [ParentJCode] nvarchar(max) NULL,
+    [Status] int NULL,
+    [PrintCount] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [TaskNo1] nvarchar(max) NULL,
+    [PackFlag] int NULL,
+    [SourceFlag] int NULL,
+    [EquipNo] nvarchar(max) NULL,
+    [ScanNo] int NULL,
+    [ScanNo2] int NULL,
+    [BoxNo] nvarchar(max) NULL,
+    [LineName] nvarchar(max) NULL,
+    [TaskNo] nvarchar(max) NULL,
+    [ActiveBatchNo] nvarchar(max) NULL,
+    [ImportBatchNo] nvarchar(max) NULL,
+    [PrintBatchNo] nvarchar(max) NULL,
+    [PrintBoxNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] nvarchar(max) NULL,
+    [FlagDelete] int NULL,
+    [AppendCode] nvarchar(max) NULL,
+    [BatchNum1] int NULL,
+    [BatchNum2] int NULL,
+    [Fuzzy] int NULL
+)
+GO
+
+CREATE TABLE [TRC_TrackCode_Export] (
+    [ID] int NULL,
+    [JCode] nvarchar(50) NOT NULL PRIMARY KEY,
+    [Level] int NULL,
+    [RID] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [ParentJCode] nvarchar(max) NULL,
+    [Status] int NULL,
+    [PrintCount] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [TaskNo1] nvarchar(max) NULL,
+    [VerNo] nvarchar(max) NULL,
+    [PackFlag] int NULL,
+    [SourceFlag] nvarchar(max) NULL,
+    [EquipNo] nvarchar(max) NULL,
+    [ScanNo] int NULL,
+    [ScanNo2] int NULL,
+    [BoxNo] nvarchar(max) NULL,
+    [LineName] nvarchar(max) NULL,
+    [TaskNo] nvarchar(max) NULL,
+    [ActiveBatchNo] nvarchar(max) NULL,
+    [ImportBatchNo] nvarchar(max) NULL,
+    [PrintBatchNo] nvarchar(max) NULL,
+    [ExportBatchNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [AppendCode] nvarchar(max) NULL,
+    [BatchNum1] int NULL,
+    [BatchNum2] int NULL,
+    [Fuzzy] int NULL,
+    [SN] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_TrackCode_Import] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JCode] nvarchar(max) NULL,
+    [Level] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [RID] int NULL,
+    [Status] int NULL,
+    [Remark] nvarchar(max) NULL,
+    [PrintCount] nvarchar(max) NULL,
+    [PrintBatchNo] nvarchar(max) NULL,
+    [ImportBatchNo] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [AppendCode] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_TrackCode_Trans_Log] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [Level] int NULL,
+    [TransType] nvarchar(max) NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [StartNo] nvarchar(max) NULL,
+    [EndNo] nvarchar(max) NULL,
+    [Count] int NULL,
+    [ActionCount] int NULL,
+    [Version] nvarchar(max) NULL,
+    [TemplateNo] nvarchar(max) NULL,
+    [PrinterNo] nvarchar(max) NULL,
+    [FileName] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [IsActived] bit NULL,
+    [ActiveBy] nvarchar(max) NULL,
+    [ActiveOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [CopyCount] int NULL,
+    [CopyByCopy] int NULL,
+    [SourceLevel] int NULL,
+    [ShcemaID] bit NULL,
+    [SchemaID] int NULL,
+    [RCode] nvarchar(max) NULL,
+    [SupplierCode] nvarchar(max) NULL,
+    [RID] int NULL,
+    [EventID] int NULL,
+    [DownTimes] int NULL
+)
+GO
+
+CREATE TABLE [TRC_TrackCode_Warning] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TypeNo] nvarchar(max) NULL,
+    [RCode] nvarchar(max) NULL,
+    [Status0] int NULL,
+    [Status1] int NULL,
+    [Status2] int NULL,
+    [Status3] int NULL,
+    [Status4] int NULL,
+    [Status5] int NULL,
+    [StatusOther1] int NULL,
+    [StatusOther2] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [Trc_UDIInteraction] (
+    [ID] int NULL,
+    [JobNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [BatchNo] nvarchar(max) NULL,
+    [DocType] nvarchar(max) NULL,
+    [Status] int NULL,
+    [ApplyOn] datetime NULL,
+    [ApplyBy] nvarchar(max) NULL,
+    [DocFile] nvarchar(max) NULL,
+    [ApprovedBy] nvarchar(max) NULL,
+    [ApprovedOn] datetime NULL,
+    [ReturnID] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [InvNo] nvarchar(max) NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [ExportCount] int NULL,
+    [UploadToken] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_UDIInteraction_Log] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JobNo] nvarchar(max) NULL,
+    [Action] nvarchar(max) NULL,
+    [Status] int NULL,
+    [Msg] nvarchar(max) NULL,
+    [ReturnOn] datetime NULL,
+    [ReturnMsg] nvarchar(max) NULL,
+    [ReturnFile] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [ExeOn] datetime NULL,
+    [StatusName] nvarchar(max) NULL,
+    [BillType] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_UploadDrugTemplate] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [From] nvarchar(max) NULL,
+    [To] nvarchar(max) NULL,
+    [SenderCertificate] nvarchar(max) NULL,
+    [RevieverCertificate] nvarchar(max) NULL,
+    [UploadExportDrugUri] nvarchar(max) NULL,
+    [CertificatePws] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_UserCounting] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(max) NULL,
+    [UserCode] nvarchar(max) NULL,
+    [AMount] int NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [TRC_Users] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [UserCode] nvarchar(max) NULL,
+    [UserName] nvarchar(max) NULL,
+    [Enabled] int NULL
+)
+GO
+
+CREATE TABLE [Trc_WarnSet] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TypeNo] nvarchar(max) NULL,
+    [RID] nvarchar(max) NULL,
+    [RCode] nvarchar(max) NULL,
+    [Status] int NULL,
+    [WarnCount] int NULL,
+    [ApplyQCount] int NULL,
+    [Flag_Delete] bit NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_WorkLine] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [LineNo] nvarchar(max) NULL,
+    [LineName] nvarchar(max) NULL,
+    [LineManager] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [ParentLineNo] nvarchar(max) NULL,
+    [State] int NULL,
+    [ProcessNo] nvarchar(max) NULL,
+    [Level] int NULL,
+    [OrgID] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [MTask] bit NULL,
+    [CompanyId] nvarchar(max) NULL,
+    [DepartmentId] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_WorkTask] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(max) NULL,
+    [OrderNo] nvarchar(max) NULL,
+    [ProductId] nvarchar(max) NULL,
+    [ProductOdd] nvarchar(max) NULL,
+    [SAPProductCode] nvarchar(max) NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [PackSpecNo] nvarchar(max) NULL,
+    [Description] nvarchar(max) NULL,
+    [TaskCount] int NULL,
+    [PlanCount] int NULL,
+    [FinishCount] int NULL,
+    [DiscartCount] int NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [SubBatchNo] nvarchar(max) NULL,
+    [ChargeBy] nvarchar(max) NULL,
+    [WorkGroup] nvarchar(max) NULL,
+    [Status] int NULL,
+    [BeginOn] datetime NULL,
+    [EndOn] datetime NULL,
+    [ProductOn] datetime NULL,
+    [OverdueDate] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [AuditBy] nvarchar(max) NULL,
+    [AuditOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL,
+    [ExportCount] int NULL,
+    [PkgLayerAction] nvarchar(max) NULL,
+    [CheckCount] int NULL,
+    [SchemaID] int NULL,
+    [TaskType] int NULL,
+    [lb_Product] nvarchar(max) NULL,
+    [lb_ProductOn] nvarchar(max) NULL,
+    [Source] int NULL,
+    [lb_Overdue] nvarchar(max) NULL,
+    [E1] nvarchar(max) NULL,
+    [E2] nvarchar(max) NULL,
+    [E3] nvarchar(max) NULL,
+    [E4] nvarchar(max) NULL,
+    [E5] nvarchar(max) NULL,
+    [test] int NULL,
+    [Test2] nvarchar(max) NULL,
+    [WorkLineNo] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [TRC_WorkTaskLog] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(max) NULL,
+    [ActionType] nvarchar(max) NULL,
+    [ActionDescription] nvarchar(max) NULL,
+    [AcrionCount] int NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [AddOnN] nvarchar(max) NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL
+)
+GO
+
+CREATE TABLE [TRC_WorkTask_Line] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(max) NULL,
+    [LineNo] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [Trc_WorkTask_PackSet] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(max) NULL,
+    [ProductId] int NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [TypeNo] nvarchar(max) NULL,
+    [ProductName] nvarchar(max) NULL,
+    [Count] int NULL,
+    [Level] int NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [ProductOn] datetime NULL,
+    [Overdudate] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [WMS_ConvertLogs] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [BillType] nvarchar(max) NULL,
+    [FileName] nvarchar(max) NULL,
+    [Count] int NULL,
+    [Source] nvarchar(max) NULL,
+    [TaskTime] datetime NULL,
+    [Message] nvarchar(max) NULL,
+    [Status] int NULL,
+    [ResultBillNo] nvarchar(max) NULL,
+    [ExcelPath] nvarchar(max) NULL,
+    [IsAgain] int NULL,
+    [Company] nvarchar(max) NULL,
+    [Remark] nvarchar(max) NULL,
+    [AddBy] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [FlagDelete] int NULL
+)
+GO
+
+CREATE TABLE [WMS_Inv] (
+    [ID] int NULL,
+    [InvNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [PO] nvarchar(max) NULL,
+    [InvType] int NULL,
+    [SourceCode] nvarchar(max) NULL,
+    [Manufacture] nvarchar(max) NULL,
+    [Sender] nvarchar(max) NULL,
+    [Reciever] nvarchar(max) NULL,
+    [ShippingNo] nvarchar(max) NULL,
+    [ShippingOn] datetime NULL,
+    [ShippingType] nvarchar(max) NULL,
+    [Desadv] nvarchar(max) NULL,
+    [Status] int NULL,
+    [DepartmentId] nvarchar(max) NULL,
+    [CompanyId] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [DeleteOn] datetime NULL,
+    [DeleteBy] nvarchar(max) NULL,
+    [IsDeleted] bit NULL,
+    [Quantity] int NULL
+)
+GO
+
+CREATE TABLE [WMS_InvDetail] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [InvNo] nvarchar(max) NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [Count] int NULL,
+    [PlanCount] int NULL,
+    [BaseCount] int NULL,
+    [NoScan] int NULL,
+    [AddOn] datetime NULL,
+    [PO] nvarchar(max) NULL,
+    [PRCode] nvarchar(max) NULL,
+    [Voucher] nvarchar(max) NULL
+)
+GO
+
+CREATE TABLE [WMS_InvDetailObj] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [InvDetailID] int NULL,
+    [InvNo] nvarchar(max) NULL,
+    [JCode] nvarchar(max) NULL,
+    [ParentJCode] nvarchar(max) NULL,
+    [Level] int NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [WMS_Inv_ScanIn] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [InvDetailID] int NULL,
+    [InvNo] nvarchar(max) NULL,
+    [JCode] nvarchar(max) NULL,
+    [ScanType] int NULL,
+    [AddOn] datetime NULL,
+    [Level] int NULL,
+    [BaseCount] int NULL,
+    [PackCount] int NULL
+)
+GO
+
+CREATE TABLE [WMS_Rec] (
+    [ID] int NULL,
+    [RecNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [PO] nvarchar(max) NULL,
+    [RecType] int NULL,
+    [SourceCode] nvarchar(max) NULL,
+    [Manufacture] nvarchar(max) NULL,
+    [Sender] nvarchar(max) NULL,
+    [Reciever] nvarchar(max) NULL,
+    [ShippingNo] nvarchar(max) NULL,
+    [ShippingOn] datetime NULL,
+    [ShippingType] nvarchar(max) NULL,
+    [Status] int NULL,
+    [CompanyId] nvarchar(max) NULL,
+    [DepartmentId] nvarchar(max) NULL,
+    [AddOn] datetime NULL,
+    [AddBy] nvarchar(max) NULL,
+    [EditOn] datetime NULL,
+    [EditBy] nvarchar(max) NULL,
+    [DeleteOn] datetime NULL,
+    [DeleteBy] nvarchar(max) NULL,
+    [IsDeleted] bit NULL,
+    [Quantity] int NULL
+)
+GO
+
+CREATE TABLE [WMS_RecDetail] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [RecNo] nvarchar(max) NULL,
+    [ProductNo] nvarchar(max) NULL,
+    [BatchNo] nvarchar(max) NULL,
+    [Count] int NULL,
+    [PlanCount] int NULL,
+    [BaseCount] int NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [WMS_RecDetailObj] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [RecDetailID] int NULL,
+    [RecNo] nvarchar(max) NULL,
+    [JCode] nvarchar(max) NULL,
+    [ParentJCode] nvarchar(max) NULL,
+    [Level] int NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE TABLE [WMS_Rec_ScanIn] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [RecDetailID] int NULL,
+    [RecNo] nvarchar(max) NULL,
+    [JCode] nvarchar(max) NULL,
+    [ScanType] int NULL,
+    [AddOn] datetime NULL,
+    [Level] int NULL,
+    [BaseCount] int NULL,
+    [PackCount] int NULL
+)
+GO
+

@@ -1,0 +1,59 @@
+using System.Web;
+
+namespace Mirara.Utilities
+{
+    /// <summary>
+    /// The signed-in user.
+    /// </summary>
+    public class IManageUser
+    {
+        public string UserId { get; set; }
+        public string Account { get; set; }
+        public string UserName { get; set; }
+        public string ObjectId { get; set; }
+        public bool IsSystem { get; set; }
+    }
+
+    public interface IManageProvider
+    {
+        /// <summary>
+        /// The signed-in user; null when nobody has signed in.
+        /// </summary>
+        IManageUser Current();
+
+        /// <summary>
+        /// Sign-in hands the user over here.
+        /// </summary>
+        void AddCurrent(IManageUser user);
+    }
+
+    /// <summary>
+    /// Keeps the user in the web session when there is one, else for the process.
+    /// </summary>
+    public class ManageProvider : IManageProvider
+    {
+        private const string SessionKey = "Mirara.ManageUser";
+        private static IManageUser processUser;
+
+        public static IManageProvider Provider { get; } = new ManageProvider();
+
+        public IManageUser Current()
+        {
+            HttpContext context = HttpContext.Current;
+            return context != null && context.Session != null ? context.Session[SessionKey] as IManageUser : processUser;
+        }
+
+        public void AddCurrent(IManageUser user)
+        {
+            HttpContext context = HttpContext.Current;
+            if (context != null && context.Session != null)
+            {
+                context.Session[SessionKey] = user;
+            }
+            else
+            {
+                processUser = user;
+            }
+        }
+    }
+}

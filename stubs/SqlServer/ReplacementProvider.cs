@@ -1,0 +1,217 @@
+// Stand-in for SQL Server on a machine that has none: an ADO.NET provider, registered in the config file's
+// DbProviderFactories under the invariant name "SqlServerReplacement", that runs the T-SQL this project sends
+// on SQLite through Mono.Data.Sqlite. TSql.cs rewrites the T-SQL constructs the project uses.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Linq;
+using Mono.Data.Sqlite;
+
+namespace SqlServerReplacement
+{
+    public sealed class ReplacementFactory : DbProviderFactory
+    {
+        public static readonly ReplacementFactory Instance = new ReplacementFactory();
+
+        public override DbConnection CreateConnection() { return new ReplacementConnection(); }
+        public override DbCommand CreateCommand() { return new ReplacementCommand(); }
+        public override DbParameter CreateParameter() { return new SqliteParameter(); }
+    }
+
+    /// <summary>
+    /// Connection string: "Data Source=Track.db;Attach=Base.db" (paths from the program's folder). Each attached
+    /// file is reachable under the appSetting DB_BaseName, else under its file name, as in Base..Table.
+    /// </summary>
+    public sealed class ReplacementConnection : DbConnection
+    {
+        internal SqliteConnection Inner = new SqliteConnection();
+        private string connectionString;
+
+        public override string ConnectionString
+        {
+            get { return connectionString; }
+            set { connectionString = value; }
+        }
+
+        public override string Database { get { return Inner.Database; } }
+        public override string DataSource { get { return Inner.DataSource; } }
+        public override string ServerVersion { get { return Inner.ServerVersion; } }
+        public override ConnectionState State { get { return Inner.State; } }
+
+        private Dictionary<string, string> Settings()
+        {
+            return connectionString.Split(';').Where(s => s.Contains("="))
+                .ToDictionary(s => s.Substring(0, s.IndexOf('=')).Trim(), s => s.Substring(s.IndexOf('=') + 1).Trim(), StringComparer.OrdinalIgnoreCase);
+        }
+
+        private static string FullPath(string path)
+        {
+            return Path.IsPathRooted(path) ? path : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path);
+        }
+
+        public override void Open()
+        {
+            Dictionary<string, string> settings = Settings();
+            Inner.ConnectionString = "Data Source=" + FullPath(settings["Data Source"]) + ";Version=3;Default Timeout=30";
+            Inner.Open();
+            string attach;
+            if (settings.TryGetValue("Attach", out attach))
+            {
+                string name = ConfigurationManager.AppSettings["DB_BaseName"] ?? Path.GetFileNameWithoutExtension(attach);
+                using (SqliteCommand command = new SqliteCommand("ATTACH DATABASE @file AS [" + name + "]", Inner))
+                {
+                    command.Parameters.AddWithValue("@file", FullPath(attach));
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
+        public override void Close() { Inner.Close(); }
+        public override void ChangeDatabase(string databaseName) { throw new NotSupportedException(); }
+
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
+        {
+            return new ReplacementTransaction(this, Inner.BeginTransaction());
+        }
+
+        protected override DbCommand CreateDbCommand()
+        {
+            return new ReplacementCommand { Connection = this };
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Inner.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+    }
+
+    public sealed class ReplacementTransaction : DbTransaction
+    {
+        private readonly ReplacementConnection connection;
+        internal readonly SqliteTransaction Inner;
+
+        internal ReplacementTransaction(ReplacementConnection connection, SqliteTransaction inner)
+        {
+            this.connection = connection;
+            Inner = inner;
+        }
+
+        protected override DbConnection DbConnection { get { return Inner.Connection == null ? null : connection; } }
+        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
+        public override void Commit() { Inner.Commit(); }
+        public override void Rollback() { Inner.Rollback(); }
+    }
+
+    /// <summary>
+    /// Runs T-SQL text: batches split at GO lines, each rewritten by TSql for SQLite. Takes parameters made by
+    /// any provider.
+    /// </summary>
+    public sealed class ReplacementCommand : DbCommand
+    {
+        private readonly ParameterList parameters = new ParameterList();
+
+        public override string CommandText { get; set; }
+        public override int CommandTimeout { get; set; }
+        public override CommandType CommandType { get; set; }
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+        protected override DbConnection DbConnection { get; set; }
+        protected override DbTransaction DbTransaction { get; set; }
+        protected override DbParameterCollection DbParameterCollection { get { return parameters; } }
+
+        public override void Cancel() { }
+        public override void Prepare() { }
+        protected override DbParameter CreateDbParameter() { return new SqliteParameter(); }
+
+        private IEnumerable<SqliteCommand> Batches()
+        {
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                throw new NotSupportedException("Stored procedures are not replaced yet: " + CommandText);
+            }
+            ReplacementConnection connection = (ReplacementConnection)Connection;
+            foreach (string batch in TSql.SplitBatches(CommandText))
+            {
+                SqliteCommand command = new SqliteCommand(TSql.Translate(batch), connection.Inner);
+                ReplacementTransaction transaction = Transaction as ReplacementTransaction;
+                if (transaction != null)
+                {
+                    command.Transaction = transaction.Inner;
+                }
+                foreach (DbParameter parameter in parameters.Items)
+                {
+                    string name = parameter.ParameterName.StartsWith("@") ? parameter.ParameterName : "@" + parameter.ParameterName;
+                    command.Parameters.Add(new SqliteParameter(name, TSql.ToSqlite(parameter.Value)));
+                }
+                yield return command;
+            }
+        }
+
+        public override int ExecuteNonQuery()
+        {
+            int rows = 0;
+            foreach (SqliteCommand command in Batches())
+            {
+                using (command)
+                {
+                    rows += command.ExecuteNonQuery();
+                }
+            }
+            return rows;
+        }
+
+        public override object ExecuteScalar()
+        {
+            using (DbDataReader reader = ExecuteDbDataReader(CommandBehavior.Default))
+            {
+                return reader.Read() ? reader.GetValue(0) : null;
+            }
+        }
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
+        {
+            List<SqliteCommand> batches = Batches().ToList();
+            for (int i = 0; i < batches.Count - 1; i++)
+            {
+                using (batches[i])
+                {
+                    batches[i].ExecuteNonQuery();
+                }
+            }
+            return batches.Last().ExecuteReader(behavior);
+        }
+    }
+
+    internal sealed class ParameterList : DbParameterCollection
+    {
+        internal readonly List<DbParameter> Items = new List<DbParameter>();
+
+        public override int Count { get { return Items.Count; } }
+        public override object SyncRoot { get { return Items; } }
+        public override int Add(object value) { Items.Add((DbParameter)value); return Items.Count - 1; }
+        public override void AddRange(Array values) { foreach (object value in values) Add(value); }
+        public override void Clear() { Items.Clear(); }
+        public override bool Contains(object value) { return Items.Contains((DbParameter)value); }
+        public override bool Contains(string value) { return IndexOf(value) >= 0; }
+        public override void CopyTo(Array array, int index) { ((ICollection)Items).CopyTo(array, index); }
+        public override IEnumerator GetEnumerator() { return Items.GetEnumerator(); }
+        public override int IndexOf(object value) { return Items.IndexOf((DbParameter)value); }
+        public override int IndexOf(string parameterName) { return Items.FindIndex(p => p.ParameterName == parameterName); }
+        public override void Insert(int index, object value) { Items.Insert(index, (DbParameter)value); }
+        public override void Remove(object value) { Items.Remove((DbParameter)value); }
+        public override void RemoveAt(int index) { Items.RemoveAt(index); }
+        public override void RemoveAt(string parameterName) { Items.RemoveAt(IndexOf(parameterName)); }
+        protected override DbParameter GetParameter(int index) { return Items[index]; }
+        protected override DbParameter GetParameter(string parameterName) { return Items[IndexOf(parameterName)]; }
+        protected override void SetParameter(int index, DbParameter value) { Items[index] = value; }
+        protected override void SetParameter(string parameterName, DbParameter value) { Items[IndexOf(parameterName)] = value; }
+    }
+}
