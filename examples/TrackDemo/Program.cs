@@ -1,0 +1,83 @@
+using System;
+using System.Data;
+using System.Data.Common;
+using System.IO;
+using System.Text;
+using Mirara.Business;
+using Mirara.DataAccess;
+using Mirara.Entity;
+using Mirara.Utilities;
+
+namespace TrackDemo
+{
+    /// <summary>
+    /// Makes fresh Track and Base databases from src/Database, signs a user in and runs a few jobs of the business
+    /// layer, printing what they give back.
+    /// </summary>
+    internal static class Program
+    {
+        private static void Main()
+        {
+            Console.OutputEncoding = new UTF8Encoding(false);
+            CreateDatabase("ConnectionString_Base", "Base");
+            CreateDatabase("ConnectionString_Track", "Track");
+            ManageProvider.Provider.AddCurrent(new IManageUser { UserId = "admin", Account = "admin", UserName = "管理员" });
+            new ProviderDatabase("ConnectionString_Base").ExecuteBySql(new StringBuilder("INSERT INTO Base_User (UserId, Account, RealName) VALUES ('m1', 'li', '李经理')"));
+
+            TRC_ParaSetBll paraSet = new TRC_ParaSetBll();
+            paraSet.Repository().Insert(new TRC_ParaSet { Category = "标签", ParaCode = "IsRCodeYaojianDisplay", ParaName = "辅料标签显示尺寸", ParaValue = "1" });
+            paraSet.Repository().Insert(new TRC_ParaSet { Category = "系统", ParaCode = "corpName", ParaName = "企业名称", ParaValue = "示例药业" });
+            Console.WriteLine("Parameter categories: " + string.Join(", ", Column(paraSet.GetList(""), "Category")));
+            Console.WriteLine("corpName = " + paraSet.GetParaSetInfo("", "corpName").ParaValue);
+            Console.WriteLine("IsRCodeYaojianDisplay: " + paraSet.IsRCodeYaojianDisplay());
+
+            TRC_SeedSectionBll sections = new TRC_SeedSectionBll();
+            foreach (int order in new[] { 1, 2 })
+            {
+                TRC_SeedSection section = new TRC_SeedSection { SeedID = 1, OrderNum = order, StrJCode = "8" + order + "000", EndJCode = "8" + order + "999" };
+                section.Create();
+                sections.Repository().Insert(section);
+            }
+            TRC_SeedSection second = sections.Repository().FindEntity("OrderNum", 2);
+            Console.WriteLine("Move section " + second.StrJCode + " up: " + sections.SetOrderNum(second.ID.ToString(), "1", "2", "U")
+                + "; again: " + sections.SetOrderNum(second.ID.ToString(), "1", "1", "U"));
+            JqGridParam grid = new JqGridParam { page = 1, rows = 10, sidx = "OrderNum", sord = "asc" };
+            foreach (TRC_SeedSection section in sections.GetPageList("1", "", ref grid))
+            {
+                Console.WriteLine("  section " + section.OrderNum + ": " + section.StrJCode + " - " + section.EndJCode);
+            }
+
+            TRC_PackageVendorBll vendors = new TRC_PackageVendorBll();
+            vendors.Repository().Insert(new TRC_PackageVendor { Code = "V1", Name = "纸箱厂", Contact = "m1" });
+            grid = new JqGridParam { page = 1, rows = 10, sidx = "Code", sord = "asc" };
+            foreach (DataRow row in vendors.GetPageList("", "", ref grid).Rows)
+            {
+                Console.WriteLine("Vendor " + row["Code"] + " " + row["Name"] + ", manager " + row["managename"] + " (" + grid.records + " in all)");
+            }
+        }
+
+        private static string[] Column(DataTable table, string column)
+        {
+            string[] values = new string[table.Rows.Count];
+            for (int i = 0; i < values.Length; i++)
+            {
+                values[i] = table.Rows[i][column].ToString();
+            }
+            return values;
+        }
+
+        private static void CreateDatabase(string connectionName, string database)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            File.Delete(Path.Combine(folder, database + ".db"));
+            using (DbConnection connection = DbFactory.GetFactory(connectionName).CreateConnection())
+            {
+                connection.ConnectionString = DbFactory.GetSettings(connectionName).ConnectionString;
+                connection.Open();
+                DbCommand command = connection.CreateCommand();
+                command.CommandText = File.ReadAllText(Path.Combine(folder, "Database", database + ".sql"));
+                command.ExecuteNonQuery();
+            }
+        }
+    }
+}
