@@ -1,4 +1,6 @@
+using System.Data.Common;
 using Mirara.Business;
+using Mirara.DataAccess;
 using Mirara.Entity;
 using Xunit;
 
@@ -42,6 +44,23 @@ namespace Mirara.Tests
             Assert.Equal("盖", boms.Repository().FindEntity(bom.ID).Bom_Name);
             boms.Repository().Delete(bom.ID);
             Assert.Empty(boms.Repository().FindList("Bom_No", "BOM1"));
+        }
+
+        [Fact]
+        public void WorkInsideATransactionStaysOnlyWhenCommitted()
+        {
+            TRC_ParaSetBll bll = new TRC_ParaSetBll();
+            IDatabase database = bll.Database;
+            DbTransaction transaction = database.BeginTrans();
+            database.Insert(new TRC_ParaSet { ParaCode = "a" }, transaction);
+            Assert.Equal(1, bll.Repository().FindCount("ParaCode", "a"));
+            database.Rollback();
+            Assert.Equal(0, bll.Repository().FindCount("ParaCode", "a"));
+
+            transaction = database.BeginTrans();
+            database.Insert(new TRC_ParaSet { ParaCode = "b" }, transaction);
+            database.Commit();
+            Assert.Equal(1, new TRC_ParaSetBll().Repository().FindCount("ParaCode", "b"));
         }
     }
 }
