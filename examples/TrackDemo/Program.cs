@@ -69,7 +69,10 @@ namespace TrackDemo
         private static void CreateDatabase(string connectionName, string database)
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
-            File.Delete(Path.Combine(folder, database + ".db"));
+            foreach (string file in Directory.GetFiles(folder, database + ".db*"))
+            {
+                File.Delete(file);
+            }
             using (DbConnection connection = DbFactory.GetFactory(connectionName).CreateConnection())
             {
                 connection.ConnectionString = DbFactory.GetSettings(connectionName).ConnectionString;

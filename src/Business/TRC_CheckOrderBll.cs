@@ -9,15 +9,11 @@ using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.Entity.E9TrcModule;
 using Mirara.Repository;
-using Mirara.ServerforDN.Business;
 using Mirara.Utilities;
 using System.Text;
 
 using System.Collections;
-using ZENLENIA.Track.Util;
-using ZENLENIA.Track.Contract;
 using Mirara.Resource.Areas.AreaQuality;
-using Mirara.FrameworkBase;
 using NPOI.HSSF.Util;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using Mirara.Utilities.ManageProvider;
 using System.Configuration;
 using System;
 using Mirara.Utilities;
@@ -12,7 +11,6 @@ using Mirara.Entity;
 using Mirara.Repository;
 using Newtonsoft.Json;
 using E9.OP;
-using ZENLENIA.Track.Contract;
 using System.Data.SqlClient;
 
 namespace Mirara.Business

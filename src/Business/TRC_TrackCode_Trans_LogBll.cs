@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Text;
-using Mirara.Data;
 using Mirara.Entity;
 using Mirara.Repository;
 using Mirara.Utilities;

@@ -4,13 +4,10 @@ using System.Linq;
 using System.Text;
 using Mirara.Entity;
 using Mirara.Utilities;
-using Mirara.IBusiness;
 using Mirara.DataAccess;
 using System.Data;
-using Mirara.Data;
 using Mirara.Repository;
 using System.Data.Common;
-using System.Transactions;
 
 namespace Mirara.Business
 {

@@ -1,17 +1,11 @@
 using E9.OP;
 using ZENLENIA.Track.Service;
-using ZENLENIA.Track.Util;
-using Mirara.Cache.Factory;
 using Mirara.DataAccess;
 using Mirara.Entity;
-using Mirara.FileService;
-using Mirara.Intelligence;
 using Mirara.Repository;
-using Mirara.Resource.Areas.AreaWorkTaskForSql;
+using AreaWorkTaskForSql = Mirara.Resource.Areas.AreaWorkTaskForSql;
 using Mirara.ServerforDN.E9_TrcModule;
 using Mirara.Utilities;
-using Mirara.Utilities.Global;
-using Mirara.WebProxy;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -22,7 +16,6 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml;
-using XmlCompress;
 
 namespace Mirara.Business
 {

@@ -1,12 +1,8 @@
-using Mirara.Communication;
 using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.Repository;
 using Mirara.Resource.Areas.AreaWorkTaskForSql;
-using Mirara.Server;
 using Mirara.Utilities;
-using Mirara.Utilities.Caching;
-using Mirara.Utilities.Warehouse;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 
-using Mirara.Contract;
 using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.ServerforDN.E9_TrcModule;
@@ -209,7 +208,7 @@ namespace Mirara.Business
             // kept.
             if (!string.IsNullOrEmpty(IsHUAXIUDIUpload) && Convert.ToBoolean(IsHUAXIUDIUpload))
             {
-                string huaxiudi_cascade = ConvertPackSpecForHuaXiUDI(TaskInfo.PackSpecNo) ?? PackSpec.PackageCascade;
+                string huaxiudi_cascade = ConvertPackSpecForJalbeRioUDI(TaskInfo.PackSpecNo) ?? PackSpec.PackageCascade;
                 xmlRelation.SetAttribute("cascade", huaxiudi_cascade);
             }
             xmlRelation.SetAttribute("packageSpec", PackageSpec);
@@ -513,7 +512,7 @@ namespace Mirara.Business
                 {
                     string errorMsg="";
                     string filePaths="";
-                    ExportALLForKFTQ(TaskNo, outputPath, LineName, trc_tracecodelist, out errorMsg, out filePaths);
+                    ExportALLForSOLTERA(TaskNo, outputPath, LineName, trc_tracecodelist, out errorMsg, out filePaths);
                 }
             }
             #endregion

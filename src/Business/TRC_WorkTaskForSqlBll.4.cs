@@ -2,7 +2,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Web;
 using System.Data.Common;
-using Mirara.Data;
 using Mirara.Repository;
 using Mirara.DataAccess;
 using Mirara.Entity;
@@ -12,12 +11,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.ServiceModel;
-using Mirara.Entity.SOLTERA;
 
 using System.Xml;
 using System.IO;
-using ZENLENIA.Track.Util.Xml;
-using Mirara.Client.Proxy;
 using Mirara.Resource.Areas.AreaWorkTaskForSql;
 
 using Mirara.ServerforDN.E9_TrcModule;
@@ -223,7 +219,7 @@ namespace Mirara.Business
             string _CustomizeRelationFormat = ConfigHelper.AppSettings("CustomizeRelationFormat");
             // This is true only when the setting equals the enum member name exactly, including
             // case.
-            if (!string.IsNullOrEmpty(_CustomizeRelationFormat) && _CustomizeRelationFormat == System.Enum.GetName(typeof(RelationFormatEnum), RelationFormatEnum.TorteNexUDI))
+            if (!string.IsNullOrEmpty(_CustomizeRelationFormat) && _CustomizeRelationFormat == System.Enum.GetName(typeof(RelationFormatEnum), RelationFormatEnum.HaoHaiUDI))
             {
                 isFormatFileName = true;
             }

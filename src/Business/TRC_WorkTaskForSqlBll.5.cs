@@ -14,15 +14,8 @@ using System.Xml;
 
 namespace Mirara.Business
 {
-    public class TRC_WorkTaskForSqlBll : RepositoryFactory<TRC_WorkTask>
+    public partial class TRC_WorkTaskForSqlBll : RepositoryFactory<TRC_WorkTask>
     {
-        private TRC_WorkTaskLogBll taskLog = new TRC_WorkTaskLogBll();
-
-        private TRC_ProductBll trcProduct = new TRC_ProductBll();
-        private TRC_PackSpecBll trcpackspec = new TRC_PackSpecBll();
-        private TRC_WorkLineBll trcworkline = new TRC_WorkLineBll();
-        private TRC_ParaSetBll trcparaset = new TRC_ParaSetBll();
-
         /// <summary>
         /// 导出任务
         /// </summary>

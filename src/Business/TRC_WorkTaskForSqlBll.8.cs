@@ -1,4 +1,3 @@
-using ZENLENIA.Track.Util;
 using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.Repository;

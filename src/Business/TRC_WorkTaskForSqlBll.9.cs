@@ -11,21 +11,14 @@ using Mirara.ServerforDN;
 using System.Data.Common;
 using Mirara.Repository;
 using Mirara.DataAccess;
-using Mirara.DataAccess.Common;
 using Mirara.Utilities;
 using System.Web;
-using System.Web.Script.Serialization;
 using Mirara.ServerforDN.E9_TrcModule;
 
 namespace Mirara.Business
 {
     public partial class TRC_WorkTaskForSqlBll : RepositoryFactory<TRC_WorkTask>
     {
-        TRC_WorkTaskLogBll taskLog = new TRC_WorkTaskLogBll();
-        TRC_ProductBll trcProduct = new TRC_ProductBll();
-        TRC_WorkLineBll trcworkline = new TRC_WorkLineBll();
-        TRC_ParaSetBll trcparaset = new TRC_ParaSetBll();
-
         /// <summary>
         /// SQL字符串常量转义
         /// </summary>
@@ -712,6 +705,57 @@ namespace Mirara.Business
             }
             catch (Exception)
             {
+            }
+        }
+
+        /// <summary>
+        /// 打开CSV文件：每行一条数据（无标题行），按逗号分列
+        /// </summary>
+        public DataTable OpenCSV(string filePath)
+        {
+            DataTable dt = new DataTable();
+            foreach (string line in File.ReadAllLines(filePath, Encoding.UTF8))
+            {
+                string[] values = line.Split(',');
+                while (dt.Columns.Count < values.Length)
+                {
+                    dt.Columns.Add("Column" + (dt.Columns.Count + 1));
+                }
+                dt.Rows.Add(values);
+            }
+            return dt;
+        }
+
+        /// <summary>
+        /// 批量导入UploadifyRCode写出的文件：每行按逗号分列，依次对应columnNames，空值不写入
+        /// </summary>
+        public bool BatchBulkInsertNewSQL(string tableName, string[] columnNames, string fileName)
+        {
+            IDatabase db = new ProviderDatabase("ConnectionString_Track");
+            DbTransaction tran = db.BeginTrans();
+            try
+            {
+                foreach (string line in File.ReadAllLines(fileName))
+                {
+                    string[] values = line.Split(',');
+                    List<string> columns = new List<string>();
+                    List<DbParameter> parameter = new List<DbParameter>();
+                    for (int i = 0; i < columnNames.Length && i < values.Length; i++)
+                    {
+                        if (values[i] == "") continue;
+                        columns.Add(columnNames[i]);
+                        parameter.Add(DbFactory.CreateDbParameter("@p" + i, values[i]));
+                    }
+                    if (columns.Count == 0) continue;
+                    db.ExecuteBySql(new StringBuilder("INSERT INTO [" + tableName + "] ([" + string.Join("],[", columns) + "]) VALUES (" + string.Join(",", parameter.Select(p => p.ParameterName)) + ")"), parameter.ToArray(), tran);
+                }
+                db.Commit();
+                return true;
+            }
+            catch (Exception)
+            {
+                db.Rollback();
+                return false;
             }
         }
     }

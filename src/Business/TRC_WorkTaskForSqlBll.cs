@@ -2,7 +2,7 @@ using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.Repository;
 using Mirara.Resource;
-using Mirara.Resource.Areas;
+using AreaWorkTaskForSql = Mirara.Resource.Areas.AreaWorkTaskForSql;
 using Mirara.Utilities;
 using System;
 using System.Collections.Generic;
@@ -64,6 +64,20 @@ namespace Mirara.Business
             END
              ";
             Database.ExecuteBySql(new StringBuilder(sql));
+        }
+
+        /// <summary>
+        /// 一个最大包装内的码数：任务包装规格的层级比例（如 1:10:100）之和，导出文件按此数分割
+        /// </summary>
+        public int GetPackSpecCountByTaskNo(string TaskNo)
+        {
+            TRC_WorkTask task = Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
+            TRC_PackSpec packSpec = Database.FindEntity<TRC_PackSpec>("PackSpecNo", task.PackSpecNo);
+            if (string.IsNullOrEmpty(packSpec.PackageCascade))
+            {
+                return 0;
+            }
+            return packSpec.PackageCascade.Split(':').Sum(x => Convert.ToInt32(x));
         }
 
         public DataTable GetPageList(string BatchNo, string TaskNo, string Status, string TypeNo, string NoTaskNo,

@@ -3,15 +3,9 @@ using Mirara.Entity;
 using Mirara.Utilities;
 using Mirara.Resource;
 using Mirara.Business;
-using System.Data.Entity;
 using System.Data;
 using System.Data.Common;
-using Mirara.Data;
 using System.Web;
-using System.Transactions;
-using Mirara.Business.Base;
-using Mirara.Business.TraceableProduct;
-using LumenWorks.Framework.IO.Csv;
 
 namespace Mirara.Business
 {

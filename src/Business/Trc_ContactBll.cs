@@ -6,7 +6,6 @@ using Mirara.Entity;
 using Mirara.Utilities;
 using Mirara.DataAccess;
 using System.Text;
-using Mirara.BusinessProcess;
 using System.Data.Common;
 using System.Text.RegularExpressions;
 using System.Linq;

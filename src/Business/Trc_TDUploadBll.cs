@@ -10,7 +10,6 @@ using Mirara.Utilities;
 using Mirara.Resource;
 using System.Linq;
 using Mirara.ServerforDN;
-using Tamir.SharpSsh;
 using Newtonsoft.Json;
 
 namespace Mirara.Business

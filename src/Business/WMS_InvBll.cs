@@ -1,6 +1,4 @@
-using ZENLENIA.Track.Helper;
 using Mirara.DataAccess;
-using Mirara.Component;
 using Mirara.Entity;
 using Mirara.Repository;
 using Mirara.ServerforDN;

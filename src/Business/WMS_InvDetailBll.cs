@@ -56,7 +56,7 @@ namespace Mirara.Business
             if (!string.IsNullOrEmpty(ParameterJson))
             {
                 List<DbParameter> dbParamet = new List<DbParameter>();
-                sbSql.Append(ConditionBuilder.GetWhereSql(JsonHelper.JonsToList<Condition>(ParameterJson), out dbParamet, "", ""));
+                sbSql.Append(ConditionBuilder.GetWhereSql(JsonHelper.JonsToList<Condition>(ParameterJson), ref dbParamet, "", ""));
                 dbParameter.AddRange(dbParamet);
             }
             return this.Repository().FindTablePageBySql(sbSql.ToString(), dbParameter.ToArray(), ref jqgridparam);

@@ -44,7 +44,7 @@ namespace Mirara.Business
             if (!string.IsNullOrEmpty(ParameterJson))
             {
                 List<DbParameter> dbParamet = new List<DbParameter>();
-                sbSql.Append(ConditionBuilder.GetWhereSql(JsonHelper.JonsToList<Condition>(ParameterJson), out dbParamet, "", ""));
+                sbSql.Append(ConditionBuilder.GetWhereSql(JsonHelper.JonsToList<Condition>(ParameterJson), ref dbParamet, "", ""));
                 dbParameter.AddRange(dbParamet);
             }
 
@@ -221,7 +221,7 @@ namespace Mirara.Business
 
                     // 从表 集合
                    
-                    var getid = base.Database.FindEntityBySql<Entity.WMS_RecDetail>(" Select * from WMS_RecDetail with(nolock) Where RecNo = '" + recDetailEntity.RecNo?.Replace("'", "''") + "' and BatchNo = '" + recDetailEntity.BatchNo?.Replace("'", "''") + "' ");
+                    var getid = base.Database.FindEntityBySql<WMS_RecDetail>(" Select * from WMS_RecDetail with(nolock) Where RecNo = '" + recDetailEntity.RecNo?.Replace("'", "''") + "' and BatchNo = '" + recDetailEntity.BatchNo?.Replace("'", "''") + "' ");
                    
                     List<WMS_RecDetailObj> recDetailObjEntityList = new List<WMS_RecDetailObj>();
                     foreach (var code in dr)

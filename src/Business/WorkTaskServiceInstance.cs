@@ -1,28 +1,15 @@
 using Mirara.Business.Entity.E9TrcModule;
-using Mirara.Entity.Track;
-using Mirara.Extension;
-using Mirara.Web.DataSourceUtility;
-using Mirara.Web.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Mirara.ServerforDN;
-using MiraRa.Client.Proxy.Proxy;
-using MiraRa.Client.Proxy.Attributes;
 using System.Data.SqlClient;
 using Newtonsoft.Json;
 using E9.Model;
-using MiraRa.Client.Proxy.Base;
-using MiraRa.Client.Proxy.Enums;
-using Mirara.Web.Helper;
 using System.ServiceModel;
 using ZENLENIA.Track.Service;
-using Mirara.Entity.Util;
-using E9.Server.Util;
-using MiraRa.Client.Proxy.Factory;
 using Mirara.Repository;
-using MiraRa.Client.Proxy.Entity.Base;
 
 namespace Mirara.Business
 {

@@ -8,7 +8,7 @@ namespace Mirara.DataAccess
 {
     /// <summary>
     /// One database: SQL text, procedures and entities. A call that takes a DbTransaction runs inside it;
-    /// other calls run inside the transaction that BeginTrans opened on this database, if one is open.
+    /// other calls run on a connection of their own and take effect at once.
     /// </summary>
     public interface IDatabase : IDisposable
     {

@@ -81,7 +81,7 @@ namespace Mirara.DataAccess
 
         private TResult Run<TResult>(string text, CommandType type, DbParameter[] parameters, DbTransaction isOpenTrans, Func<DbCommand, TResult> work)
         {
-            DbTransaction current = isOpenTrans ?? (transaction != null && transaction.Connection != null ? transaction : null);
+            DbTransaction current = isOpenTrans;
             DbConnection connection = current != null ? current.Connection : Open();
             try
             {

@@ -29,6 +29,7 @@ namespace SqlServerReplacement
     public sealed class ReplacementConnection : DbConnection
     {
         internal SqliteConnection Inner = new SqliteConnection();
+        internal string FilePath;
         private string connectionString;
 
         public override string ConnectionString
@@ -56,7 +57,9 @@ namespace SqlServerReplacement
         public override void Open()
         {
             Dictionary<string, string> settings = Settings();
-            Inner.ConnectionString = "Data Source=" + FullPath(settings["Data Source"]) + ";Version=3;Default Timeout=30";
+            FilePath = FullPath(settings["Data Source"]);
+            // In WAL mode readers do not wait for an open transaction of another connection, as under SQL Server's row locks.
+            Inner.ConnectionString = "Data Source=" + FilePath + ";Version=3;Default Timeout=10;Journal Mode=WAL";
             Inner.Open();
             string attach;
             if (settings.TryGetValue("Attach", out attach))
@@ -67,6 +70,10 @@ namespace SqlServerReplacement
                     command.Parameters.AddWithValue("@file", FullPath(attach));
                     command.ExecuteNonQuery();
                 }
+                using (SqliteCommand wal = new SqliteCommand("PRAGMA [" + name + "].journal_mode=WAL", Inner))
+                {
+                    wal.ExecuteNonQuery();
+                }
             }
         }
 
@@ -75,7 +82,7 @@ namespace SqlServerReplacement
 
         protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
-            return new ReplacementTransaction(this, Inner.BeginTransaction());
+            return ReplacementTransaction.Begin(this);
         }
 
         protected override DbCommand CreateDbCommand()
@@ -93,21 +100,97 @@ namespace SqlServerReplacement
         }
     }
 
+    /// <summary>
+    /// SQLite lets one connection at a time write a file, where SQL Server locks only rows. So once a transaction
+    /// has written, the commands of this process on the same file run inside it (as SQL Server's NOLOCK reads would
+    /// see its rows) instead of waiting for it: those without a transaction directly, a new transaction as a
+    /// savepoint within it.
+    /// </summary>
     public sealed class ReplacementTransaction : DbTransaction
     {
-        private readonly ReplacementConnection connection;
-        internal readonly SqliteTransaction Inner;
+        private static readonly Dictionary<string, ReplacementTransaction> Writing = new Dictionary<string, ReplacementTransaction>();
+        private readonly ReplacementConnection owner;
+        private readonly SqliteTransaction inner;
+        private readonly ReplacementTransaction root;
+        private readonly string savepoint;
+        private bool done;
 
-        internal ReplacementTransaction(ReplacementConnection connection, SqliteTransaction inner)
+        private ReplacementTransaction(ReplacementConnection owner, SqliteTransaction inner, ReplacementTransaction root, string savepoint)
         {
-            this.connection = connection;
-            Inner = inner;
+            this.owner = owner;
+            this.inner = inner;
+            this.root = root ?? this;
+            this.savepoint = savepoint;
         }
 
-        protected override DbConnection DbConnection { get { return Inner.Connection == null ? null : connection; } }
-        public override IsolationLevel IsolationLevel { get { return Inner.IsolationLevel; } }
-        public override void Commit() { Inner.Commit(); }
-        public override void Rollback() { Inner.Rollback(); }
+        internal static ReplacementTransaction Begin(ReplacementConnection connection)
+        {
+            ReplacementTransaction writing = WritingOn(connection.FilePath);
+            if (writing == null)
+            {
+                return new ReplacementTransaction(connection, connection.Inner.BeginTransaction(), null, null);
+            }
+            ReplacementTransaction nested = new ReplacementTransaction(connection, null, writing, "sp" + Guid.NewGuid().ToString("N"));
+            nested.Run("SAVEPOINT " + nested.savepoint);
+            return nested;
+        }
+
+        internal SqliteTransaction Sqlite { get { return root.inner; } }
+
+        protected override DbConnection DbConnection { get { return done ? null : owner; } }
+        public override IsolationLevel IsolationLevel { get { return root.inner.IsolationLevel; } }
+
+        public override void Commit()
+        {
+            End(savepoint != null ? "RELEASE " + savepoint : null, t => t.Commit());
+        }
+
+        public override void Rollback()
+        {
+            End(savepoint != null ? "ROLLBACK TO " + savepoint + "; RELEASE " + savepoint : null, t => t.Rollback());
+        }
+
+        private void End(string savepointSql, Action<SqliteTransaction> end)
+        {
+            if (done) return;
+            done = true;
+            if (savepointSql != null)
+            {
+                Run(savepointSql);
+                return;
+            }
+            lock (Writing)
+            {
+                ReplacementTransaction current;
+                if (Writing.TryGetValue(owner.FilePath, out current) && current == this) Writing.Remove(owner.FilePath);
+            }
+            end(inner);
+        }
+
+        private void Run(string sql)
+        {
+            using (SqliteCommand command = new SqliteCommand(sql, Sqlite.Connection, Sqlite))
+            {
+                command.ExecuteNonQuery();
+            }
+        }
+
+        internal void Wrote()
+        {
+            lock (Writing)
+            {
+                if (!Writing.ContainsKey(root.owner.FilePath)) Writing[root.owner.FilePath] = root;
+            }
+        }
+
+        internal static ReplacementTransaction WritingOn(string filePath)
+        {
+            lock (Writing)
+            {
+                ReplacementTransaction current;
+                return Writing.TryGetValue(filePath, out current) && current.inner.Connection != null ? current : null;
+            }
+        }
     }
 
     /// <summary>
@@ -138,13 +221,18 @@ namespace SqlServerReplacement
                 throw new NotSupportedException("Stored procedures are not replaced yet: " + CommandText);
             }
             ReplacementConnection connection = (ReplacementConnection)Connection;
+            ReplacementTransaction transaction = Transaction as ReplacementTransaction ?? ReplacementTransaction.WritingOn(connection.FilePath);
             foreach (string batch in TSql.SplitBatches(CommandText))
             {
-                SqliteCommand command = new SqliteCommand(TSql.Translate(batch), connection.Inner);
-                ReplacementTransaction transaction = Transaction as ReplacementTransaction;
+                string sql = TSql.Translate(batch);
+                SqliteCommand command = new SqliteCommand(sql, transaction != null ? transaction.Sqlite.Connection : connection.Inner);
                 if (transaction != null)
                 {
-                    command.Transaction = transaction.Inner;
+                    command.Transaction = transaction.Sqlite;
+                    if (TSql.Writes(sql))
+                    {
+                        transaction.Wrote();
+                    }
                 }
                 foreach (DbParameter parameter in parameters.Items)
                 {

@@ -37,6 +37,11 @@ namespace SqlServerReplacement
             return value;
         }
 
+        public static bool Writes(string sql)
+        {
+            return Regex.IsMatch(sql, @"\b(INSERT|UPDATE|DELETE|REPLACE|CREATE|DROP|ALTER)\b", Options);
+        }
+
         public static string Translate(string sql)
         {
             List<string> literals = new List<string>();

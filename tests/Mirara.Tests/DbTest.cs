@@ -24,7 +24,10 @@ namespace Mirara.Tests
         private static void Create(string connectionName, string database)
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
-            File.Delete(Path.Combine(folder, database + ".db"));
+            foreach (string file in Directory.GetFiles(folder, database + ".db*"))
+            {
+                File.Delete(file);
+            }
             using (DbConnection connection = DbFactory.GetFactory(connectionName).CreateConnection())
             {
                 connection.ConnectionString = DbFactory.GetSettings(connectionName).ConnectionString;

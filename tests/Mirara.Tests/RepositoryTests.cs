@@ -53,14 +53,15 @@ namespace Mirara.Tests
             IDatabase database = bll.Database;
             DbTransaction transaction = database.BeginTrans();
             database.Insert(new TRC_ParaSet { ParaCode = "a" }, transaction);
-            Assert.Equal(1, bll.Repository().FindCount("ParaCode", "a"));
             database.Rollback();
             Assert.Equal(0, bll.Repository().FindCount("ParaCode", "a"));
 
             transaction = database.BeginTrans();
             database.Insert(new TRC_ParaSet { ParaCode = "b" }, transaction);
+            new TRC_ParaSetBll().Repository().Insert(new TRC_ParaSet { ParaCode = "c" });
             database.Commit();
             Assert.Equal(1, new TRC_ParaSetBll().Repository().FindCount("ParaCode", "b"));
+            Assert.Equal(1, new TRC_ParaSetBll().Repository().FindCount("ParaCode", "c"));
         }
     }
 }

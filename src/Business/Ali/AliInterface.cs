@@ -4,17 +4,12 @@ using Mirara.Entity;
 using Mirara.Utilities;
 using Mirara.Resource;
 using Mirara.Business;
-using System.Data.Entity;
 using System.Data.Common;
-using Mirara.Data;
 using System.Web;
-using System.Transactions;
-using Mirara.Business.Base;
 using System.IO;
 using Newtonsoft.Json;
 using Top.Api.Request;
 using Top.Api;
-using Top.Api.Util;
 using Newtonsoft.Json.Linq;
 
 namespace Mirara.Business.Ali

@@ -1,4 +1,3 @@
-using ZENLENIA.Track.Util;
 using Microsoft.Reporting.WebForms;
 using System;
 using System.Collections.Generic;
