@@ -19,11 +19,16 @@ namespace Mirara.Business
 
         public void WriteLog(string ObjectId, OperationType OperationType, string Status, string Remark = "")
         {
-            WriteLog(ObjectId, OperationType, Status, Remark, "");
+            WriteLog(ObjectId, OperationType, Status, Remark, "", false);
+        }
+
+        public void WriteLog(string ObjectId, OperationType OperationType, string Status, string Remark, string ObjectName)
+        {
+            WriteLog(ObjectId, OperationType, Status, Remark, ObjectName, false);
         }
 
         /// <param name="isNewTran">whether the entry is written outside the caller's transaction; it always is</param>
-        public void WriteLog(string ObjectId, OperationType OperationType, string Status, string Remark, string ObjectName, bool isNewTran = false)
+        public void WriteLog(string ObjectId, OperationType OperationType, string Status, string Remark, string ObjectName, bool isNewTran)
         {
             IManageUser user = ManageProvider.Provider.Current();
             Base_SysLog log = new Base_SysLog
@@ -51,7 +56,7 @@ namespace Mirara.Business
 
         public void WriteLog<T>(T entity, OperationType OperationType, string Status, string Remark, string ObjectId)
         {
-            WriteLog(ObjectId, OperationType, Status, Remark + " " + JsonConvert.SerializeObject(entity), EntityMapping.TableName(typeof(T)));
+            WriteLog(ObjectId, OperationType, Status, Remark + " " + JsonConvert.SerializeObject(entity), EntityMapping.TableName(typeof(T)), false);
         }
 
         /// <summary>
@@ -69,7 +74,7 @@ namespace Mirara.Business
                     changes.Add(property.Name + ": " + before + " → " + after);
                 }
             }
-            WriteLog(string.IsNullOrEmpty(ObjectId) ? KeyOf(newObj) : ObjectId, OperationType, Status, (Remark + " " + string.Join("; ", changes)).Trim(), EntityMapping.TableName(typeof(T)));
+            WriteLog(string.IsNullOrEmpty(ObjectId) ? KeyOf(newObj) : ObjectId, OperationType, Status, (Remark + " " + string.Join("; ", changes)).Trim(), EntityMapping.TableName(typeof(T)), false);
         }
 
         private static string KeyOf<T>(T entity)
