@@ -1,12 +1,12 @@
 using System;
 using System.Data;
-using System.Data.Common;
 using System.IO;
 using System.Text;
 using Mirara.Business;
 using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.Utilities;
+using SqlServerReplacement;
 
 namespace TrackDemo
 {
@@ -68,19 +68,8 @@ namespace TrackDemo
 
         private static void CreateDatabase(string connectionName, string database)
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            foreach (string file in Directory.GetFiles(folder, database + ".db*"))
-            {
-                File.Delete(file);
-            }
-            using (DbConnection connection = DbFactory.GetFactory(connectionName).CreateConnection())
-            {
-                connection.ConnectionString = DbFactory.GetSettings(connectionName).ConnectionString;
-                connection.Open();
-                DbCommand command = connection.CreateCommand();
-                command.CommandText = File.ReadAllText(Path.Combine(folder, "Database", database + ".sql"));
-                command.ExecuteNonQuery();
-            }
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", database + ".sql"));
+            ReplacementConnection.CreateDatabase(DbFactory.GetSettings(connectionName).ConnectionString, script);
         }
     }
 }

@@ -77,6 +77,27 @@ namespace SqlServerReplacement
             }
         }
 
+        /// <summary>
+        /// Makes the database of connectionString anew and runs a script on it, as a test or a demonstration begins.
+        /// </summary>
+        public static void CreateDatabase(string connectionString, string script)
+        {
+            using (ReplacementConnection connection = new ReplacementConnection { ConnectionString = connectionString })
+            {
+                string file = FullPath(connection.Settings()["Data Source"]);
+                foreach (string part in new[] { "", "-wal", "-shm" })
+                {
+                    File.Delete(file + part);
+                }
+                connection.Open();
+                using (DbCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = script;
+                    command.ExecuteNonQuery();
+                }
+            }
+        }
+
         public override void Close() { Inner.Close(); }
         public override void ChangeDatabase(string databaseName) { throw new NotSupportedException(); }
 

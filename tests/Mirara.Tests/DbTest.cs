@@ -1,8 +1,8 @@
 using System;
-using System.Data.Common;
 using System.IO;
 using Mirara.DataAccess;
 using Mirara.Utilities;
+using SqlServerReplacement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,19 +23,8 @@ namespace Mirara.Tests
 
         private static void Create(string connectionName, string database)
         {
-            string folder = AppDomain.CurrentDomain.BaseDirectory;
-            foreach (string file in Directory.GetFiles(folder, database + ".db*"))
-            {
-                File.Delete(file);
-            }
-            using (DbConnection connection = DbFactory.GetFactory(connectionName).CreateConnection())
-            {
-                connection.ConnectionString = DbFactory.GetSettings(connectionName).ConnectionString;
-                connection.Open();
-                DbCommand command = connection.CreateCommand();
-                command.CommandText = File.ReadAllText(Path.Combine(folder, "Database", database + ".sql"));
-                command.ExecuteNonQuery();
-            }
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", database + ".sql"));
+            ReplacementConnection.CreateDatabase(DbFactory.GetSettings(connectionName).ConnectionString, script);
         }
 
         /// <summary>
