@@ -1234,3 +1234,178 @@ CREATE TABLE [WMS_Rec_ScanIn] (
 )
 GO
 
+
+-- Tables that only the SQL names.
+CREATE TABLE [TRC_WorkTask_Extend] (
+    [TaskNo] nvarchar(50) NOT NULL,
+    [ExtendName] nvarchar(100) NOT NULL,
+    [ExtendValue] nvarchar(max) NULL,
+    [IsDisplay] bit NULL,
+    PRIMARY KEY ([TaskNo], [ExtendName])
+)
+GO
+
+CREATE TABLE [TRC_TaskOrder_Extend] (
+    [OrderNo] nvarchar(50) NOT NULL,
+    [ExtendName] nvarchar(100) NOT NULL,
+    [ExtendValue] nvarchar(max) NULL,
+    [IsDisplay] bit NULL,
+    PRIMARY KEY ([OrderNo], [ExtendName])
+)
+GO
+
+-- Codes taken out of a task, with why.
+CREATE TABLE [Trc_RemoveReport] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(50) NULL,
+    [JCode] nvarchar(100) NULL,
+    [Reason] nvarchar(max) NULL,
+    [AddBy] nvarchar(50) NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+-- The stock of finished tasks waiting for the ERP to take it (Usp_SendInvInfoByTask).
+CREATE TABLE [Trc_ERP_SendInvInfo] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [TaskNo] nvarchar(50) NULL,
+    [TypeNo] nvarchar(50) NULL,
+    [BatchNo] nvarchar(50) NULL,
+    [Quantity] int NULL,
+    [SendOn] datetime NULL
+)
+GO
+
+-- Views of the KPI and report grids.
+CREATE VIEW [uv_Trc_WorkBox_KPI] AS
+SELECT w.TaskNo AS 任务号, p.ProductName AS 产品名称, w.BatchNo AS 批次号, l.LineName AS 产线名称,
+       w.ProductOn AS 生产日期, w.WorkGroup AS 班组,
+       (SELECT COUNT(*) FROM TRC_TrackCode_Export e WHERE e.TaskNo = w.TaskNo AND e.ParentJCode IS NULL) AS 箱数,
+       w.FinishCount AS 完成数
+FROM TRC_WorkTask w
+LEFT JOIN TRC_Product p ON p.ID = w.ProductId
+LEFT JOIN TRC_WorkTask_Line tl ON tl.TaskNo = w.TaskNo
+LEFT JOIN TRC_WorkLine l ON l.[LineNo] = tl.[LineNo]
+WHERE w.FlagDelete = 0
+GO
+
+CREATE VIEW [uv_Trc_WorkBoxProSum_KPI] AS
+SELECT w.TaskNo AS 任务号, w.SAPProductCode AS SAP产品编码, p.ProductName AS 产品名称, w.BatchNo AS 批次号,
+       l.LineName AS 产线名称, w.ProductOn AS 生产日期,
+       (SELECT COUNT(*) FROM TRC_TrackCode_Export e WHERE e.TaskNo = w.TaskNo AND e.[Level] = 1) AS 数量
+FROM TRC_WorkTask w
+LEFT JOIN TRC_Product p ON p.ID = w.ProductId
+LEFT JOIN TRC_WorkTask_Line tl ON tl.TaskNo = w.TaskNo
+LEFT JOIN TRC_WorkLine l ON l.[LineNo] = tl.[LineNo]
+WHERE w.FlagDelete = 0
+GO
+
+CREATE VIEW [v_Trc_CheckRecord_Report] AS
+SELECT w.TaskNo AS 任务号, p.ProductName AS 产品名称, w.BatchNo AS 批次号, l.LineName AS 产线名称,
+       w.WorkGroup AS 班组, e.JCode AS 追溯码, e.[Level] AS 级别, e.EditOn AS 校验时间
+FROM TRC_TrackCode_Export e
+JOIN TRC_WorkTask w ON w.TaskNo = e.TaskNo
+LEFT JOIN TRC_Product p ON p.ID = w.ProductId
+LEFT JOIN TRC_WorkTask_Line tl ON tl.TaskNo = w.TaskNo
+LEFT JOIN TRC_WorkLine l ON l.[LineNo] = tl.[LineNo]
+GO
+
+-- The line client's action on a task: its new status, who and when.
+CREATE PROCEDURE usp_WorkTask_Action
+    @TaskNo nvarchar(50),
+    @status int,
+    @user nvarchar(50)
+AS
+BEGIN
+    UPDATE TRC_WorkTask SET Status = @status, EditBy = @user, EditOn = GETDATE() WHERE TaskNo = @TaskNo;
+    IF @status = 4
+        UPDATE TRC_WorkTask SET EndOn = GETDATE() WHERE TaskNo = @TaskNo;
+END
+GO
+
+-- A task sent back for rework: returned (status 3) with nothing finished.
+CREATE PROCEDURE usp_WorkTask_Reset
+    @taskNo nvarchar(50),
+    @user nvarchar(50),
+    @AssociateType nvarchar(10) = '0'
+AS
+BEGIN
+    UPDATE TRC_WorkTask SET Status = 3, FinishCount = 0, EditBy = @user, EditOn = GETDATE() WHERE TaskNo = @taskNo;
+END
+GO
+
+-- Merges task @taskID2 into task @taskID1 (by Id): its codes move over and it is flagged deleted.
+CREATE PROCEDURE usp_WorkTaskCombo
+    @taskID1 int,
+    @taskID2 int
+AS
+BEGIN
+    DECLARE @taskNo1 nvarchar(50), @taskNo2 nvarchar(50);
+    SELECT @taskNo1 = TaskNo FROM TRC_WorkTask WHERE ID = @taskID1;
+    SELECT @taskNo2 = TaskNo FROM TRC_WorkTask WHERE ID = @taskID2;
+    UPDATE TRC_TrackCode_Export SET TaskNo = @taskNo1 WHERE TaskNo = @taskNo2;
+    UPDATE TRC_TrackCode SET TaskNo = @taskNo1 WHERE TaskNo = @taskNo2;
+    UPDATE TRC_WorkTask SET FlagDelete = 1 WHERE ID = @taskID2;
+END
+GO
+
+-- Replaces a packed code by a new one, keeping its place and its children; answers with a message.
+CREATE PROCEDURE usp_DataFix_PackCodeReplace_1
+    @Jcode1 nvarchar(100),
+    @Jcode2 nvarchar(100),
+    @TaskStatus int,
+    @operator nvarchar(50)
+AS
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM TRC_TrackCode_Export WHERE JCode = @Jcode1)
+    BEGIN
+        SELECT '原码不存在' AS Result;
+        RETURN;
+    END
+    IF EXISTS (SELECT 1 FROM TRC_TrackCode_Export WHERE JCode = @Jcode2)
+    BEGIN
+        SELECT '新码已使用' AS Result;
+        RETURN;
+    END
+    UPDATE TRC_TrackCode_Export SET JCode = @Jcode2, EditBy = @operator, EditOn = GETDATE() WHERE JCode = @Jcode1;
+    UPDATE TRC_TrackCode_Export SET ParentJCode = @Jcode2 WHERE ParentJCode = @Jcode1;
+    SELECT '替换成功' AS Result;
+END
+GO
+
+-- Releases a code from its parent; scope 1 also releases the codes packed in it.
+CREATE PROCEDURE usp_TrackCodeExport_Relive
+    @scope nvarchar(10),
+    @jcode nvarchar(100),
+    @operator nvarchar(50)
+AS
+BEGIN
+    UPDATE TRC_TrackCode_Export SET ParentJCode = NULL, EditBy = @operator, EditOn = GETDATE() WHERE JCode = @jcode AND ParentJCode IS NOT NULL;
+    IF @scope = '1'
+        UPDATE TRC_TrackCode_Export SET ParentJCode = NULL, EditBy = @operator, EditOn = GETDATE() WHERE ParentJCode = @jcode;
+END
+GO
+
+-- Cancels loose packing (PackFlag 1): of the listed codes, or of every code of task @c when @i is 1.
+CREATE PROCEDURE Usp_TrackCodeCB
+    @i bit,
+    @c nvarchar(max)
+AS
+BEGIN
+    IF @i = 1
+        UPDATE TRC_TrackCode SET PackFlag = 0 WHERE PackFlag = 1 AND TaskNo = @c;
+    ELSE
+        UPDATE TRC_TrackCode SET PackFlag = 0 WHERE PackFlag = 1 AND CHARINDEX(',' + JCode + ',', ',' + @c + ',') > 0;
+END
+GO
+
+-- Puts a task's finished stock (its single codes) where the ERP takes it.
+CREATE PROCEDURE Usp_SendInvInfoByTask
+    @TaskNo nvarchar(50)
+AS
+BEGIN
+    INSERT INTO Trc_ERP_SendInvInfo (TaskNo, TypeNo, BatchNo, Quantity, SendOn)
+    SELECT w.TaskNo, w.TypeNo, w.BatchNo, (SELECT COUNT(*) FROM TRC_TrackCode_Export e WHERE e.TaskNo = w.TaskNo AND e.[Level] = 1), GETDATE()
+    FROM TRC_WorkTask w WHERE w.TaskNo = @TaskNo;
+END
+GO

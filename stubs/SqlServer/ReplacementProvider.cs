@@ -125,7 +125,8 @@ namespace SqlServerReplacement
     /// SQLite lets one connection at a time write a file, where SQL Server locks only rows. So once a transaction
     /// has written, the commands of this process on the same file run inside it (as SQL Server's NOLOCK reads would
     /// see its rows) instead of waiting for it: those without a transaction directly, a new transaction as a
-    /// savepoint within it.
+    /// savepoint within it. A transaction takes the file's write lock only when it first writes (a deferred
+    /// BEGIN), so one that is begun and never used, or used by nothing but reads, holds up no other connection.
     /// </summary>
     public sealed class ReplacementTransaction : DbTransaction
     {
@@ -149,7 +150,7 @@ namespace SqlServerReplacement
             ReplacementTransaction writing = WritingOn(connection.FilePath);
             if (writing == null)
             {
-                return new ReplacementTransaction(connection, connection.Inner.BeginTransaction(), null, null);
+                return new ReplacementTransaction(connection, connection.Inner.BeginTransaction(true), null, null);
             }
             ReplacementTransaction nested = new ReplacementTransaction(connection, null, writing, "sp" + Guid.NewGuid().ToString("N"));
             nested.Run("SAVEPOINT " + nested.savepoint);
@@ -235,14 +236,15 @@ namespace SqlServerReplacement
         public override void Prepare() { }
         protected override DbParameter CreateDbParameter() { return new SqliteParameter(); }
 
+        private ReplacementTransaction CurrentTransaction()
+        {
+            return Transaction as ReplacementTransaction ?? ReplacementTransaction.WritingOn(((ReplacementConnection)Connection).FilePath);
+        }
+
         private IEnumerable<SqliteCommand> Batches()
         {
-            if (CommandType == CommandType.StoredProcedure)
-            {
-                throw new NotSupportedException("Stored procedures are not replaced yet: " + CommandText);
-            }
             ReplacementConnection connection = (ReplacementConnection)Connection;
-            ReplacementTransaction transaction = Transaction as ReplacementTransaction ?? ReplacementTransaction.WritingOn(connection.FilePath);
+            ReplacementTransaction transaction = CurrentTransaction();
             foreach (string batch in TSql.SplitBatches(CommandText))
             {
                 string sql = TSql.Translate(batch);
@@ -264,8 +266,42 @@ namespace SqlServerReplacement
             }
         }
 
+        /// <summary>
+        /// Procedure calls and batches with control flow or variables run through TSqlRunner; null when none does.
+        /// </summary>
+        private TSqlRunner Interpreted()
+        {
+            if (CommandType != CommandType.StoredProcedure && !TSql.SplitBatches(CommandText).Any(TSqlRunner.Needed))
+            {
+                return null;
+            }
+            ReplacementTransaction transaction = CurrentTransaction();
+            TSqlRunner runner = new TSqlRunner(transaction != null ? transaction.Sqlite.Connection : ((ReplacementConnection)Connection).Inner,
+                transaction != null ? transaction.Sqlite : null, transaction);
+            List<KeyValuePair<string, object>> arguments = parameters.Items.Select(p => new KeyValuePair<string, object>(p.ParameterName, p.Value)).ToList();
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                runner.Call(CommandText, arguments);
+                return runner;
+            }
+            foreach (KeyValuePair<string, object> argument in arguments)
+            {
+                runner.Set(argument.Key, argument.Value);
+            }
+            foreach (string batch in TSql.SplitBatches(CommandText))
+            {
+                runner.Run(batch);
+            }
+            return runner;
+        }
+
         public override int ExecuteNonQuery()
         {
+            TSqlRunner runner = Interpreted();
+            if (runner != null)
+            {
+                return runner.Rows;
+            }
             int rows = 0;
             foreach (SqliteCommand command in Batches())
             {
@@ -287,6 +323,11 @@ namespace SqlServerReplacement
 
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
+            TSqlRunner runner = Interpreted();
+            if (runner != null)
+            {
+                return new DataTableReader(runner.Results.Count > 0 ? runner.Results.ToArray() : new[] { new DataTable() });
+            }
             List<SqliteCommand> batches = Batches().ToList();
             for (int i = 0; i < batches.Count - 1; i++)
             {

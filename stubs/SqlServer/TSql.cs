@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -42,29 +43,118 @@ namespace SqlServerReplacement
             return Regex.IsMatch(sql, @"\b(INSERT|UPDATE|DELETE|REPLACE|CREATE|DROP|ALTER)\b", Options);
         }
 
+        /// <summary>
+        /// Sets string literals aside (N'..' loses its N) so that nothing rewrites their text, and drops comments.
+        /// </summary>
+        public static string Mask(string sql, List<string> literals)
+        {
+            string code = Regex.Replace(sql, @"N?'(?:[^']|'')*'|--[^\r\n]*|/\*.*?\*/", m =>
+            {
+                if (!m.Value.EndsWith("'")) return " ";
+                literals.Add(m.Value.StartsWith("N", StringComparison.OrdinalIgnoreCase) ? m.Value.Substring(1) : m.Value);
+                return "\u0001" + (literals.Count - 1) + "\u0001";
+            }, RegexOptions.Singleline);
+            return code;
+        }
+
+        public static string Unmask(string code, List<string> literals)
+        {
+            return Regex.Replace(code, "\u0001(\\d+)\u0001", m => literals[int.Parse(m.Groups[1].Value)]);
+        }
+
         public static string Translate(string sql)
         {
             List<string> literals = new List<string>();
-            // String literals are set aside so that nothing below rewrites their text; N'..' loses its N.
-            string code = Regex.Replace(sql, @"N?'(?:[^']|'')*'", m =>
-            {
-                literals.Add(m.Value.StartsWith("N", StringComparison.OrdinalIgnoreCase) ? m.Value.Substring(1) : m.Value);
-                return "\u0001" + (literals.Count - 1) + "\u0001";
-            });
-            code = Regex.Replace(code, @"--[^\r\n]*", "");
+            string code = Mask(sql, literals);
             // Table and index hints.
             code = Regex.Replace(code, @"\bWITH\s*\(\s*(NOLOCK|INDEX\s*\([^)]*\))\s*\)", "", Options);
             code = Regex.Replace(code, @"\(\s*NOLOCK\s*\)", "", Options);
+            // The catalogue: sysobjects and sys.objects list the tables (type U) and views (V); OBJECT_ID('[t]') is its name.
+            code = Regex.Replace(code, @"\bsys\s*\.\s*objects\b|\bsysobjects\b",
+                "(SELECT name, name AS id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE type END AS type FROM sqlite_master)", Options);
+            code = Regex.Replace(code, @"\bOBJECT_ID\s*\(\s*\u0001(\d+)\u0001\s*(,[^)]*)?\)", m =>
+            {
+                string[] parts = literals[int.Parse(m.Groups[1].Value)].Trim('\'').Replace("[", "").Replace("]", "").Split('.');
+                return "'" + parts[parts.Length - 1] + "'";
+            }, Options);
             // Other databases: Base..Table and Base.dbo.Table are Base.Table; dbo.Table is Table.
             code = Regex.Replace(code, @"(\[?\w+\]?)\s*\.\s*(\[?dbo\]?)?\s*\.\s*(?=\[?\w)", "$1.", Options);
             code = Regex.Replace(code, @"(?<![\w\].])\[?dbo\]?\.", "", Options);
             code = Regex.Replace(code, @"\bGETDATE\s*\(\s*\)", "datetime('now','localtime')", Options);
             code = Regex.Replace(code, @"\bISNULL\s*\(", "IFNULL(", Options);
+            // + beside a string literal joins strings.
+            code = Regex.Replace(code, @"(\u0001\d+\u0001)\s*\+", "$1 ||");
+            code = Regex.Replace(code, @"\+(?=\s*\u0001\d+\u0001)", "||");
             // Column types of CREATE TABLE.
             code = Regex.Replace(code, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*(NOT\s+NULL\s+)?PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", Options);
             code = Regex.Replace(code, @"\(\s*max\s*\)", "", Options);
+            code = Regex.Replace(code, @"\bTOP\s+100\s+PERCENT\b", "", Options);
             code = Top(code);
-            return Regex.Replace(code, "\u0001(\\d+)\u0001", m => literals[int.Parse(m.Groups[1].Value)]);
+            code = Functions(code);
+            return Unmask(code, literals);
+        }
+
+        /// <summary>
+        /// The T-SQL functions that SQLite names otherwise: CONVERT, CHARINDEX, LEN, RIGHT, CONCAT.
+        /// </summary>
+        private static string Functions(string code)
+        {
+            Regex call = new Regex(@"\b(CONVERT|CHARINDEX|LEN|RIGHT|CONCAT)\s*\(", Options);
+            MatchCollection matches = call.Matches(code);
+            for (int m = matches.Count - 1; m >= 0; m--)
+            {
+                Match match = matches[m];
+                int start = match.Index + match.Length, end = start, depth = 0;
+                List<string> arguments = new List<string>();
+                for (; end < code.Length; end++)
+                {
+                    char c = code[end];
+                    if (c == '(') depth++;
+                    else if (c == ')' && depth-- == 0) break;
+                    else if (c == ',' && depth == 0) { arguments.Add(code.Substring(start, end - start).Trim()); start = end + 1; }
+                }
+                arguments.Add(code.Substring(start, end - start).Trim());
+                string replacement;
+                switch (match.Groups[1].Value.ToUpperInvariant())
+                {
+                    case "CHARINDEX":
+                        replacement = "instr(" + arguments[1] + ", " + arguments[0] + ")";
+                        break;
+                    case "RIGHT":
+                        replacement = "substr(" + arguments[0] + ", -(" + arguments[1] + "))";
+                        break;
+                    case "CONCAT":
+                        replacement = "(" + string.Join(" || ", arguments.Select(a => "IFNULL(" + a + ", '')")) + ")";
+                        break;
+                    case "LEN":
+                        replacement = "length(" + arguments[0] + ")";
+                        break;
+                    default:
+                        replacement = Convert(arguments);
+                        break;
+                }
+                code = code.Substring(0, match.Index) + replacement + code.Substring(end + 1);
+            }
+            return code;
+        }
+
+        /// <summary>
+        /// CONVERT(type, value[, style]): text of a length (style 112 gives yyyymmdd), a number, or a date as stored.
+        /// </summary>
+        private static string Convert(List<string> arguments)
+        {
+            Match type = Regex.Match(arguments[0], @"^(n?(var)?char|int|bigint|decimal|numeric|float|money|datetime|date)\s*(\(\s*(\d+)[^)]*\))?", Options);
+            string name = type.Groups[1].Value.ToLowerInvariant();
+            string value = arguments[1];
+            if (name.EndsWith("char"))
+            {
+                if (arguments.Count > 2 && arguments[2] == "112") return "strftime('%Y%m%d', " + value + ")";
+                return type.Groups[4].Success ? "substr(CAST(" + value + " AS TEXT), 1, " + type.Groups[4].Value + ")" : "CAST(" + value + " AS TEXT)";
+            }
+            if (name == "int" || name == "bigint") return "CAST(" + value + " AS INTEGER)";
+            if (name == "date") return "substr(" + value + ", 1, 10)";
+            if (name == "datetime") return value;
+            return "CAST(" + value + " AS REAL)";
         }
 
         /// <summary>

@@ -1,0 +1,414 @@
+// Part of the SQL Server stand-in (see ReplacementProvider.cs): runs the T-SQL that SQLite has no statement for.
+// Procedures are kept by name with their text in the table __Procedures of the file that created them; a call
+// binds the parameters as variables and runs the body's statements in order (DECLARE, SET, SELECT @v =, IF/ELSE,
+// WHILE, BEGIN/END, EXEC, RETURN; every other statement is rewritten by TSql and run by SQLite), collecting each
+// SELECT's rows as a result set and the rows the other statements affected.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
+
+namespace SqlServerReplacement
+{
+    internal sealed class TSqlRunner
+    {
+        private const RegexOptions Options = RegexOptions.IgnoreCase | RegexOptions.Singleline;
+        private static readonly HashSet<string> Starters = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "DECLARE", "SET", "IF", "WHILE", "EXEC", "EXECUTE", "RETURN", "BEGIN", "PRINT", "INSERT", "UPDATE",
+            "DELETE", "DROP", "CREATE", "TRUNCATE", "ELSE", "END", "SELECT"
+        };
+
+        private readonly SqliteConnection connection;
+        private readonly SqliteTransaction transaction;
+        private readonly ReplacementTransaction replacement;
+        private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private List<string> literals = new List<string>();
+        private bool returned;
+
+        public readonly List<DataTable> Results;
+        public int Rows;
+
+        public TSqlRunner(SqliteConnection connection, SqliteTransaction transaction, ReplacementTransaction replacement, List<DataTable> results = null)
+        {
+            this.connection = connection;
+            this.transaction = transaction;
+            this.replacement = replacement;
+            Results = results ?? new List<DataTable>();
+        }
+
+        public void Set(string name, object value)
+        {
+            variables[name.StartsWith("@") ? name : "@" + name] = value == DBNull.Value ? null : TSql.ToSqlite(value);
+        }
+
+        /// <summary>
+        /// Whether a batch needs this runner: control flow, variables, a procedure call or definition.
+        /// </summary>
+        public static bool Needed(string batch)
+        {
+            string code = TSql.Mask(batch, new List<string>()).Trim();
+            return Regex.IsMatch(code, @"^(IF|DECLARE|EXEC|EXECUTE|WHILE|SET\s+@|BEGIN(?!\s+TRAN)|(CREATE|ALTER)\s+PROC(EDURE)?)\b", Options)
+                || Regex.IsMatch(code, @"^[\w\[\].]+\s*;?$");
+        }
+
+        public void Run(string batch)
+        {
+            string code = TSql.Mask(batch, literals = new List<string>()).Trim();
+            Match definition = Regex.Match(code, @"^(CREATE|ALTER)\s+PROC(EDURE)?\s+([\w\[\].]+)", Options);
+            if (definition.Success)
+            {
+                Execute("CREATE TABLE IF NOT EXISTS __Procedures (Name TEXT PRIMARY KEY COLLATE NOCASE, Definition TEXT)", null);
+                Execute("INSERT OR REPLACE INTO __Procedures (Name, Definition) VALUES (@name, @definition)",
+                    new Dictionary<string, object> { { "@name", Name(definition.Groups[3].Value) }, { "@definition", batch } });
+                return;
+            }
+            if (Regex.IsMatch(code, @"^[\w\[\].]+\s*;?$"))
+            {
+                code = "EXEC " + code;
+            }
+            int position = 0;
+            while (!returned && Skip(code, ref position) < code.Length)
+            {
+                Do(Parse(code, ref position));
+            }
+        }
+
+        /// <summary>
+        /// Runs a procedure; named arguments bind by name, the others by position.
+        /// </summary>
+        public void Call(string procedure, IList<KeyValuePair<string, object>> arguments)
+        {
+            string definition = null;
+            foreach (string schema in Schemas())
+            {
+                definition = Scalar("SELECT Definition FROM [" + schema + "].__Procedures WHERE Name = @name", new Dictionary<string, object> { { "@name", Name(procedure) } }) as string;
+                if (definition != null) break;
+            }
+            if (definition == null)
+            {
+                throw new SqliteException("Could not find stored procedure '" + procedure + "'.");
+            }
+            TSqlRunner callee = new TSqlRunner(connection, transaction, replacement, Results);
+            string code = TSql.Mask(definition, callee.literals);
+            Match head = Regex.Match(code, @"^\s*(CREATE|ALTER)\s+PROC(EDURE)?\s+[\w\[\].]+\s*(.*?)\bAS\b(.*)$", Options);
+            string declared = head.Groups[3].Value.Trim();
+            if (declared.StartsWith("(") && declared.EndsWith(")")) declared = declared.Substring(1, declared.Length - 2);
+            List<string> names = new List<string>();
+            foreach (string parameter in Split(declared, ',').Where(p => p.Trim().Length > 0))
+            {
+                Match match = Regex.Match(parameter.Trim(), @"^(@\w+)\s+.*?(?:=\s*(.*?))?(\s+(OUT|OUTPUT))?$", Options);
+                names.Add(match.Groups[1].Value);
+                callee.variables[match.Groups[1].Value] = match.Groups[2].Success ? callee.Eval(match.Groups[2].Value) : null;
+            }
+            int index = 0;
+            foreach (KeyValuePair<string, object> argument in arguments)
+            {
+                string name = argument.Key == null ? (index < names.Count ? names[index++] : null) : (argument.Key.StartsWith("@") ? argument.Key : "@" + argument.Key);
+                if (name != null && names.Contains(name, StringComparer.OrdinalIgnoreCase)) callee.Set(name, argument.Value);
+            }
+            int start = 0;
+            string body = head.Groups[4].Value;
+            while (!callee.returned && Skip(body, ref start) < body.Length)
+            {
+                callee.Do(callee.Parse(body, ref start));
+            }
+            Rows += callee.Rows;
+        }
+
+        private IEnumerable<string> Schemas()
+        {
+            using (SqliteCommand command = new SqliteCommand("PRAGMA database_list", connection, transaction))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                List<string> schemas = new List<string>();
+                while (reader.Read()) schemas.Add(reader.GetString(1));
+                return schemas.Where(s => Scalar("SELECT count(*) FROM [" + s + "].sqlite_master WHERE name = '__Procedures'", null).Equals(1L)).ToList();
+            }
+        }
+
+        private static string Name(string name)
+        {
+            string[] parts = name.Replace("[", "").Replace("]", "").Split('.');
+            return parts[parts.Length - 1];
+        }
+
+        #region Parsing
+        private abstract class Statement { }
+        private sealed class Simple : Statement { public string Text; }
+        private sealed class Block : Statement { public List<Statement> Body = new List<Statement>(); }
+        private sealed class Conditional : Statement { public string Condition; public Statement Then; public Statement Else; public bool Loop; }
+
+        private static int Skip(string code, ref int position)
+        {
+            while (position < code.Length && (char.IsWhiteSpace(code[position]) || code[position] == ';')) position++;
+            return position;
+        }
+
+        private static string Word(string code, int position)
+        {
+            Match match = new Regex(@"\G[^\W\d]\w*").Match(code, position);
+            return match.Success ? match.Value.ToUpperInvariant() : "";
+        }
+
+        private Statement Parse(string code, ref int position)
+        {
+            Skip(code, ref position);
+            string word = Word(code, position);
+            if (word == "BEGIN" && !Regex.IsMatch(code.Substring(position), @"^BEGIN\s+TRAN", Options))
+            {
+                position += word.Length;
+                Block block = new Block();
+                while (Skip(code, ref position) < code.Length && Word(code, position) != "END")
+                {
+                    block.Body.Add(Parse(code, ref position));
+                }
+                position += 3;
+                return block;
+            }
+            if (word == "IF" || word == "WHILE")
+            {
+                position += word.Length;
+                Conditional conditional = new Conditional { Loop = word == "WHILE" };
+                conditional.Condition = Read(code, ref position, "", true);
+                conditional.Then = Parse(code, ref position);
+                int next = position;
+                if (!conditional.Loop && Word(code, Skip(code, ref next)) == "ELSE")
+                {
+                    position = next + 4;
+                    conditional.Else = Parse(code, ref position);
+                }
+                return conditional;
+            }
+            return new Simple { Text = Read(code, ref position, word, false) };
+        }
+
+        /// <summary>
+        /// Reads a statement (or an IF's condition) up to where the next one starts, a semicolon, END or ELSE.
+        /// </summary>
+        private static string Read(string code, ref int position, string first, bool condition)
+        {
+            int start = position;
+            int depth = 0, cases = 0;
+            bool updateSet = first != "UPDATE";
+            string previous = "";
+            position += first.Length;
+            while (position < code.Length)
+            {
+                char c = code[position];
+                if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (c == ';' && depth == 0 && !condition) { position++; return code.Substring(start, position - start - 1); }
+                else if ((char.IsLetter(c) || c == '_') && (position == 0 || !(char.IsLetterOrDigit(code[position - 1]) || "_@#.[".IndexOf(code[position - 1]) >= 0)))
+                {
+                    string word = Word(code, position);
+                    if (depth == 0)
+                    {
+                        if (word == "CASE") cases++;
+                        else if (word == "END" && cases > 0) cases--;
+                        else if (cases == 0 && Starters.Contains(word) && Ends(word, first, previous, condition, ref updateSet)) break;
+                    }
+                    previous = word;
+                    position += word.Length;
+                    continue;
+                }
+                position++;
+            }
+            return code.Substring(start, position - start);
+        }
+
+        private static bool Ends(string word, string first, string previous, bool condition, ref bool updateSet)
+        {
+            if (condition) return word != "SELECT";
+            if (word == "SET" && !updateSet) { updateSet = true; return false; }
+            if (word == "SELECT")
+            {
+                return !(first == "INSERT" || first == "CREATE" || first == "WITH" || previous == "UNION" || previous == "ALL" || previous == "EXCEPT" || previous == "INTERSECT");
+            }
+            return true;
+        }
+
+        private static List<string> Split(string code, char separator)
+        {
+            List<string> parts = new List<string>();
+            int depth = 0, start = 0;
+            for (int i = 0; i < code.Length; i++)
+            {
+                if (code[i] == '(') depth++;
+                else if (code[i] == ')') depth--;
+                else if (code[i] == separator && depth == 0) { parts.Add(code.Substring(start, i - start)); start = i + 1; }
+            }
+            parts.Add(code.Substring(start));
+            return parts;
+        }
+        #endregion
+
+        #region Running
+        private void Do(Statement statement)
+        {
+            if (returned) return;
+            Block block = statement as Block;
+            Conditional conditional = statement as Conditional;
+            if (block != null)
+            {
+                foreach (Statement inner in block.Body) Do(inner);
+            }
+            else if (conditional != null && conditional.Loop)
+            {
+                while (!returned && Truth(conditional.Condition)) Do(conditional.Then);
+            }
+            else if (conditional != null)
+            {
+                if (Truth(conditional.Condition)) Do(conditional.Then);
+                else if (conditional.Else != null) Do(conditional.Else);
+            }
+            else
+            {
+                Run(((Simple)statement).Text.Trim(), true);
+            }
+        }
+
+        private void Run(string code, bool simple)
+        {
+            string word = Word(code, 0);
+            Match match;
+            switch (word)
+            {
+                case "":
+                case "PRINT":
+                case "COMMIT":
+                case "ROLLBACK":
+                case "BEGIN":
+                    return;
+                case "RETURN":
+                    returned = true;
+                    return;
+                case "DECLARE":
+                    foreach (string declaration in Split(code.Substring(7), ','))
+                    {
+                        match = Regex.Match(declaration.Trim(), @"^(@\w+)\s+[^=]*?(?:=\s*(.*))?$", Options);
+                        variables[match.Groups[1].Value] = match.Groups[2].Success ? Eval(match.Groups[2].Value) : null;
+                    }
+                    return;
+                case "SET":
+                    match = Regex.Match(code, @"^SET\s+(@\w+)\s*=\s*(.*)$", Options);
+                    if (match.Success) variables[match.Groups[1].Value] = Eval(match.Groups[2].Value);
+                    return;
+                case "EXEC":
+                case "EXECUTE":
+                    match = Regex.Match(code, @"^EXEC(UTE)?\s+([\w\[\].]+)\s*(.*)$", Options);
+                    List<KeyValuePair<string, object>> arguments = new List<KeyValuePair<string, object>>();
+                    foreach (string argument in Split(match.Groups[3].Value, ',').Where(a => a.Trim().Length > 0))
+                    {
+                        Match named = Regex.Match(argument.Trim(), @"^(@\w+)\s*=\s*(.*)$", Options);
+                        arguments.Add(named.Success ? new KeyValuePair<string, object>(named.Groups[1].Value, Eval(named.Groups[2].Value))
+                            : new KeyValuePair<string, object>(null, Eval(argument)));
+                    }
+                    Call(match.Groups[2].Value, arguments);
+                    return;
+            }
+            if (word == "SELECT" && Regex.IsMatch(code, @"^SELECT\s+@\w+\s*=(?!=)", Options))
+            {
+                Assign(code);
+                return;
+            }
+            Query(code);
+        }
+
+        /// <summary>
+        /// SELECT @a = x, @b = y FROM ...: each variable takes its value from the last row, as in SQL Server.
+        /// </summary>
+        private void Assign(string code)
+        {
+            int depth = 0, end = 6;
+            for (; end < code.Length; end++)
+            {
+                if (code[end] == '(') depth++;
+                else if (code[end] == ')') depth--;
+                else if (depth == 0 && Word(code, end) == "FROM" && !char.IsLetterOrDigit(code[end - 1])) break;
+            }
+            List<string> targets = new List<string>();
+            List<string> expressions = new List<string>();
+            foreach (string item in Split(code.Substring(6, end - 6), ','))
+            {
+                Match match = Regex.Match(item.Trim(), @"^(@\w+)\s*=\s*(.*)$", Options);
+                targets.Add(match.Groups[1].Value);
+                expressions.Add(match.Groups[2].Value);
+            }
+            DataTable table = Execute("SELECT " + string.Join(", ", expressions) + " " + code.Substring(end), variables);
+            foreach (DataRow row in table.Rows)
+            {
+                for (int i = 0; i < targets.Count; i++) variables[targets[i]] = row[i] == DBNull.Value ? null : row[i];
+            }
+        }
+
+        private object Eval(string expression)
+        {
+            DataTable table = Execute("SELECT " + expression, variables);
+            return table.Rows.Count == 0 || table.Rows[0][0] == DBNull.Value ? null : table.Rows[0][0];
+        }
+
+        private bool Truth(string condition)
+        {
+            return Convert.ToInt64(Eval("CASE WHEN " + condition + " THEN 1 ELSE 0 END")) == 1;
+        }
+
+        private void Query(string code)
+        {
+            DataTable table = Execute(code, variables);
+            if (table.Columns.Count > 0) Results.Add(table);
+        }
+
+        private object Scalar(string sql, Dictionary<string, object> values)
+        {
+            DataTable table = Execute(sql, values, false);
+            return table.Rows.Count == 0 ? null : table.Rows[0][0];
+        }
+
+        /// <summary>
+        /// Runs one statement (masked text of this runner), binding the variables it names; gives back its rows as
+        /// a table whose column types are those of the values, and counts the rows it changed.
+        /// </summary>
+        private DataTable Execute(string code, Dictionary<string, object> values, bool translate = true)
+        {
+            string sql = translate ? TSql.Translate(TSql.Unmask(code, literals)) : code;
+            using (SqliteCommand command = new SqliteCommand(sql, connection, transaction))
+            {
+                if (values != null)
+                {
+                    foreach (string name in Regex.Matches(code, @"@\w+").Cast<Match>().Select(m => m.Value).Distinct())
+                    {
+                        object value;
+                        values.TryGetValue(name, out value);
+                        command.Parameters.Add(new SqliteParameter(name, value ?? DBNull.Value));
+                    }
+                }
+                if (replacement != null && TSql.Writes(sql)) replacement.Wrote();
+                using (SqliteDataReader reader = command.ExecuteReader())
+                {
+                    DataTable table = new DataTable();
+                    List<object[]> rows = new List<object[]>();
+                    while (reader.Read())
+                    {
+                        object[] row = new object[reader.FieldCount];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                    for (int i = 0; i < reader.FieldCount; i++)
+                    {
+                        List<Type> types = rows.Select(r => r[i]).Where(v => v != DBNull.Value && v != null).Select(v => v.GetType()).Distinct().ToList();
+                        string name = reader.GetName(i);
+                        for (int n = 1; table.Columns.Contains(name); n++) name = reader.GetName(i) + n;
+                        table.Columns.Add(name, types.Count == 1 ? types[0] : typeof(object));
+                    }
+                    foreach (object[] row in rows) table.Rows.Add(row);
+                    if (reader.FieldCount == 0 && reader.RecordsAffected > 0) Rows += reader.RecordsAffected;
+                    return table;
+                }
+            }
+        }
+        #endregion
+    }
+}
