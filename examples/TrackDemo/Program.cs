@@ -54,6 +54,18 @@ namespace TrackDemo
             {
                 Console.WriteLine("Vendor " + row["Code"] + " " + row["Name"] + ", manager " + row["managename"] + " (" + grid.records + " in all)");
             }
+
+            // A production order from SAP becomes a task numbered by usp_CreateAutoNo; the line client pauses it.
+            new ProviderDatabase("ConnectionString_Track").ExecuteBySql(new StringBuilder(
+                @"INSERT INTO TRC_Product (ID, TypeNo, ProductName) VALUES (1, 'T1', '阿莫西林胶囊');
+                  INSERT INTO TRC_Materiel_SAP (ID, ProductNo) VALUES (5, 'SAP-1'); INSERT INTO TRC_MaterielProduct (MaterielID, ProductID) VALUES (5, 1);
+                  INSERT INTO TRC_WorkLine ([LineNo], LineName) VALUES ('L1', '一线')"));
+            TRC_WorkTaskBll tasks = new TRC_WorkTaskBll();
+            JsonMessage created = tasks.NewSapTask(new TRC_WorkTaskBll.SAPTask { Processorder_No = "PO-1", Material_No = "SAP-1", Gmp_batch = "B01", Ciquantity = 1000, Production_Line = "L1" });
+            TRC_WorkTask task = tasks.GetWorkTasksByParam(new TRC_WorkTask { BatchNo = "B01" })[0];
+            Console.WriteLine(created.Message + ": task " + task.TaskNo + ", " + task.TaskCount + " planned, status " + task.Status);
+            Console.WriteLine("Pause from the line: " + tasks.TaskAction(task.TaskNo, 0, ZENLENIA.Track.Service.TaskStatus.暂停, "line-1").Result
+                + ", status now " + tasks.GetWorkTasksByParam(new TRC_WorkTask { TaskNo = task.TaskNo })[0].Status);
         }
 
         private static string[] Column(DataTable table, string column)

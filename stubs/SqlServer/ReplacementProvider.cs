@@ -150,7 +150,9 @@ namespace SqlServerReplacement
             ReplacementTransaction writing = WritingOn(connection.FilePath);
             if (writing == null)
             {
+#pragma warning disable 618 // the one overload that begins a deferred transaction
                 return new ReplacementTransaction(connection, connection.Inner.BeginTransaction(true), null, null);
+#pragma warning restore 618
             }
             ReplacementTransaction nested = new ReplacementTransaction(connection, null, writing, "sp" + Guid.NewGuid().ToString("N"));
             nested.Run("SAVEPOINT " + nested.savepoint);
