@@ -53,6 +53,9 @@ namespace Mirara.Tests
             Assert.Equal("W1", bll.GetPageList("", "", "", "", "", ref grid, new[] { "W1" }, LineNo: "L1", StrDate: "2026-12-01", EndDate: "2026-12-01").Rows.Cast<DataRow>().Single()["TaskNo"]);
             grid = Grid();
             Assert.Equal(0, bll.GetPageList("", "", "", "", "", ref grid, DepartmentId: "dep2").Rows.Count);
+            Sql("UPDATE TRC_Product SET SourceCode = 'SRC-9'; INSERT INTO Trc_Contact (ContactNo) VALUES ('C1'); UPDATE TRC_WorkLine SET CompanyId = 'co1'");
+            grid = Grid();
+            Assert.Equal(1, bll.GetPageList("B-W1", "", "", "T1", "W9", ref grid, null, "", "", "", "2026-11-30", "2026-12-01", "2028-11-01", "2028-12-31", "co1", "", "RC-9", "", "C1").Rows.Count);
         }
 
         [Fact]
