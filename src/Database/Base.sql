@@ -77,3 +77,10 @@ BEGIN
     SELECT @out;
 END
 GO
+
+CREATE TABLE [Base_Company] (
+    [CompanyId] nvarchar(50) NOT NULL PRIMARY KEY,
+    [Code] nvarchar(50) NULL,
+    [FullName] nvarchar(200) NULL
+)
+GO

@@ -1409,3 +1409,140 @@ BEGIN
     FROM TRC_WorkTask w WHERE w.TaskNo = @TaskNo;
 END
 GO
+
+-- Export codes with the batch of their task.
+CREATE VIEW [uv_ExportTrackCode] AS
+SELECT e.JCode, e.[Level], e.ParentJCode, e.PackFlag, e.TaskNo, e.TaskNo1, w.BatchNo
+FROM TRC_TrackCode_Export e
+JOIN TRC_WorkTask w ON w.TaskNo = e.TaskNo
+GO
+
+-- The single codes a box holds, at any depth below it.
+CREATE FUNCTION dbo.GetBoxRealSize (@JCode nvarchar(100))
+RETURNS int
+AS
+BEGIN
+    RETURN (SELECT COUNT(*) FROM TRC_TrackCode_Export c
+            WHERE c.[Level] = 1 AND (c.ParentJCode = @JCode
+               OR c.ParentJCode IN (SELECT b.JCode FROM TRC_TrackCode_Export b WHERE b.ParentJCode = @JCode)
+               OR c.ParentJCode IN (SELECT b.JCode FROM TRC_TrackCode_Export b JOIN TRC_TrackCode_Export a ON b.ParentJCode = a.JCode WHERE a.ParentJCode = @JCode)));
+END
+GO
+
+-- A pack spec's cascade as the count each level holds of the one below, e.g. 1:10:100 gives 1:10:10.
+CREATE FUNCTION dbo.fn_TransCascadFromLanberaToJalberio (@PackSpecNo nvarchar(50))
+RETURNS nvarchar(200)
+AS
+BEGIN
+    DECLARE @cascade nvarchar(200) = '1', @level int = 1, @levels int, @count int;
+    SELECT @levels = LevelCount FROM TRC_PackSpec WHERE PackSpecNo = @PackSpecNo;
+    IF @levels IS NULL
+        RETURN NULL;
+    WHILE @level < @levels
+    BEGIN
+        SET @count = NULL;
+        SELECT @count = [Count] FROM TRC_PackSpec_Detail WHERE PackSpecNo = @PackSpecNo AND [Level] = @level;
+        SET @cascade = CONCAT(@cascade, ':', ISNULL(@count, 1));
+        SET @level = @level + 1;
+    END
+    RETURN @cascade;
+END
+GO
+
+-- A task's own codes (not those mixed in from other tasks), parents first; with @filterValue only the listed codes
+-- and what is packed in them.
+CREATE PROCEDURE usp_TrackCode_Export_CITIC
+    @taskNo nvarchar(50),
+    @user nvarchar(50),
+    @filterValue nvarchar(max) = ''
+AS
+BEGIN
+    SELECT JCode, BoxNo, [Level], ParentJCode, AppendCode, PackFlag, BatchNum1, BatchNum2, SN
+    FROM TRC_TrackCode_Export
+    WHERE TaskNo = @taskNo AND (TaskNo1 IS NULL OR TaskNo1 = TaskNo)
+      AND (ISNULL(@filterValue, '') = ''
+           OR CHARINDEX(',' + JCode + ',', ',' + @filterValue + ',') > 0
+           OR CHARINDEX(',' + ParentJCode + ',', ',' + @filterValue + ',') > 0
+           OR ParentJCode IN (SELECT b.JCode FROM TRC_TrackCode_Export b WHERE b.TaskNo = @taskNo AND CHARINDEX(',' + b.ParentJCode + ',', ',' + @filterValue + ',') > 0))
+    ORDER BY [Level] DESC, JCode;
+END
+GO
+
+-- Codes packed in this task that were made by another task (TaskNo1).
+CREATE PROCEDURE usp_TrackCode_Export_Mixed
+    @taskNo nvarchar(50)
+AS
+BEGIN
+    SELECT TaskNo1, JCode, [Level], ParentJCode, PackFlag, AppendCode, BatchNum1, BatchNum2
+    FROM TRC_TrackCode_Export
+    WHERE TaskNo = @taskNo AND TaskNo1 IS NOT NULL AND TaskNo1 <> TaskNo
+    ORDER BY [Level] DESC, JCode;
+END
+GO
+
+-- The codes of a task (or one code of it) with their state; type 1 cancels that state (Status 0).
+CREATE PROCEDURE usp_TrackCode_CancleState
+    @TaskNo nvarchar(50),
+    @jCode nvarchar(100) = '',
+    @BatchNo nvarchar(50) = '',
+    @Type nvarchar(10) = '0'
+AS
+BEGIN
+    SELECT JCode, [Level], ParentJCode, Status
+    FROM TRC_TrackCode_Export
+    WHERE TaskNo = @TaskNo AND (ISNULL(@jCode, '') = '' OR JCode = @jCode) AND Status <> 0;
+    IF @Type = '1'
+        UPDATE TRC_TrackCode_Export SET Status = 0, EditOn = GETDATE()
+        WHERE TaskNo = @TaskNo AND (ISNULL(@jCode, '') = '' OR JCode = @jCode) AND Status <> 0;
+END
+GO
+
+-- Code association; action 5 replaces a packed code by an unused one, which takes @Status.
+CREATE PROCEDURE usp_TrackCodeAssociate
+    @Action int,
+    @Status int,
+    @JCode nvarchar(100),
+    @NewJCode nvarchar(100),
+    @Remark nvarchar(200) = ''
+AS
+BEGIN
+    IF @Action = 5
+    BEGIN
+        UPDATE TRC_TrackCode_Export SET JCode = @NewJCode, EditOn = GETDATE() WHERE JCode = @JCode;
+        UPDATE TRC_TrackCode_Export SET ParentJCode = @NewJCode WHERE ParentJCode = @JCode;
+        UPDATE TRC_TrackCode SET Status = @Status WHERE JCode = @NewJCode;
+    END
+END
+GO
+
+-- The code rows of a task's report.
+CREATE PROCEDURE usp_TaskReportData
+    @TaskNo nvarchar(50)
+AS
+BEGIN
+    SELECT w.TaskNo, p.ProductName, e.RCode, p.Spec, p.SourceCode, w.BatchNo, w.ProductOdd, w.ProductOn, w.Remark, w.OverdueDate,
+           e.JCode, e.ParentJCode, e.Status, e.AddOn, e.EditOn
+    FROM TRC_TrackCode_Export e
+    JOIN TRC_WorkTask w ON w.TaskNo = e.TaskNo
+    LEFT JOIN TRC_Product p ON p.ID = w.ProductId
+    WHERE e.TaskNo = @TaskNo
+    ORDER BY e.[Level] DESC, e.JCode;
+END
+GO
+
+-- The code rows of a task's report in the customer's columns.
+CREATE PROCEDURE usp_TaskReportData_RENRIZA
+    @TaskNo nvarchar(50)
+AS
+BEGIN
+    SELECT p.ContactNo AS Customer_Code, '' AS Peer_Number, p.ProductNo AS Product_Number, p.TypeNo AS Custom_Product_Number,
+           w.BatchNo AS Batch_Number, e.SN AS Serial_Number, p.Spec, w.ProductOn, w.OverdueDate, w.TaskCount AS Order_Number,
+           p.AuthorizedNo AS Registration_Number, '' AS Arrival_Date, '' AS ysjl, '' AS Label_Part_Number, '' AS Specification_Version,
+           w.OrderNo AS Order_No, '' AS Invoice_No, e.JCode, e.ParentJCode, e.[Level], e.Status
+    FROM TRC_TrackCode_Export e
+    JOIN TRC_WorkTask w ON w.TaskNo = e.TaskNo
+    LEFT JOIN TRC_Product p ON p.ID = w.ProductId
+    WHERE e.TaskNo = @TaskNo
+    ORDER BY e.[Level] DESC, e.JCode;
+END
+GO

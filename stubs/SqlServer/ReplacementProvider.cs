@@ -75,6 +75,13 @@ namespace SqlServerReplacement
                     wal.ExecuteNonQuery();
                 }
             }
+            // SQLite binds the registered functions when a connection opens: one that the file holds and this
+            // process has not registered yet needs the connection opened again.
+            if (ScriptFunction.RegisterStored(Inner))
+            {
+                Inner.Close();
+                Open();
+            }
         }
 
         /// <summary>
@@ -251,6 +258,7 @@ namespace SqlServerReplacement
             {
                 string sql = TSql.Translate(batch);
                 SqliteCommand command = new SqliteCommand(sql, transaction != null ? transaction.Sqlite.Connection : connection.Inner);
+                ScriptFunction.Use(command.Connection, transaction != null ? transaction.Sqlite : null);
                 if (transaction != null)
                 {
                     command.Transaction = transaction.Sqlite;

@@ -1,5 +1,6 @@
 // Part of the SQL Server stand-in (see ReplacementProvider.cs): runs the T-SQL that SQLite has no statement for.
-// Procedures are kept by name with their text in the table __Procedures of the file that created them; a call
+// Procedures and scalar functions are kept by name with their text in the tables __Procedures and __Functions of
+// the file that created them; a function becomes an SQLite function (ScriptFunction) that runs its body. A call
 // binds the parameters as variables and runs the body's statements in order (DECLARE, SET, SELECT @v =, IF/ELSE,
 // WHILE, BEGIN/END, EXEC, RETURN; every other statement is rewritten by TSql and run by SQLite), collecting each
 // SELECT's rows as a result set and the rows the other statements affected.
@@ -7,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -27,6 +30,7 @@ namespace SqlServerReplacement
         private readonly Dictionary<string, object> variables = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private List<string> literals = new List<string>();
         private bool returned;
+        private object returnValue;
 
         public readonly List<DataTable> Results;
         public int Rows;
@@ -50,19 +54,21 @@ namespace SqlServerReplacement
         public static bool Needed(string batch)
         {
             string code = TSql.Mask(batch, new List<string>()).Trim();
-            return Regex.IsMatch(code, @"^(IF|DECLARE|EXEC|EXECUTE|WHILE|SET\s+@|BEGIN(?!\s+TRAN)|(CREATE|ALTER)\s+PROC(EDURE)?)\b", Options)
+            return Regex.IsMatch(code, @"^(IF|DECLARE|EXEC|EXECUTE|WHILE|SET\s+@|BEGIN(?!\s+TRAN)|(CREATE|ALTER)\s+(PROC(EDURE)?|FUNCTION))\b", Options)
                 || Regex.IsMatch(code, @"^[\w\[\].]+\s*;?$");
         }
 
         public void Run(string batch)
         {
             string code = TSql.Mask(batch, literals = new List<string>()).Trim();
-            Match definition = Regex.Match(code, @"^(CREATE|ALTER)\s+PROC(EDURE)?\s+([\w\[\].]+)", Options);
+            Match definition = Regex.Match(code, @"^(CREATE|ALTER)\s+(PROC(EDURE)?|FUNCTION)\s+([\w\[\].]+)", Options);
             if (definition.Success)
             {
-                Execute("CREATE TABLE IF NOT EXISTS __Procedures (Name TEXT PRIMARY KEY COLLATE NOCASE, Definition TEXT)", null);
-                Execute("INSERT OR REPLACE INTO __Procedures (Name, Definition) VALUES (@name, @definition)",
-                    new Dictionary<string, object> { { "@name", Name(definition.Groups[3].Value) }, { "@definition", batch } });
+                string table = definition.Groups[2].Value.ToUpperInvariant() == "FUNCTION" ? "__Functions" : "__Procedures";
+                Execute("CREATE TABLE IF NOT EXISTS " + table + " (Name TEXT PRIMARY KEY COLLATE NOCASE, Definition TEXT)", null);
+                Execute("INSERT OR REPLACE INTO " + table + " (Name, Definition) VALUES (@name, @definition)",
+                    new Dictionary<string, object> { { "@name", Name(definition.Groups[4].Value) }, { "@definition", batch } });
+                if (table == "__Functions") ScriptFunction.Register(Name(definition.Groups[4].Value), Function(batch).Groups[3].Value);
                 return;
             }
             if (Regex.IsMatch(code, @"^[\w\[\].]+\s*;?$"))
@@ -81,16 +87,7 @@ namespace SqlServerReplacement
         /// </summary>
         public void Call(string procedure, IList<KeyValuePair<string, object>> arguments)
         {
-            string definition = null;
-            foreach (string schema in Schemas())
-            {
-                definition = Scalar("SELECT Definition FROM [" + schema + "].__Procedures WHERE Name = @name", new Dictionary<string, object> { { "@name", Name(procedure) } }) as string;
-                if (definition != null) break;
-            }
-            if (definition == null)
-            {
-                throw new SqliteException("Could not find stored procedure '" + procedure + "'.");
-            }
+            string definition = Definition("__Procedures", procedure);
             TSqlRunner callee = new TSqlRunner(connection, transaction, replacement, Results);
             string code = TSql.Mask(definition, callee.literals);
             Match head = Regex.Match(code, @"^\s*(CREATE|ALTER)\s+PROC(EDURE)?\s+[\w\[\].]+\s*(.*?)\bAS\b(.*)$", Options);
@@ -118,15 +115,46 @@ namespace SqlServerReplacement
             Rows += callee.Rows;
         }
 
-        private IEnumerable<string> Schemas()
+        /// <summary>
+        /// The text of a procedure or function, looked up in the file and then in the attached ones.
+        /// </summary>
+        private string Definition(string table, string name)
         {
+            List<string> schemas = new List<string>();
             using (SqliteCommand command = new SqliteCommand("PRAGMA database_list", connection, transaction))
             using (SqliteDataReader reader = command.ExecuteReader())
             {
-                List<string> schemas = new List<string>();
                 while (reader.Read()) schemas.Add(reader.GetString(1));
-                return schemas.Where(s => Scalar("SELECT count(*) FROM [" + s + "].sqlite_master WHERE name = '__Procedures'", null).Equals(1L)).ToList();
             }
+            foreach (string schema in schemas.Where(s => Scalar("SELECT count(*) FROM [" + s + "].sqlite_master WHERE name = '" + table + "'", null).Equals(1L)))
+            {
+                string definition = Scalar("SELECT Definition FROM [" + schema + "]." + table + " WHERE Name = @name", new Dictionary<string, object> { { "@name", Name(name) } }) as string;
+                if (definition != null) return definition;
+            }
+            throw new SqliteException("Could not find '" + name + "'.");
+        }
+
+        private static Match Function(string definition)
+        {
+            return Regex.Match(TSql.Mask(definition, new List<string>()), @"^\s*(CREATE|ALTER)\s+FUNCTION\s+([\w\[\].]+)\s*\((.*?)\)\s*RETURNS\s+.*?\bAS\b(.*)$", Options);
+        }
+
+        /// <summary>
+        /// Runs a scalar function's body with its parameters bound by position; gives back what RETURN gives.
+        /// </summary>
+        public object Call(string function, object[] arguments)
+        {
+            string definition = Definition("__Functions", function);
+            string code = TSql.Mask(definition, literals);
+            Match head = Function(definition);
+            List<string> names = Split(head.Groups[3].Value, ',').Select(p => Regex.Match(p, @"@\w+").Value).ToList();
+            for (int i = 0; i < names.Count && i < arguments.Length; i++) Set(names[i], arguments[i]);
+            int start = code.Length - head.Groups[4].Value.Length;
+            while (!returned && Skip(code, ref start) < code.Length)
+            {
+                Do(Parse(code, ref start));
+            }
+            return returnValue;
         }
 
         private static string Name(string name)
@@ -283,6 +311,8 @@ namespace SqlServerReplacement
                 case "BEGIN":
                     return;
                 case "RETURN":
+                    match = Regex.Match(code, @"^RETURN\s+(.+)$", Options);
+                    if (match.Success) returnValue = Eval(match.Groups[1].Value);
                     returned = true;
                     return;
                 case "DECLARE":
@@ -386,6 +416,7 @@ namespace SqlServerReplacement
                     }
                 }
                 if (replacement != null && TSql.Writes(sql)) replacement.Wrote();
+                ScriptFunction.Use(connection, transaction);
                 using (SqliteDataReader reader = command.ExecuteReader())
                 {
                     DataTable table = new DataTable();
@@ -410,5 +441,73 @@ namespace SqlServerReplacement
             }
         }
         #endregion
+    }
+
+    /// <summary>
+    /// A scalar function of the scripts as an SQLite function: a subclass per name, made at run time because SQLite
+    /// functions are registered by type; it runs the body through TSqlRunner on the connection of the statement.
+    /// </summary>
+    public abstract class ScriptFunction : SqliteFunction
+    {
+        private static readonly HashSet<string> Registered = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private static ModuleBuilder module;
+        [ThreadStatic] private static SqliteConnection connection;
+        [ThreadStatic] private static SqliteTransaction transaction;
+
+        internal static void Use(SqliteConnection statementConnection, SqliteTransaction statementTransaction)
+        {
+            connection = statementConnection;
+            transaction = statementTransaction;
+        }
+
+        /// <summary>
+        /// Registers a function for the connections opened from now on; false when it already was.
+        /// </summary>
+        internal static bool Register(string name, string parameters)
+        {
+            lock (Registered)
+            {
+                if (!Registered.Add(name)) return false;
+                if (module == null)
+                {
+                    module = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("ScriptFunctions"), AssemblyBuilderAccess.Run).DefineDynamicModule("ScriptFunctions");
+                }
+                TypeBuilder type = module.DefineType("Function_" + name, TypeAttributes.Public | TypeAttributes.Class, typeof(ScriptFunction));
+                Type attribute = typeof(SqliteFunctionAttribute);
+                type.SetCustomAttribute(new CustomAttributeBuilder(attribute.GetConstructor(Type.EmptyTypes), new object[0],
+                    new[] { attribute.GetProperty("Name"), attribute.GetProperty("Arguments"), attribute.GetProperty("FuncType") },
+                    new object[] { name, Regex.Matches(parameters, "@").Count, FunctionType.Scalar }));
+                RegisterFunction(type.CreateType());
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Registers the functions a file holds; true when one was new, as the connection must then be opened again.
+        /// </summary>
+        internal static bool RegisterStored(SqliteConnection opened)
+        {
+            bool added = false;
+            using (SqliteCommand exists = new SqliteCommand("SELECT count(*) FROM sqlite_master WHERE name = '__Functions'", opened))
+            {
+                if (Convert.ToInt64(exists.ExecuteScalar()) == 0) return false;
+            }
+            using (SqliteCommand command = new SqliteCommand("SELECT Name, Definition FROM __Functions", opened))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    Match head = Regex.Match(TSql.Mask(reader.GetString(1), new List<string>()), @"FUNCTION\s+[\w\[\].]+\s*\((.*?)\)\s*RETURNS", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    added |= Register(reader.GetString(0), head.Groups[1].Value);
+                }
+            }
+            return added;
+        }
+
+        public override object Invoke(object[] args)
+        {
+            string name = ((SqliteFunctionAttribute)GetType().GetCustomAttributes(typeof(SqliteFunctionAttribute), false)[0]).Name;
+            return new TSqlRunner(connection, transaction, null).Call(name, args) ?? DBNull.Value;
+        }
     }
 }

@@ -50,7 +50,7 @@ namespace Mirara.Tests
             grid = Grid();
             Assert.Equal("W2", bll.GetPageList("", "77", "", "", "", ref grid, MoreStatus: "3','4").Rows.Cast<DataRow>().Single()["TaskNo"]);
             grid = Grid();
-            Assert.Equal("W1", bll.GetPageList("", "", "", "", "", ref grid, new[] { "W1" }, LineNo: "L1", StrDate: "2026-12-01", EndDate: "2026-12-01").Rows.Cast<DataRow>().Single()["TaskNo"]);
+            Assert.Equal("W1", bll.GetPageList("", "", "", "", "", ref grid, new[] { "W1" }, LineNo: "L1", StrDate: "2026-12-11", EndDate: "2026-12-11").Rows.Cast<DataRow>().Single()["TaskNo"]);
             grid = Grid();
             Assert.Equal(0, bll.GetPageList("", "", "", "", "", ref grid, DepartmentId: "dep2").Rows.Count);
             Sql("UPDATE TRC_Product SET SourceCode = 'SRC-9'; INSERT INTO Trc_Contact (ContactNo) VALUES ('C1'); UPDATE TRC_WorkLine SET CompanyId = 'co1'");

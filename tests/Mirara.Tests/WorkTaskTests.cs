@@ -25,14 +25,14 @@ namespace Mirara.Tests
         /// </summary>
         internal static void SeedTask(string taskNo, string productId = "1", int status = 0, int finishCount = 0)
         {
-            Sql(@"INSERT INTO TRC_Product (ID, TypeNo, ProductNo, ProductName, Spec, PackageSpec, ContactNo) SELECT 1, 'T1', 'P001', '阿莫西林', '0.25g', '10粒', 'C1'
+            Sql(@"INSERT INTO TRC_Product (ID, TypeNo, ProductNo, ProductName, Spec, PackageSpec, ContactNo, Status, FlagDelete) SELECT 1, 'T1', 'P001', '阿莫西林', '0.25g', '10粒', 'C1', 0, 0
                   WHERE NOT EXISTS (SELECT 1 FROM TRC_Product WHERE ID = 1);
-                  INSERT INTO TRC_PackSpec (PackSpecNo, LevelCount, PackageCascade, LastIsPallet) SELECT 'PS1', 2, '1:10', 0
+                  INSERT INTO TRC_PackSpec (PackSpecNo, LevelCount, PackageCascade, LastIsPallet, Status, FlagDelete) SELECT 'PS1', 2, '1:10', 0, 0, 0
                   WHERE NOT EXISTS (SELECT 1 FROM TRC_PackSpec WHERE PackSpecNo = 'PS1');
                   INSERT INTO TRC_PackSpec_Detail (PackSpecNo, [Level], [Count]) SELECT 'PS1', 1, 10 WHERE NOT EXISTS (SELECT 1 FROM TRC_PackSpec_Detail);
                   INSERT INTO TRC_WorkLine ([LineNo], LineName, DepartmentId) SELECT 'L1', '一线', 'dep1' WHERE NOT EXISTS (SELECT 1 FROM TRC_WorkLine);");
             Sql(string.Format(@"INSERT INTO TRC_WorkTask (TaskNo, ProductId, TypeNo, PackSpecNo, BatchNo, Status, FlagDelete, FinishCount, TaskCount, ProductOn, OverdueDate, AddOn, Source)
-                  VALUES ('{0}', '{1}', 'T1', 'PS1', 'B-{0}', {2}, 0, {3}, 100, '2026-12-01', '2028-11-30', '2026-12-0{4} 08:00:00', 0);
+                  VALUES ('{0}', '{1}', 'T1', 'PS1', 'B-{0}', {2}, 0, {3}, 100, '2026-12-01', '2028-11-30', '2026-12-1{4} 08:00:00', 0);
                   INSERT INTO TRC_WorkTask_Line (TaskNo, [LineNo]) VALUES ('{0}', 'L1');", taskNo, productId, status, finishCount, taskNo.Last()));
         }
 
