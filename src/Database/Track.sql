@@ -739,7 +739,8 @@ CREATE TABLE [TRC_TrackCode] (
     [AppendCode] nvarchar(max) NULL,
     [BatchNum1] int NULL,
     [BatchNum2] int NULL,
-    [Fuzzy] int NULL
+    [Fuzzy] int NULL,
+    [SN] nvarchar(max) NULL
 )
 GO
 
@@ -1062,7 +1063,8 @@ GO
 CREATE TABLE [TRC_WorkTask_Line] (
     [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [TaskNo] nvarchar(max) NULL,
-    [LineNo] nvarchar(max) NULL
+    [LineNo] nvarchar(max) NULL,
+    [FlagDelete] int NULL
 )
 GO
 

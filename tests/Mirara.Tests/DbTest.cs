@@ -1,5 +1,9 @@
 using System;
+using System.Configuration;
 using System.IO;
+using System.Reflection;
+using System.Web;
+using System.Web.Hosting;
 using Mirara.DataAccess;
 using Mirara.Utilities;
 using SqlServerReplacement;
@@ -18,6 +22,7 @@ namespace Mirara.Tests
         {
             Create("ConnectionString_Base", "Base");
             Create("ConnectionString_Track", "Track");
+            HttpContext.Current = null;
             ManageProvider.Provider.AddCurrent(new IManageUser { UserId = "u1", Account = "admin", UserName = "管理员", ObjectId = "d1" });
         }
 
@@ -25,6 +30,48 @@ namespace Mirara.Tests
         {
             string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", database + ".sql"));
             ReplacementConnection.CreateDatabase(DbFactory.GetSettings(connectionName).ConnectionString, script);
+        }
+
+        static DbTest()
+        {
+            // The program's folder is the web application's root, so that a request of a test's own maps paths into it.
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            AppDomain.CurrentDomain.SetData(".appPath", folder.EndsWith("/") ? folder : folder + "/");
+            AppDomain.CurrentDomain.SetData(".appVPath", "/");
+        }
+
+        /// <summary>
+        /// A web request for the jobs that map paths through HttpContext, as the web layer hands them one. Mono's
+        /// System.Web, once started outside a web server, reads settings from the config file of the process's
+        /// program (the test host's), so the test's own config file is put back in place.
+        /// </summary>
+        protected static HttpContext WebRequest(StringWriter response = null)
+        {
+            FieldInfo settings = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
+            object own = settings.GetValue(null);
+            HttpContext context = HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", response ?? new StringWriter()));
+            settings.SetValue(null, own);
+            return context;
+        }
+
+        /// <summary>
+        /// An uploaded file, as the web layer hands one to a job.
+        /// </summary>
+        protected sealed class UploadedFile : HttpPostedFileBase
+        {
+            private readonly string name;
+            private readonly byte[] content;
+
+            public UploadedFile(string name, byte[] content)
+            {
+                this.name = name;
+                this.content = content;
+            }
+
+            public override string FileName { get { return name; } }
+            public override int ContentLength { get { return content.Length; } }
+            public override Stream InputStream { get { return new MemoryStream(content); } }
+            public override void SaveAs(string filename) { File.WriteAllBytes(filename, content); }
         }
 
         /// <summary>

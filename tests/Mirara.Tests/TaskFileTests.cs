@@ -4,7 +4,9 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using System.Web;
 using Mirara.Business;
+using Mirara.DataAccess;
 using Mirara.Entity;
 using Xunit;
 using static Mirara.Tests.WorkTaskTests;
@@ -104,6 +106,104 @@ namespace Mirara.Tests
 
             Assert.True(bll.ExportALLForSOLTERA("W1", output, "一线", codes, out msg, out files) == 1, msg);
             Assert.Equal(23, Xml(Path.Combine(output, files.Split(';')[0])).Descendants("Code").Count());
+        }
+    
+        [Fact]
+        public void PesticideXmlFinishBreakdownAndLoweredCount()
+        {
+            SeedExport();
+            Sql("UPDATE TRC_Product SET AuthorizedNo = 'PD2026', PackUnit = '瓶', Spec = '500ml'; UPDATE TRC_TrackCode_Export SET Status = 1 WHERE TaskNo = 'W1'");
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+            string msg;
+
+            Assert.True(bll.ExportTaskForPesticide("W1", output + "/", out msg) == 1, msg);
+            XDocument xml = Xml(Path.Combine(output, "W1.xml"));
+            Assert.Equal("500", xml.Root.Attribute("STANDARDS").Value);
+            Assert.Equal("ml", xml.Root.Attribute("STANDARDSUNIT").Value);
+            Assert.Equal(23, xml.Descendants("TRACECODE").Count());
+            Assert.Equal(6, bll.GetWorkTaskByTaskNo("W1").Status);
+
+            Sql("UPDATE TRC_TrackCode_Export SET PackFlag = 2 WHERE JCode IN ('BOX1', 'BOX2'); UPDATE TRC_TrackCode_Export SET PackFlag = 3 WHERE JCode = 'BOX2'");
+            List<TRC_WorkTask> counts = bll.ShowTaskNumberFinishInfo("W1", "B-W1");
+            Assert.Equal(new int?[] { 21, 10, 11, 1, 1, 20, 0, 21, 0 }, counts.Select(c => c.TaskCount).ToArray());
+            Assert.Equal("B-W0", counts[4].BatchNo);
+
+            System.Data.Common.DbTransaction transaction;
+            bll.TaskFinishCount("W1", 1, out transaction);
+            transaction.Commit();
+            Assert.Equal(20, bll.GetWorkTaskByTaskNo("W1").FinishCount);
+        }
+
+        [Fact]
+        public void L4FileIsReadUpToTheBulkCopyOfItsCodes()
+        {
+            SeedTask("W1");
+            Sql("INSERT INTO TRC_Product_RCode (ProductID, TypeNo, RCode, [Level]) VALUES (1, 'T1', '0690001', 1), (1, 'T1', '1690001', 2)");
+            XNamespace tl = "http://epcis.tracelink.com/ns", sh = "http://www.unece.org/cefact/namespaces/StandardBusinessDocumentHeader";
+            Func<string, string, XElement[], XElement> objectEvent = (level, rcode, epcs) => new XElement("ObjectEvent",
+                new XElement("eventTime", "2026-12-01T08:00:00"), new XElement("eventTimeZoneOffset", "+08:00"),
+                new XElement(tl + "packagingLevel", level), new XElement(tl + "lot", "B-W1"), new XElement(tl + "countryDrugCode", "T1"),
+                new XElement(tl + "expiry", "2028-11-30"), new XElement(tl + "manufacturingDate", "2026-12-01"),
+                new XElement(tl + "packagingItemCode", rcode), new XElement("epcList", epcs));
+            XElement file = new XElement("EPCISDocument",
+                new XElement(sh + "Sender", new XElement(sh + "Identifier", "S1")), new XElement(sh + "Receiver", new XElement(sh + "Identifier", "R1")),
+                objectEvent("CA", "1690001", new[] { new XElement("epc", "urn:sgtin:1.C1") }),
+                objectEvent("EA", "0690001", new[] { new XElement("epc", "urn:sgtin:1.E1"), new XElement("epc", "urn:sgtin:1.E2") }),
+                new XElement("AggregationEvent", new XElement("parentID", "urn:sgtin:1.C1"), new XElement("eventTime", "2026-12-01T09:00:00"),
+                    new XElement("eventTimeZoneOffset", "+08:00"), new XElement(tl + "packedStatus", "PARTIAL"),
+                    new XElement("childEPCs", new XElement("epc", "urn:sgtin:1.E1"), new XElement("epc", "urn:sgtin:1.E2"))));
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+
+            string answer = bll.UploadL4File(new UploadedFile("C:\\l4\\ship.xml", System.Text.Encoding.UTF8.GetBytes(file.ToString())));
+            string stored = Newtonsoft.Json.Linq.JObject.Parse(answer)["data"][0]["FileName2"].ToString();
+            Assert.StartsWith("ship_", stored);
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "L4FileUploadTemp", stored)));
+
+            // The codes go to SQL Server through SqlBulkCopy on a connection of their own, which this machine has not.
+            Assert.Throws<ArgumentException>(() => bll.SubmitUploadL4File(new List<L4FileObject> { new L4FileObject { FileName = "ship.xml", FileName2 = stored } }));
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "L4FileUploadTemp", stored)));
+            Assert.Equal("-1", new ProviderDatabase("ConnectionString_Base").FindTableBySql("SELECT Status FROM Base_SysLog").Rows[0][0]);
+        }
+
+        [Fact]
+        public void ImportsTaskAndCodesFromCsv()
+        {
+            SeedTask("W0");
+            Sql("INSERT INTO TRC_Product_RCode (ProductID, TypeNo, RCode, [Level]) VALUES (1, 'T1', '0690001', 1); INSERT INTO TRC_ParaSet (ParaCode, ParaValue) VALUES ('DefaultExcelImportTaskLine', 'L1')");
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TaskUploadFiles");
+            Directory.CreateDirectory(folder);
+            File.WriteAllLines(Path.Combine(folder, "req1.csv"), new[] { "B77,2,,P001,281100", "C-1", "C-2" });
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+
+            bll.ImportTaskAndCodes("req1");
+
+            TRC_WorkTask task = bll.GetWorkTaskByBatchNo("B77", "T1").Single();
+            Assert.Equal("2028-11-01", task.OverdueDate);
+            Assert.Equal(new[] { "C-1", "C-2" }, Rows("SELECT JCode FROM TRC_TrackCode WHERE TaskNo = '" + task.TaskNo + "' AND RCode = '0690001' ORDER BY JCode").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+            Assert.Equal("L1", Rows("SELECT [LineNo] FROM TRC_WorkTask_Line WHERE TaskNo = '" + task.TaskNo + "'").Rows[0][0]);
+            Assert.False(File.Exists(Path.Combine(folder, "req1.csv")));
+            File.WriteAllLines(Path.Combine(folder, "req2.csv"), new[] { "B78,1,,P999,281100", "C-3" });
+            Assert.Contains("P999", Assert.Throws<Exception>(() => bll.ImportTaskAndCodes("req2")).Message);
+        }
+
+        [Fact]
+        public void CodeFileWrittenAndImportedWithTransferLogs()
+        {
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+            WebRequest();
+            string file = bll.UploadifyRCode(new List<TRC_TrackCode_Export>
+            {
+                new TRC_TrackCode_Export { JCode = "M-1", Level = 2, RCode = "R2", Status = 1, PackFlag = 2, TaskNo = "W5" },
+                new TRC_TrackCode_Export { JCode = "M-1-1", Level = 1, RCode = "R1", ParentJCode = "M-1", Status = 2, PackFlag = 2, TaskNo = "W5" }
+            }, "move.txt", "TRC_TrackCode_Export");
+            Assert.Equal("~/Resource/TrcExportFileImport/" + DateTime.Now.ToString("yyyyMMdd") + "/move.txt", file);
+
+            string logs = System.Web.HttpUtility.UrlEncode("[{\"TransType\":\"导入\",\"Count\":2,\"StartNo\":\"M-1\"},{\"TransType\":\"空\",\"Count\":0}]");
+            Assert.Equal(1, bll.ImportTrackCodeNew(logs, System.Web.HttpUtility.UrlEncode(file)));
+
+            Assert.Equal("M-1", Rows("SELECT ParentJCode FROM TRC_TrackCode_Export WHERE JCode = 'M-1-1' AND TaskNo = 'W5' AND [Level] = 1").Rows[0][0]);
+            Assert.Equal("导入", Rows("SELECT TransType FROM TRC_TrackCode_Trans_Log").Rows.Cast<DataRow>().Single()[0]);
+            Assert.False(File.Exists(HttpContext.Current.Server.MapPath(file)));
         }
     }
 }
