@@ -205,5 +205,56 @@ namespace Mirara.Tests
             Assert.Equal("导入", Rows("SELECT TransType FROM TRC_TrackCode_Trans_Log").Rows.Cast<DataRow>().Single()[0]);
             Assert.False(File.Exists(HttpContext.Current.Server.MapPath(file)));
         }
+
+        [Fact]
+        public void ReplacesCodesInBulkFromExcel()
+        {
+            SeedExport();
+            Sql("INSERT INTO TRC_TrackCode (JCode, Status) VALUES ('NEW-1', 1), ('USED-1', 2)");
+            Func<string, string, byte[]> sheet = (oldCode, newCode) =>
+            {
+                NPOI.HSSF.UserModel.HSSFWorkbook book = new NPOI.HSSF.UserModel.HSSFWorkbook();
+                NPOI.SS.UserModel.ISheet rows = book.CreateSheet("codes");
+                string[][] cells = { new[] { "行", "原码", "新码" }, new[] { "1", oldCode, newCode } };
+                for (int r = 0; r < cells.Length; r++)
+                {
+                    NPOI.SS.UserModel.IRow row = rows.CreateRow(r);
+                    for (int c = 0; c < 3; c++) row.CreateCell(c).SetCellValue(cells[r][c]);
+                }
+                using (MemoryStream stream = new MemoryStream()) { book.Write(stream); return stream.ToArray(); }
+            };
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+
+            Assert.Contains("不存在或已扫描", bll.BatchReplaceJCode(new UploadedFile("r.xls", sheet("BOX1", "USED-1"))).Single().Message);
+            Assert.Contains("不存在系统中", bll.BatchReplaceJCode(new UploadedFile("r.xls", sheet("NONE", "NEW-1"))).Single().Message);
+            Assert.Null(bll.BatchReplaceJCode(new UploadedFile("r.xls", sheet("BOX1", "NEW-1"))));
+
+            Assert.Equal(10, Rows("SELECT * FROM TRC_TrackCode_Export WHERE ParentJCode = 'NEW-1'").Rows.Count);
+            Assert.Equal(2L, Convert.ToInt64(Rows("SELECT Status FROM TRC_TrackCode WHERE JCode = 'NEW-1'").Rows[0][0]));
+        }
+
+        [Fact]
+        public void CancelsCodeStatesAndQueriesTaskCodes()
+        {
+            SeedExport();
+            SeedCodes("TRC_TrackCode", "W1", "RAW", 1);
+            Sql("UPDATE TRC_TrackCode_Export SET Status = 1, FlagDelete = 0; UPDATE TRC_TrackCode SET FlagDelete = 0; INSERT INTO TRC_TrackCode_Import (JCode, RCode, [Level], Status) VALUES ('I1', 'R1', 1, 0), ('I2', 'R1', 1, 0), ('I3', 'R1', 1, 1)");
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+
+            Assert.Equal(23, bll.GetTaskCancleJcode("W1", "", "0").Rows.Count);
+            Assert.Equal(0, Rows("SELECT * FROM TRC_TrackCode_Trans_Log").Rows.Count);
+            Assert.Equal("BOX1", bll.GetTaskCancleJcode("W1", "BOX1", "1").Rows.Cast<DataRow>().Single()["JCode"]);
+            Assert.Equal(22, bll.GetTaskCancleJcode("W1", "", "0").Rows.Count);
+            Assert.Equal(1, Convert.ToInt32(Rows("SELECT Count FROM TRC_TrackCode_Trans_Log WHERE TransType = '取消状态'").Rows[0][0]));
+
+            Assert.Equal(2, bll.GetJcodeCountByProduct("R1", "1", "0"));
+            Assert.Equal(2, bll.GetMaxLevel("W1"));
+            Assert.Equal("W1", bll.GetWorkTaskForJcode("RAW-1").TaskNo);
+            Assert.Equal("W1", bll.GetWorkTaskForJcode("BOX2-3").TaskNo);
+            Assert.Null(bll.GetWorkTaskForJcode("NONE"));
+            Assert.Equal(new[] { "BOX1", "BOX2" }, bll.GetTaskJcode("W1", "2").Select(c => c.JCode).OrderBy(c => c).ToArray());
+            Assert.Equal(23, bll.GetDataTableTaskJcode("W1").Rows.Count);
+            Assert.Equal(2, bll.GetDataTableTaskTrackJcode("W1").Rows.Count);
+        }
     }
 }
