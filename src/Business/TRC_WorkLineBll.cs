@@ -148,7 +148,7 @@ namespace Mirara.Business
         {
             var sb = new StringBuilder();
             List<DbParameter> parameter = new List<DbParameter>();
-            sb.Append(@" select l.ID,l.[LineNo],l.LineName,l.AddBy,l.AddOn,l.DepartmentId from trc_workLine l join trc_worktask_line wl on l.[lineNo]=wl.[lineNo] 
+            sb.Append(@" select l.ID,l.[LineNo],l.LineName,l.AddBy,l.AddOn,l.DepartmentId,l.CompanyId from trc_workLine l join trc_worktask_line wl on l.[lineNo]=wl.[lineNo] 
                             where 1=1");
             sb.Append(" AND wl.TaskNo = @TaskNo");
             parameter.Add(DbFactory.CreateDbParameter("@TaskNo", TaskNo));

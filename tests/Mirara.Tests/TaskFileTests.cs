@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using System.Web;
 using Mirara.Business;
 using Mirara.DataAccess;
+using Mirara.Utilities;
 using Mirara.Entity;
 using Xunit;
 using static Mirara.Tests.WorkTaskTests;
@@ -255,6 +256,97 @@ namespace Mirara.Tests
             Assert.Equal(new[] { "BOX1", "BOX2" }, bll.GetTaskJcode("W1", "2").Select(c => c.JCode).OrderBy(c => c).ToArray());
             Assert.Equal(23, bll.GetDataTableTaskJcode("W1").Rows.Count);
             Assert.Equal(2, bll.GetDataTableTaskTrackJcode("W1").Rows.Count);
+        }
+
+        [Fact]
+        public void OutboundXmlFromTaskFromExcelAndFromOrder()
+        {
+            SeedExport();
+            Sql("UPDATE TRC_TrackCode_Export SET FlagDelete = 0; UPDATE TRC_TrackCode_Export SET AppendCode = 'LOG-1' WHERE JCode = 'BOX1'; UPDATE TRC_WorkTask SET lb_Product = '阿莫西林' WHERE TaskNo = 'W1'");
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+            string inv = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "exportFile\\inv\\");
+
+            Assert.Equal("阿莫西林B-W1.xml", bll.ExportInvR("W1", "", "", "", "", "", ""));
+            Assert.Equal(new[] { "BOX1", "BOX2" }, Xml(Path.Combine(inv, "阿莫西林B-W1.xml")).Descendants("Data").Select(d => d.Attribute("Code").Value).ToArray());
+
+            DataTable sheet = new DataTable();
+            for (int c = 0; c < 10; c++) sheet.Columns.Add("c" + c);
+            sheet.Rows.Add("CK01", "", "2026-12-10", "", "", "Y", "", "", "王五", "LOG-1");
+            sheet.Rows.Add("CK01", "", "2026-12-10", "", "", "Y", "", "", "王五", "BOX2");
+            string msg;
+            Assert.True(bll.ExportInvRToXML(sheet, "ck.xls", "/ftp/ck.xls", out msg), msg);
+            XDocument bill = Xml(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "exportFile", "inv", "CK01", "CK01.xml"));
+            Assert.Equal(new[] { "BOX1", "BOX2" }, bill.Descendants("Data").Select(d => d.Attribute("Code").Value).ToArray());
+            Assert.Equal(60, Convert.ToInt32(Rows("SELECT Status FROM WMS_Inv WHERE InvNo = 'CK01'").Rows[0][0]));
+
+            sheet.Rows[1][9] = "NONE";
+            sheet.Rows[0][0] = sheet.Rows[1][0] = "CK02";
+            Assert.False(bll.ExportInvRToXML(sheet, "ck2.xls", "/ftp/ck2.xls", out msg));
+            Assert.Contains("NONE", msg);
+            Assert.Equal(-1, Convert.ToInt32(Rows("SELECT Status FROM WMS_Inv WHERE InvNo = 'CK02'").Rows[0][0]));
+            Assert.Equal(new[] { 1, 0 }, Rows("SELECT Status FROM WMS_ConvertLogs ORDER BY ID").Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToArray());
+
+            Assert.Equal("_1.xml", bll.ExportInvS("W1", "浙江", "杭州", "西湖", "经销商", "李四", "", "2026-12-10", "0", ""));
+            XElement batch = Xml(Path.Combine(inv, "_1.xml")).Descendants("Batch").Single();
+            Assert.Equal("2026/12/10", batch.Attribute("oprDate").Value);
+            Assert.Equal(new[] { "BOX1", "BOX2" }, batch.Elements("Data").Select(d => d.Attribute("code").Value).Take(2).ToArray());
+
+            Sql(@"INSERT INTO WMS_Inv (InvNo, Status) VALUES ('CK09', 0); INSERT INTO WMS_InvDetail (ID, InvNo, ProductNo, BatchNo) VALUES (7, 'CK09', 'T1', 'B-W1');
+                  INSERT INTO WMS_InvDetailObj (InvDetailID, InvNo, JCode, [Level]) VALUES (7, 'CK09', 'BOX1', 2)");
+            Assert.Equal("CK09_1.xml", bll.ExportInvS("W1", "浙江", "杭州", "西湖", "经销商", "李四", "", "2026-12-10", "1", "91330100", "CK09"));
+            XElement order = Xml(Path.Combine(inv, "CK09_1.xml")).Descendants("Batch").Single();
+            Assert.Equal("91330100", order.Attribute("toUnitcode").Value);
+            Assert.Equal("BOX1", order.Element("Data").Attribute("code").Value);
+            Assert.Equal(60, Convert.ToInt32(Rows("SELECT Status FROM WMS_Inv WHERE InvNo = 'CK09'").Rows[0][0]));
+        }
+
+        [Fact]
+        public void ListsTasksWhoseResultFilesCameBack()
+        {
+            SeedTask("W1", status: 1);
+            SeedTask("W2", status: 1);
+            Sql("INSERT INTO Base_DataScopePermission (ObjectId, ResourceId) VALUES ('d1', 'dep1')", "ConnectionString_Base");
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "back", "Task");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "W2_result.xml"), "<r/>");
+            JqGridParam grid = new JqGridParam { page = 1, rows = 10, sidx = "TaskNo", sord = "asc" };
+
+            DataRow row = new TRC_WorkTaskForSqlBll().GetBackTaskList("", "", "back", ref grid).Rows.Cast<DataRow>().Single();
+
+            Assert.Equal("W2", row["TaskNo"]);
+            Assert.Equal("W2_result.xml", row["FileName"]);
+        }
+
+        [Fact]
+        public void TaskReportsTcFileAndPackSpecConversions()
+        {
+            SeedExport();
+            Sql("UPDATE TRC_WorkTask SET Remark = 'S-9|2026-11-20', OrderNo = 'SO-1' WHERE TaskNo = 'W1'; UPDATE TRC_WorkLine SET CompanyId = 'co1'");
+            Sql("INSERT INTO Base_Company (CompanyId, Code, FullName) VALUES ('co1', 'C01', '一厂')", "ConnectionString_Base");
+            TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
+            string reports = AppDomain.CurrentDomain.BaseDirectory + "\\exportFile\\taskReportExportExcel\\";
+
+            // The report is written, then handed to the web response, which a test has not.
+            Assert.Throws<InvalidOperationException>(() => bll.ExportReportExcel("W1"));
+            string report = File.ReadAllText(reports + "W1任务报表Excel文件.xls");
+            Assert.Contains(">S-9<", report);
+            Assert.Contains(">BOX1-10<", report);
+            Assert.Throws<InvalidOperationException>(() => bll.ExportReportExcelForRENRIZA("W1"));
+            Assert.Contains(">SO-1<", File.ReadAllText(reports + "W1任务报表Excel文件.xls"));
+            Assert.Contains("无数据", Assert.Throws<Exception>(() => bll.ExportReportExcelForRENRIZA("W9")).Message);
+
+            string msg, files;
+            Assert.True(bll.ExportTC("W1", "一线", "", "", "", "", "", "", output, "", out msg, out files) == 1, msg);
+            string[] lines = File.ReadAllLines(Path.Combine(output, "阿莫西林B-W1.txt"));
+            Assert.Equal(24, lines.Length);
+            Assert.Equal("2|BOX1|2026-12-01|C01|L1||B-W1|2026-12-05 10:00:00|2028-11-30", lines[10]);
+            Assert.Equal(6, bll.GetWorkTaskByTaskNo("W1").Status);
+
+            Assert.Equal("10:100", bll.GetActualPackSpec("1:100:1000", 10));
+            Sql("INSERT INTO TRC_PackSpec (PackSpecNo, LevelCount, PackageCascade) VALUES ('PS3', 3, '1:10:100'); INSERT INTO TRC_PackSpec_Detail (PackSpecNo, [Level], [Count]) VALUES ('PS3', 2, 10)");
+            Assert.Equal("1:10:10", bll.ConvertPackSpecForJalbeRioUDI("PS1") + ":10");
+            Assert.Equal("1:1:10", bll.ConvertPackSpecForJalbeRioUDI("PS3"));
+            Assert.Null(bll.ConvertPackSpecForJalbeRioUDI(""));
         }
     }
 }
