@@ -348,5 +348,54 @@ namespace Mirara.Tests
             Assert.Equal("1:1:10", bll.ConvertPackSpecForJalbeRioUDI("PS3"));
             Assert.Null(bll.ConvertPackSpecForJalbeRioUDI(""));
         }
+
+        [Fact]
+        public void RegistersTaskCodesWithTheIdentifierNode()
+        {
+            SeedTask("W1");
+            SeedCodes("TRC_TrackCode_Export", "W1", "BOX1", 2);
+            System.Security.Cryptography.RSACryptoServiceProvider rsa = new System.Security.Cryptography.RSACryptoServiceProvider(1024);
+            System.Net.HttpListener listener = new System.Net.HttpListener();
+            int port = new Random().Next(20000, 40000);
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/node/");
+            listener.Start();
+            Sql(string.Format(@"INSERT INTO TRC_ParaSet (ParaCode, ParaValue) VALUES ('ErJiJieDian_Url', 'http://127.0.0.1:{0}/node/'), ('ErJiJieDian_PubKey', '{1}'),
+                ('ErJiJieDian_User', 'ent'), ('ErJiJieDian_Pwd', 'pw'), ('ErJiJieDian_EntPreCode', '88.1'), ('ErJiJieDian_AppKey', 'k1')", port, rsa.ToXmlString(false)));
+            List<string> calls = new List<string>();
+            string registered = null;
+            System.Threading.Tasks.Task node = System.Threading.Tasks.Task.Run(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    System.Net.HttpListenerContext call = listener.GetContext();
+                    string method = call.Request.Headers["methodName"], body = new StreamReader(call.Request.InputStream).ReadToEnd(), answer = "{}";
+                    calls.Add(method + "/" + call.Request.Headers["token"] + "/" + call.Request.Headers["appKey"]);
+                    if (method == "getToken" && body.Contains("\"userName\":\"ent\"")) answer = "{\"data\":{\"token\":\"tk-1\"}}";
+                    if (method == "identityRegisterBatch")
+                    {
+                        byte[] sealedBytes = Convert.FromBase64String(body);
+                        MemoryStream plain = new MemoryStream();
+                        for (int at = 0; at < sealedBytes.Length; at += 128)
+                        {
+                            byte[] part = rsa.Decrypt(sealedBytes.Skip(at).Take(128).ToArray(), false);
+                            plain.Write(part, 0, part.Length);
+                        }
+                        registered = System.Text.Encoding.UTF8.GetString(plain.ToArray());
+                        answer = "{\"resultStatus\":200}";
+                    }
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(answer);
+                    call.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    call.Response.Close();
+                }
+            });
+
+            Assert.Equal(1, new TRC_WorkTaskForSqlBll().ErJiJieDian_Upload("W1"));
+
+            node.Wait(10000);
+            listener.Stop();
+            Assert.Equal(new[] { "getToken//", "templateRegister/tk-1/k1", "identityRegisterBatch/tk-1/k1" }, calls);
+            Assert.Contains("\"handle\":\"88.1/BOX1-2\"", registered);
+            Assert.Equal(3, Rows("SELECT * FROM TRC_TrackCode_Export WHERE Remark = '已上传二级节点'").Rows.Count);
+        }
     }
 }
