@@ -1,6 +1,8 @@
 using System;
+using System.Configuration;
 using System.Data;
 using System.IO;
+using System.ServiceModel;
 using System.Text;
 using Mirara.Business;
 using Mirara.DataAccess;
@@ -16,7 +18,7 @@ namespace TrackDemo
     /// </summary>
     internal static class Program
     {
-        private static void Main()
+        private static void Main(string[] args)
         {
             Console.OutputEncoding = new UTF8Encoding(false);
             CreateDatabase("ConnectionString_Base", "Base");
@@ -66,6 +68,17 @@ namespace TrackDemo
             Console.WriteLine(created.Message + ": task " + task.TaskNo + ", " + task.TaskCount + " planned, status " + task.Status);
             Console.WriteLine("Pause from the line: " + tasks.TaskAction(task.TaskNo, 0, ZENLENIA.Track.Service.TaskStatus.暂停, "line-1").Result
                 + ", status now " + tasks.GetWorkTasksByParam(new TRC_WorkTask { TaskNo = task.TaskNo })[0].Status);
+
+            // "host": the production-line service answers on these databases until Enter; the line client signs in to nothing.
+            if (args.Length > 0 && args[0] == "host")
+            {
+                ManageProvider.Provider.AddCurrent(null);
+                using (ServiceHost host = TaskServiceHost.Open(new Uri(ConfigurationManager.AppSettings["TaskServiceUrl"])))
+                {
+                    Console.WriteLine("Production-line service (ITaskManage) at " + host.BaseAddresses[0] + "; Enter stops it.");
+                    Console.ReadLine();
+                }
+            }
         }
 
         private static string[] Column(DataTable table, string column)

@@ -1548,3 +1548,15 @@ BEGIN
     ORDER BY e.[Level] DESC, e.JCode;
 END
 GO
+
+-- The tasks as the production-line client loads them (WorkTaskServiceInstance.LoadTaskes → E9_WorkTask).
+CREATE VIEW [uv_worktask] AS
+SELECT w.TaskNo, w.OrderNo, w.TypeNo, p.ProductName, w.BatchNo, w.PackSpecNo, s.PackageCascade, tl.[LineNo], l.LineName,
+       w.Status, w.PlanCount, w.FinishCount, w.ProductOn, w.OverdueDate, w.AddOn
+FROM TRC_WorkTask w
+LEFT JOIN TRC_Product p ON p.ID = w.ProductId
+LEFT JOIN TRC_PackSpec s ON s.PackSpecNo = w.PackSpecNo
+LEFT JOIN TRC_WorkTask_Line tl ON tl.TaskNo = w.TaskNo
+LEFT JOIN TRC_WorkLine l ON l.[LineNo] = tl.[LineNo]
+WHERE w.FlagDelete = 0
+GO

@@ -17,7 +17,7 @@ namespace Mirara.Utilities
     public interface IManageProvider
     {
         /// <summary>
-        /// The signed-in user; null when nobody has signed in.
+        /// The signed-in user; an empty user when nobody has signed in (the production-line service, background jobs).
         /// </summary>
         IManageUser Current();
 
@@ -40,7 +40,8 @@ namespace Mirara.Utilities
         public IManageUser Current()
         {
             HttpContext context = HttpContext.Current;
-            return context != null && context.Session != null ? context.Session[SessionKey] as IManageUser : processUser;
+            IManageUser user = context != null && context.Session != null ? context.Session[SessionKey] as IManageUser : processUser;
+            return user ?? new IManageUser();
         }
 
         public void AddCurrent(IManageUser user)
