@@ -146,7 +146,7 @@ CREATE TABLE [TRC_CheckOrder] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [BaseCount] int NULL,
     [SourceNo] nvarchar(max) NULL,
     [CheckType] nvarchar(max) NULL,
@@ -166,7 +166,7 @@ CREATE TABLE [TRC_CheckOrder_Detail] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [BaseCount] int NULL,
     [Status] int NULL,
     [NewJCode] nvarchar(max) NULL
@@ -287,7 +287,8 @@ CREATE TABLE [TRC_Line_Product] (
     [TypeNo] nvarchar(max) NULL,
     [AddBy] nvarchar(max) NULL,
     [AddOn] datetime NULL,
-    [FlagDelete] int NULL
+    [FlagDelete] int NULL DEFAULT 0,
+    [ProdSpeed] int NULL
 )
 GO
 
@@ -397,7 +398,7 @@ CREATE TABLE [TRC_PackSpec] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [LastIsPallet] int NULL
 )
 GO
@@ -416,7 +417,7 @@ CREATE TABLE [TRC_PackSpec_Detail] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [IsPallet] bit NULL,
     [ReportID2] nvarchar(max) NULL
 )
@@ -478,7 +479,7 @@ CREATE TABLE [TRC_Product] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [ComeFrom] int NULL,
     [PhysicDetailType] int NULL,
     [SourceCode] nvarchar(max) NULL,
@@ -550,7 +551,7 @@ CREATE TABLE [TRC_Product_PackSpec] (
     [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [ProductID] int NULL,
     [PackRoleNo] nvarchar(max) NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [TypeNo] nvarchar(max) NULL,
     [AddBy] nvarchar(max) NULL,
     [AddOn] datetime NULL
@@ -570,7 +571,7 @@ CREATE TABLE [TRC_Product_RCode] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [PkgRatio] nvarchar(max) NULL,
     [SubRCode] nvarchar(max) NULL,
     [SubRCodeCount] nvarchar(max) NULL,
@@ -735,7 +736,7 @@ CREATE TABLE [TRC_TrackCode] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] nvarchar(max) NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [AppendCode] nvarchar(max) NULL,
     [BatchNum1] int NULL,
     [BatchNum2] int NULL,
@@ -771,7 +772,7 @@ CREATE TABLE [TRC_TrackCode_Actived] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] nvarchar(max) NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [AppendCode] nvarchar(max) NULL,
     [BatchNum1] int NULL,
     [BatchNum2] int NULL,
@@ -807,7 +808,7 @@ CREATE TABLE [TRC_TrackCode_Export] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [AppendCode] nvarchar(max) NULL,
     [BatchNum1] int NULL,
     [BatchNum2] int NULL,
@@ -831,7 +832,7 @@ CREATE TABLE [TRC_TrackCode_Import] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [AppendCode] nvarchar(max) NULL
 )
 GO
@@ -858,7 +859,7 @@ CREATE TABLE [TRC_TrackCode_Trans_Log] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [CopyCount] int NULL,
     [CopyByCopy] int NULL,
     [SourceLevel] int NULL,
@@ -987,7 +988,7 @@ CREATE TABLE [TRC_WorkLine] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [MTask] bit NULL,
     [CompanyId] nvarchar(max) NULL,
     [DepartmentId] nvarchar(max) NULL
@@ -1024,7 +1025,7 @@ CREATE TABLE [TRC_WorkTask] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL,
+    [FlagDelete] int NULL DEFAULT 0,
     [ExportCount] int NULL,
     [PkgLayerAction] nvarchar(max) NULL,
     [CheckCount] int NULL,
@@ -1056,7 +1057,7 @@ CREATE TABLE [TRC_WorkTaskLog] (
     [AddOnN] nvarchar(max) NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL
+    [FlagDelete] int NULL DEFAULT 0
 )
 GO
 
@@ -1064,7 +1065,7 @@ CREATE TABLE [TRC_WorkTask_Line] (
     [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [TaskNo] nvarchar(max) NULL,
     [LineNo] nvarchar(max) NULL,
-    [FlagDelete] int NULL
+    [FlagDelete] int NULL DEFAULT 0
 )
 GO
 
@@ -1103,7 +1104,7 @@ CREATE TABLE [WMS_ConvertLogs] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [FlagDelete] int NULL
+    [FlagDelete] int NULL DEFAULT 0
 )
 GO
 
