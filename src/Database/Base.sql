@@ -84,3 +84,11 @@ CREATE TABLE [Base_Company] (
     [FullName] nvarchar(200) NULL
 )
 GO
+
+CREATE TABLE [Base_DataDictionaryDetail] (
+    [DataDictionaryDetailId] nvarchar(50) NOT NULL PRIMARY KEY,
+    [DataDictionaryId] nvarchar(50) NULL,
+    [Code] nvarchar(50) NULL,
+    [FullName] nvarchar(100) NULL
+)
+GO

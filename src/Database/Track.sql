@@ -741,7 +741,9 @@ CREATE TABLE [TRC_TrackCode] (
     [BatchNum1] int NULL,
     [BatchNum2] int NULL,
     [Fuzzy] int NULL,
-    [SN] nvarchar(max) NULL
+    [SN] nvarchar(max) NULL,
+    [EquipNo1] nvarchar(max) NULL,
+    [EquipNo2] nvarchar(max) NULL
 )
 GO
 
@@ -776,7 +778,10 @@ CREATE TABLE [TRC_TrackCode_Actived] (
     [AppendCode] nvarchar(max) NULL,
     [BatchNum1] int NULL,
     [BatchNum2] int NULL,
-    [Fuzzy] int NULL
+    [Fuzzy] int NULL,
+    [SN] nvarchar(max) NULL,
+    [EquipNo1] nvarchar(max) NULL,
+    [EquipNo2] nvarchar(max) NULL
 )
 GO
 
@@ -1560,4 +1565,117 @@ LEFT JOIN TRC_PackSpec s ON s.PackSpecNo = w.PackSpecNo
 LEFT JOIN TRC_WorkTask_Line tl ON tl.TaskNo = w.TaskNo
 LEFT JOIN TRC_WorkLine l ON l.[LineNo] = tl.[LineNo]
 WHERE w.FlagDelete = 0
+GO
+
+-- Extra values of a code (E1: its weight).
+CREATE TABLE [Trc_TrackCode_Extend] (
+    [JCode] nvarchar(100) NOT NULL PRIMARY KEY,
+    [E1] nvarchar(max) NULL
+)
+GO
+
+-- Codes per resource code (RID) and state: S0..S8 the codes of TRC_TrackCode by Status, S11 imported codes not yet
+-- used, S12 codes packed into tasks (usp_FreshTrackCodeCounting).
+CREATE TABLE [TRC_TrackCode_Counting] (
+    [RID] int NOT NULL PRIMARY KEY,
+    [S0] int NULL, [S1] int NULL, [S2] int NULL, [S3] int NULL, [S4] int NULL, [S5] int NULL, [S6] int NULL,
+    [S7] int NULL, [S8] int NULL, [S11] int NULL, [S12] int NULL
+)
+GO
+
+CREATE VIEW [uv_TrackCode_Counting] AS
+SELECT c.ContactName AS 品牌商, c.ContactNo AS 品牌商编号, p.ProductName AS 产品名称, r.RCode AS 资源码, r.[Level] AS 包装级别,
+       n.S1 + n.S11 AS 可用合计,
+       n.S0 + n.S1 + n.S2 + n.S3 + n.S4 + n.S5 + n.S6 + n.S7 + n.S8 + n.S11 + n.S12 AS 总量
+FROM TRC_TrackCode_Counting n
+JOIN TRC_Product_RCode r ON r.ID = n.RID
+LEFT JOIN TRC_Product p ON p.TypeNo = r.TypeNo
+LEFT JOIN Trc_Contact c ON c.ContactNo = p.ContactNo
+GO
+
+CREATE PROCEDURE usp_FreshTrackCodeCounting
+AS
+BEGIN
+    DELETE FROM TRC_TrackCode_Counting;
+    INSERT INTO TRC_TrackCode_Counting (RID, S0, S1, S2, S3, S4, S5, S6, S7, S8, S11, S12)
+    SELECT r.ID,
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 0),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 1),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 2),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 3),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 4),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 5),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 6),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 7),
+           (SELECT COUNT(*) FROM TRC_TrackCode t WHERE t.RID = r.ID AND t.Status = 8),
+           (SELECT COUNT(*) FROM TRC_TrackCode_Import i WHERE i.RID = r.ID AND ISNULL(i.Status, 0) = 0),
+           (SELECT COUNT(*) FROM TRC_TrackCode_Export e WHERE e.RID = r.ID)
+    FROM TRC_Product_RCode r;
+END
+GO
+
+-- The SN pool of each resource code: imported (Count), used, abandoned, sampled, and the size of the last import.
+CREATE TABLE [Trc_Sta_JCode] (
+    [RCode] nvarchar(100) NOT NULL PRIMARY KEY,
+    [Count] int NULL,
+    [Consume] int NULL,
+    [Abandoned] int NULL,
+    [Exampling] int NULL,
+    [LastImportCount] int NULL
+)
+GO
+
+-- The SNs of one uploaded file on their way into TRC_TrackCode_Import.
+CREATE TABLE [TRC_Tmp] (
+    [PackCode] nvarchar(200) NULL
+)
+GO
+
+CREATE PROCEDURE usp_TrackCode_BeforeImport
+AS
+BEGIN
+    DELETE FROM TRC_Tmp;
+END
+GO
+
+-- The staged SNs become imported codes of the resource code, skipping any already there.
+CREATE PROCEDURE USP_TrackCode_Import
+    @ProductID nvarchar(20),
+    @RCode nvarchar(100),
+    @Level nvarchar(10),
+    @BatchNo nvarchar(50),
+    @SNLength nvarchar(10),
+    @UserName nvarchar(50)
+AS
+BEGIN
+    INSERT INTO TRC_TrackCode_Import (JCode, [Level], RCode, RID, Status, ImportBatchNo, AddBy, AddOn, FlagDelete)
+    SELECT t.PackCode, CAST(@Level AS int), @RCode, (SELECT TOP 1 r.ID FROM TRC_Product_RCode r WHERE r.RCode = @RCode), 0, @BatchNo, @UserName, GETDATE(), 0
+    FROM TRC_Tmp t
+    WHERE LEN(t.PackCode) = CAST(@SNLength AS int)
+      AND NOT EXISTS (SELECT 1 FROM TRC_TrackCode_Import i WHERE i.JCode = t.PackCode AND i.RCode = @RCode);
+    DELETE FROM TRC_Tmp;
+END
+GO
+
+CREATE PROCEDURE usp_TrackCode_Import_Sta
+    @rcode nvarchar(100),
+    @count int
+AS
+BEGIN
+    IF EXISTS (SELECT 1 FROM Trc_Sta_JCode WHERE RCode = @rcode)
+        UPDATE Trc_Sta_JCode SET [Count] = ISNULL([Count], 0) + @count, LastImportCount = @count WHERE RCode = @rcode;
+    ELSE
+        INSERT INTO Trc_Sta_JCode (RCode, [Count], Consume, Abandoned, Exampling, LastImportCount) VALUES (@rcode, @count, 0, 0, 0, @count);
+END
+GO
+
+-- Clears the unused imported SNs of a brand owner's products; gives the rows removed.
+CREATE PROCEDURE usp_ClearSNByBrand
+    @ContactNo nvarchar(50)
+AS
+BEGIN
+    DELETE FROM TRC_TrackCode_Import
+    WHERE ISNULL(Status, 0) = 0
+      AND RCode IN (SELECT r.RCode FROM TRC_Product_RCode r JOIN TRC_Product p ON p.ID = r.ProductID WHERE p.ContactNo = @ContactNo);
+END
 GO

@@ -89,9 +89,62 @@ namespace SqlServerReplacement
             code = Regex.Replace(code, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*(NOT\s+NULL\s+)?PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", Options);
             code = Regex.Replace(code, @"\(\s*max\s*\)", "", Options);
             code = Regex.Replace(code, @"\bTOP\s+100\s+PERCENT\b", "", Options);
+            code = ColumnNames(code);
+            // DELETE table (T-SQL may leave out FROM).
+            code = Regex.Replace(code, @"\bDELETE\s+(?!FROM\b)(?=[\[\w])", "DELETE FROM ", Options);
             code = Top(code);
             code = Functions(code);
             return Unmask(code, literals);
+        }
+
+        /// <summary>
+        /// A plain column in the list of a statement's SELECT is named as the query writes it, as SQL Server names it
+        /// (SQLite would give the name of the table's column): t.contactname becomes t.contactname AS [contactname].
+        /// </summary>
+        private static string ColumnNames(string code)
+        {
+            Regex plain = new Regex(@"^\s*(\[?\w+\]?\s*\.\s*)?\[?([^\W\d]\w*)\]?\s*$");
+            StringBuilder result = new StringBuilder();
+            int depth = 0, copied = 0;
+            for (int i = 0; i < code.Length; i++)
+            {
+                char c = code[i];
+                if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (depth == 0 && string.Compare(code, i, "SELECT", 0, 6, StringComparison.OrdinalIgnoreCase) == 0
+                    && (i == 0 || !char.IsLetterOrDigit(code[i - 1])) && (i + 6 == code.Length || !char.IsLetterOrDigit(code[i + 6])))
+                {
+                    Match head = new Regex(@"\GSELECT\s+(DISTINCT\s+)?(TOP\s*\(?\s*[\w@]+\s*\)?\s+)?", Options).Match(code, i);
+                    int start = head.Index + head.Length, end = start, inner = 0;
+                    for (; end < code.Length; end++)
+                    {
+                        char e = code[end];
+                        if (e == '(') inner++;
+                        else if (e == ')' && inner-- == 0) break;
+                        else if (inner == 0 && (e == ';' || Regex.IsMatch(code.Substring(end, Math.Min(10, code.Length - end)), @"^(FROM|UNION|INTO|WHERE|ORDER|GROUP)\b", Options)
+                            && !char.IsLetterOrDigit(code[end - 1]))) break;
+                    }
+                    List<string> items = new List<string>();
+                    int from = start;
+                    inner = 0;
+                    for (int k = start; k <= end; k++)
+                    {
+                        if (k < end && code[k] == '(') inner++;
+                        else if (k < end && code[k] == ')') inner--;
+                        else if (k == end || (code[k] == ',' && inner == 0))
+                        {
+                            string item = code.Substring(from, k - from);
+                            Match column = plain.Match(item);
+                            items.Add(column.Success ? item.TrimEnd() + " AS [" + column.Groups[2].Value + "] " : item);
+                            from = k + 1;
+                        }
+                    }
+                    result.Append(code, copied, start - copied).Append(string.Join(",", items));
+                    copied = end;
+                    i = end - 1;
+                }
+            }
+            return result.Append(code, copied, code.Length - copied).ToString();
         }
 
         /// <summary>
