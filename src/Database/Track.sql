@@ -2,8 +2,8 @@
 -- TRC_PrintCheck_Detail keeps its rows by ID: a check holds many codes, so CheckNo, its entity's key, is no unique column here.
 
 CREATE TABLE [Trc_Agent] (
-    [ID] int NULL,
-    [AgnetNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [AgnetNo] nvarchar(50) NOT NULL UNIQUE,
     [EntityNo] nvarchar(max) NULL,
     [Name] nvarchar(max) NULL,
     [AgentType] nvarchar(max) NULL,
@@ -64,8 +64,8 @@ CREATE TABLE [TRC_AppendCode] (
 GO
 
 CREATE TABLE [Trc_ApplySN] (
-    [ID] int NULL,
-    [ApplyNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ApplyNo] nvarchar(50) NOT NULL UNIQUE,
     [TypeNo] nvarchar(max) NULL,
     [RCode] nvarchar(max) NULL,
     [QCount] int NULL,
@@ -121,8 +121,8 @@ CREATE TABLE [Trc_Bom] (
 GO
 
 CREATE TABLE [Trc_BrandOwner] (
-    [ID] int NULL,
-    [BrandOwnerNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [BrandOwnerNo] nvarchar(50) NOT NULL UNIQUE,
     [AddOn] datetime NULL,
     [AddBy] nvarchar(max) NULL,
     [EidtOn] datetime NULL,
@@ -132,8 +132,8 @@ CREATE TABLE [Trc_BrandOwner] (
 GO
 
 CREATE TABLE [TRC_CheckOrder] (
-    [ID] int NULL,
-    [CheckNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CheckNo] nvarchar(50) NOT NULL UNIQUE,
     [CheckBy] nvarchar(max) NULL,
     [TaskNo] nvarchar(max) NULL,
     [Status] int NULL,
@@ -174,8 +174,8 @@ CREATE TABLE [TRC_CheckOrder_Detail] (
 GO
 
 CREATE TABLE [Trc_Contact] (
-    [ID] int NULL,
-    [ContactNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [ContactNo] nvarchar(50) NOT NULL UNIQUE,
     [ContactName] nvarchar(max) NULL,
     [FullName] nvarchar(max) NULL,
     [Category] int NULL,
@@ -387,8 +387,8 @@ CREATE TABLE [TRC_PackageVendor] (
 GO
 
 CREATE TABLE [TRC_PackSpec] (
-    [ID] int NULL,
-    [PackSpecNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [PackSpecNo] nvarchar(50) NOT NULL UNIQUE,
     [LevelCount] int NULL,
     [PackSpecName] nvarchar(max) NULL,
     [Remark] nvarchar(max) NULL,
@@ -435,8 +435,8 @@ CREATE TABLE [TRC_ParaSet] (
 GO
 
 CREATE TABLE [TRC_PrintCheck] (
-    [ID] int NULL,
-    [CheckNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CheckNo] nvarchar(50) NOT NULL UNIQUE,
     [Status] int NULL,
     [Count] int NULL,
     [Remark] nvarchar(max) NULL,
@@ -674,8 +674,8 @@ CREATE TABLE [TRC_TaskOrder] (
 GO
 
 CREATE TABLE [Trc_TDUpload] (
-    [ID] int NULL,
-    [JobNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JobNo] nvarchar(50) NOT NULL UNIQUE,
     [InvNo] nvarchar(max) NULL,
     [ProductNo] nvarchar(max) NULL,
     [BatchNo] nvarchar(max) NULL,
@@ -786,8 +786,8 @@ CREATE TABLE [TRC_TrackCode_Actived] (
 GO
 
 CREATE TABLE [TRC_TrackCode_Export] (
-    [ID] int NULL,
-    [JCode] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JCode] nvarchar(50) NOT NULL UNIQUE,
     [Level] int NULL,
     [RID] int NULL,
     [RCode] nvarchar(max) NULL,
@@ -896,8 +896,8 @@ CREATE TABLE [TRC_TrackCode_Warning] (
 GO
 
 CREATE TABLE [Trc_UDIInteraction] (
-    [ID] int NULL,
-    [JobNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [JobNo] nvarchar(50) NOT NULL UNIQUE,
     [BatchNo] nvarchar(max) NULL,
     [DocType] nvarchar(max) NULL,
     [Status] int NULL,
@@ -1114,8 +1114,8 @@ CREATE TABLE [WMS_ConvertLogs] (
 GO
 
 CREATE TABLE [WMS_Inv] (
-    [ID] int NULL,
-    [InvNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [InvNo] nvarchar(50) NOT NULL UNIQUE,
     [PO] nvarchar(max) NULL,
     [InvType] int NULL,
     [SourceCode] nvarchar(max) NULL,
@@ -1181,8 +1181,8 @@ CREATE TABLE [WMS_Inv_ScanIn] (
 GO
 
 CREATE TABLE [WMS_Rec] (
-    [ID] int NULL,
-    [RecNo] nvarchar(50) NOT NULL PRIMARY KEY,
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [RecNo] nvarchar(50) NOT NULL UNIQUE,
     [PO] nvarchar(max) NULL,
     [RecType] int NULL,
     [SourceCode] nvarchar(max) NULL,
@@ -1677,5 +1677,81 @@ BEGIN
     DELETE FROM TRC_TrackCode_Import
     WHERE ISNULL(Status, 0) = 0
       AND RCode IN (SELECT r.RCode FROM TRC_Product_RCode r JOIN TRC_Product p ON p.ID = r.ProductID WHERE p.ContactNo = @ContactNo);
+END
+GO
+
+-- Display values of codes' states and flags.
+CREATE TABLE [APP_Lookup] (
+    [LookupID] nvarchar(50) NOT NULL,
+    [Code] nvarchar(50) NOT NULL,
+    [Value] nvarchar(100) NULL,
+    PRIMARY KEY ([LookupID], [Code])
+)
+GO
+
+-- The states of a checked code and the codes around it, before (IsBeforeCheck 1) and after a check.
+CREATE TABLE [Trc_TrackCode_ForCheckState] (
+    [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [CheckOrderNo] nvarchar(50) NULL,
+    [CheckJCode] nvarchar(100) NULL,
+    [JCode] nvarchar(100) NULL,
+    [Level] int NULL,
+    [ParentJCode] nvarchar(100) NULL,
+    [Status] int NULL,
+    [PackFlag] int NULL,
+    [IsBeforeCheck] bit NULL,
+    [AddOn] datetime NULL
+)
+GO
+
+CREATE INDEX [index_Trc_TrackCode_ForCheckState_CheckJCode] ON [Trc_TrackCode_ForCheckState] ([CheckJCode])
+GO
+
+-- Keeps the state of a checked code, its parent and its children (from the packed codes, else the printed ones).
+CREATE PROCEDURE Usp_SaveCheckCodeState
+    @JCode nvarchar(100),
+    @IsBeforeCheck bit,
+    @CheckOrderNo nvarchar(50)
+AS
+BEGIN
+    IF EXISTS (SELECT 1 FROM TRC_TrackCode_Export WHERE JCode = @JCode)
+        INSERT INTO Trc_TrackCode_ForCheckState (CheckOrderNo, CheckJCode, JCode, [Level], ParentJCode, Status, PackFlag, IsBeforeCheck, AddOn)
+        SELECT @CheckOrderNo, @JCode, e.JCode, e.[Level], e.ParentJCode, e.Status, e.PackFlag, @IsBeforeCheck, GETDATE()
+        FROM TRC_TrackCode_Export e
+        WHERE e.JCode = @JCode OR e.ParentJCode = @JCode OR e.JCode IN (SELECT p.ParentJCode FROM TRC_TrackCode_Export p WHERE p.JCode = @JCode);
+    ELSE
+        INSERT INTO Trc_TrackCode_ForCheckState (CheckOrderNo, CheckJCode, JCode, [Level], ParentJCode, Status, PackFlag, IsBeforeCheck, AddOn)
+        SELECT @CheckOrderNo, @JCode, t.JCode, t.[Level], t.ParentJCode, t.Status, t.PackFlag, @IsBeforeCheck, GETDATE()
+        FROM TRC_TrackCode t
+        WHERE t.JCode = @JCode OR t.ParentJCode = @JCode OR t.JCode IN (SELECT p.ParentJCode FROM TRC_TrackCode p WHERE p.JCode = @JCode);
+END
+GO
+
+-- A packed code replaced by a printed one: the new code takes the old one's place and children; the old one is
+-- taken out (Status 3).
+CREATE PROCEDURE usp_DataFix_PackCodeReplace
+    @Jcode1 nvarchar(100),
+    @Jcode2 nvarchar(100)
+AS
+BEGIN
+    UPDATE TRC_TrackCode SET Status = 2, ParentJCode = (SELECT o.ParentJCode FROM TRC_TrackCode_Export o WHERE o.JCode = @Jcode1),
+           TaskNo = (SELECT o.TaskNo FROM TRC_TrackCode_Export o WHERE o.JCode = @Jcode1), EditOn = GETDATE()
+    WHERE JCode = @Jcode2;
+    UPDATE TRC_TrackCode SET Status = 3, EditOn = GETDATE() WHERE JCode = @Jcode1;
+    UPDATE TRC_TrackCode_Export SET JCode = @Jcode2, EditOn = GETDATE() WHERE JCode = @Jcode1;
+    UPDATE TRC_TrackCode_Export SET ParentJCode = @Jcode2 WHERE ParentJCode = @Jcode1;
+END
+GO
+
+-- A check order audited: its codes are recorded as taken out of their tasks.
+CREATE PROCEDURE usp_TrackCode_CheckOrder
+    @CheckNo nvarchar(50)
+AS
+BEGIN
+    INSERT INTO Trc_RemoveReport (TaskNo, JCode, Reason, AddBy, AddOn)
+    SELECT d.TaskNo, d.JCode, CONCAT('取检', d.CheckNo), o.CheckBy, GETDATE()
+    FROM TRC_CheckOrder_Detail d
+    JOIN TRC_CheckOrder o ON o.CheckNo = d.CheckNo
+    WHERE d.CheckNo = @CheckNo;
 END
 GO
