@@ -9,7 +9,8 @@ GO
 
 CREATE TABLE [Base_Department] (
     [DepartmentId] nvarchar(50) NOT NULL PRIMARY KEY,
-    [FullName] nvarchar(100) NULL
+    [FullName] nvarchar(100) NULL,
+    [Manager] nvarchar(50) NULL
 )
 GO
 
@@ -90,5 +91,12 @@ CREATE TABLE [Base_DataDictionaryDetail] (
     [DataDictionaryId] nvarchar(50) NULL,
     [Code] nvarchar(50) NULL,
     [FullName] nvarchar(100) NULL
+)
+GO
+
+CREATE TABLE [Base_ProvinceCity] (
+    [Code] nvarchar(20) NOT NULL PRIMARY KEY,
+    [FullName] nvarchar(100) NULL,
+    [ParentCode] nvarchar(20) NULL
 )
 GO

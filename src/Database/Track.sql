@@ -691,7 +691,8 @@ CREATE TABLE [Trc_TDUpload] (
     [AddOn] datetime NULL,
     [EditBy] nvarchar(max) NULL,
     [EditOn] datetime NULL,
-    [UploadToken] nvarchar(max) NULL
+    [UploadToken] nvarchar(max) NULL,
+    [ExportCount] int NULL
 )
 GO
 
@@ -1753,5 +1754,143 @@ BEGIN
     FROM TRC_CheckOrder_Detail d
     JOIN TRC_CheckOrder o ON o.CheckNo = d.CheckNo
     WHERE d.CheckNo = @CheckNo;
+END
+GO
+
+-- Runs a query text and gives back its rows.
+CREATE PROCEDURE usp_sql2table
+    @strSql nvarchar(max)
+AS
+BEGIN
+    EXEC (@strSql);
+END
+GO
+
+-- The codes of an outbound order (or a receipt) with their product and batch.
+CREATE PROCEDURE usp_wms_Inv_Export
+    @invNo nvarchar(50)
+AS
+BEGIN
+    SELECT d.InvNo, d.ProductNo, d.BatchNo, o.JCode, o.ParentJCode, o.[Level], o.AddOn
+    FROM WMS_InvDetail d JOIN WMS_InvDetailObj o ON o.InvDetailID = d.ID
+    WHERE d.InvNo = @invNo
+    ORDER BY o.[Level] DESC, o.JCode;
+END
+GO
+
+CREATE PROCEDURE usp_wms_Rec_Export
+    @RecNo nvarchar(50)
+AS
+BEGIN
+    SELECT d.RecNo, d.ProductNo, d.BatchNo, o.JCode, o.ParentJCode, o.[Level], o.AddOn
+    FROM WMS_RecDetail d JOIN WMS_RecDetailObj o ON o.RecDetailID = d.ID
+    WHERE d.RecNo = @RecNo
+    ORDER BY o.[Level] DESC, o.JCode;
+END
+GO
+
+-- One scan against an order line: scan type 2 takes the code and what it holds off the line, any other puts them on;
+-- answers with the single codes now on the line.
+CREATE PROCEDURE usp_wms_InvScanObj
+    @InvNo nvarchar(50),
+    @InvDetailID int,
+    @ScanType int,
+    @JCode nvarchar(100)
+AS
+BEGIN
+    IF @ScanType = 2
+        DELETE FROM WMS_InvDetailObj WHERE InvDetailID = @InvDetailID
+            AND (JCode = @JCode OR ParentJCode = @JCode OR ParentJCode IN (SELECT e.JCode FROM TRC_TrackCode_Export e WHERE e.ParentJCode = @JCode));
+    ELSE
+        INSERT INTO WMS_InvDetailObj (InvDetailID, InvNo, JCode, ParentJCode, [Level], AddOn)
+        SELECT @InvDetailID, @InvNo, e.JCode, e.ParentJCode, e.[Level], GETDATE()
+        FROM TRC_TrackCode_Export e
+        WHERE (e.JCode = @JCode OR e.ParentJCode = @JCode OR e.ParentJCode IN (SELECT c.JCode FROM TRC_TrackCode_Export c WHERE c.ParentJCode = @JCode))
+          AND NOT EXISTS (SELECT 1 FROM WMS_InvDetailObj o WHERE o.InvDetailID = @InvDetailID AND o.JCode = e.JCode);
+    SELECT COUNT(*) AS [count] FROM WMS_InvDetailObj WHERE InvDetailID = @InvDetailID AND [Level] = 1;
+END
+GO
+
+CREATE PROCEDURE usp_wms_RecScanObj
+    @RecNo nvarchar(50),
+    @RecDetailID int,
+    @ScanType int,
+    @JCode nvarchar(100)
+AS
+BEGIN
+    IF @ScanType = 2
+        DELETE FROM WMS_RecDetailObj WHERE RecDetailID = @RecDetailID
+            AND (JCode = @JCode OR ParentJCode = @JCode OR ParentJCode IN (SELECT e.JCode FROM TRC_TrackCode_Export e WHERE e.ParentJCode = @JCode));
+    ELSE
+        INSERT INTO WMS_RecDetailObj (RecDetailID, RecNo, JCode, ParentJCode, [Level], AddOn)
+        SELECT @RecDetailID, @RecNo, e.JCode, e.ParentJCode, e.[Level], GETDATE()
+        FROM TRC_TrackCode_Export e
+        WHERE (e.JCode = @JCode OR e.ParentJCode = @JCode OR e.ParentJCode IN (SELECT c.JCode FROM TRC_TrackCode_Export c WHERE c.ParentJCode = @JCode))
+          AND NOT EXISTS (SELECT 1 FROM WMS_RecDetailObj o WHERE o.RecDetailID = @RecDetailID AND o.JCode = e.JCode);
+    SELECT COUNT(*) AS [count] FROM WMS_RecDetailObj WHERE RecDetailID = @RecDetailID AND [Level] = 1;
+END
+GO
+
+-- Packs the listed codes (comma list) into a parent; answers with the codes the parent now holds.
+CREATE PROCEDURE usp_wms_PackageGroup
+    @ParentJCode nvarchar(100),
+    @JCode nvarchar(max)
+AS
+BEGIN
+    UPDATE TRC_TrackCode_Export SET ParentJCode = @ParentJCode, EditOn = GETDATE()
+    WHERE CHARINDEX(',' + JCode + ',', ',' + @JCode + ',') > 0;
+    SELECT COUNT(*) AS [count] FROM TRC_TrackCode_Export WHERE ParentJCode = @ParentJCode;
+END
+GO
+
+-- A new code takes a packed code's place; answers with the codes moved (itself and what it holds).
+CREATE PROCEDURE usp_wms_PackageReplace
+    @JCode nvarchar(100),
+    @NewJCode nvarchar(100)
+AS
+BEGIN
+    UPDATE TRC_TrackCode_Export SET JCode = @NewJCode, EditOn = GETDATE() WHERE JCode = @JCode;
+    UPDATE TRC_TrackCode_Export SET ParentJCode = @NewJCode WHERE ParentJCode = @JCode;
+    SELECT COUNT(*) AS [count] FROM TRC_TrackCode_Export WHERE JCode = @NewJCode OR ParentJCode = @NewJCode;
+END
+GO
+
+-- Unpacks a code; answers with the codes released.
+CREATE PROCEDURE usp_wms_PackageCancel
+    @JCode nvarchar(100)
+AS
+BEGIN
+    DECLARE @count int;
+    SELECT @count = COUNT(*) FROM TRC_TrackCode_Export WHERE ParentJCode = @JCode;
+    UPDATE TRC_TrackCode_Export SET ParentJCode = NULL, EditOn = GETDATE() WHERE ParentJCode = @JCode;
+    SELECT @count AS [count];
+END
+GO
+
+-- The lines of an outbound order with their product and the single codes scanned on them.
+CREATE VIEW [uv_InvDetail] AS
+SELECT d.ID, d.InvNo, d.ProductNo, p.ProductName, d.BatchNo, d.PlanCount,
+       (SELECT COUNT(*) FROM WMS_InvDetailObj o WHERE o.InvDetailID = d.ID AND o.[Level] = 1) AS ScanCount
+FROM WMS_InvDetail d
+LEFT JOIN TRC_Product p ON p.TypeNo = d.ProductNo
+GO
+
+-- The products of each line.
+CREATE VIEW [uv_Trc_LineProduct] AS
+SELECT l.[LineNo] AS 生产线编号, w.LineName AS 生产线名称, l.TypeNo AS 子类编码, p.ProductName AS 产品名称, p.SourceCode AS ERP产品编码, l.ProdSpeed AS 速度
+FROM TRC_Line_Product l
+LEFT JOIN TRC_WorkLine w ON w.[LineNo] = l.[LineNo]
+LEFT JOIN TRC_Product p ON p.ID = l.ProductID
+GO
+
+-- The single codes already exported for a TD/UDI upload: of the task (by number or batch) or of the outbound order.
+CREATE FUNCTION dbo.fn_GetSNExportCount (@DocType nvarchar(50), @BatchNo nvarchar(50), @ProductNo nvarchar(50), @InvNo nvarchar(50))
+RETURNS int
+AS
+BEGIN
+    IF ISNULL(@InvNo, '') <> ''
+        RETURN (SELECT COUNT(*) FROM WMS_InvDetailObj o WHERE o.InvNo = @InvNo AND o.[Level] = 1);
+    RETURN (SELECT COUNT(*) FROM TRC_TrackCode_Export e JOIN TRC_WorkTask w ON w.TaskNo = e.TaskNo
+            WHERE (w.TaskNo = @BatchNo OR w.BatchNo = @BatchNo) AND e.[Level] = 1);
 END
 GO

@@ -90,6 +90,10 @@ namespace SqlServerReplacement
             code = Regex.Replace(code, @"\(\s*max\s*\)", "", Options);
             code = Regex.Replace(code, @"\bTOP\s+100\s+PERCENT\b", "", Options);
             code = ColumnNames(code);
+            // UPDATE a SET a.x = .. FROM t a WHERE ..: SQLite names the alias beside the table and the columns bare.
+            code = Regex.Replace(code, @"^(\s*)UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\[?\w+\]?)\s+(AS\s+)?\2\s+(WHERE\b.*)$", m =>
+                m.Groups[1].Value + "UPDATE " + m.Groups[4].Value + " AS " + m.Groups[2].Value + " SET "
+                + Regex.Replace(m.Groups[3].Value, @"(^|,)\s*" + m.Groups[2].Value + @"\s*\.\s*", "$1 ", Options) + " " + m.Groups[6].Value, Options | RegexOptions.Singleline);
             // DELETE table (T-SQL may leave out FROM).
             code = Regex.Replace(code, @"\bDELETE\s+(?!FROM\b)(?=[\[\w])", "DELETE FROM ", Options);
             code = Top(code);

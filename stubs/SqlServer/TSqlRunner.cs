@@ -328,6 +328,15 @@ namespace SqlServerReplacement
                     return;
                 case "EXEC":
                 case "EXECUTE":
+                    match = Regex.Match(code, @"^EXEC(UTE)?\s*\((.*)\)$", Options);
+                    if (match.Success)
+                    {
+                        // EXEC (@sql): the text runs as a batch of its own, giving its rows to this call's caller.
+                        TSqlRunner dynamic = new TSqlRunner(connection, transaction, replacement, Results);
+                        dynamic.Run(Convert.ToString(Eval(match.Groups[2].Value)));
+                        Rows += dynamic.Rows;
+                        return;
+                    }
                     match = Regex.Match(code, @"^EXEC(UTE)?\s+([\w\[\].]+)\s*(.*)$", Options);
                     List<KeyValuePair<string, object>> arguments = new List<KeyValuePair<string, object>>();
                     foreach (string argument in Split(match.Groups[3].Value, ',').Where(a => a.Trim().Length > 0))
