@@ -126,7 +126,7 @@ CREATE TABLE [Trc_BrandOwner] (
     [AddOn] datetime NULL,
     [AddBy] nvarchar(max) NULL,
     [EidtOn] datetime NULL,
-    [IsDeleted] bit NULL,
+    [IsDeleted] bit NULL DEFAULT 0,
     [RunTimeInv] nvarchar(max) NULL
 )
 GO
@@ -195,9 +195,10 @@ CREATE TABLE [Trc_Contact] (
     [EditBy] nvarchar(max) NULL,
     [DeleteOn] datetime NULL,
     [DeleteBy] nvarchar(max) NULL,
-    [IsDeleted] bit NULL,
+    [IsDeleted] bit NULL DEFAULT 0,
     [SGLN] nvarchar(max) NULL,
-    [License] nvarchar(max) NULL
+    [License] nvarchar(max) NULL,
+    [LicenseExp] nvarchar(50) NULL
 )
 GO
 
@@ -1136,7 +1137,7 @@ CREATE TABLE [WMS_Inv] (
     [EditBy] nvarchar(max) NULL,
     [DeleteOn] datetime NULL,
     [DeleteBy] nvarchar(max) NULL,
-    [IsDeleted] bit NULL,
+    [IsDeleted] bit NULL DEFAULT 0,
     [Quantity] int NULL
 )
 GO
@@ -1202,7 +1203,7 @@ CREATE TABLE [WMS_Rec] (
     [EditBy] nvarchar(max) NULL,
     [DeleteOn] datetime NULL,
     [DeleteBy] nvarchar(max) NULL,
-    [IsDeleted] bit NULL,
+    [IsDeleted] bit NULL DEFAULT 0,
     [Quantity] int NULL
 )
 GO
