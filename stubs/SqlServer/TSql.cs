@@ -94,6 +94,23 @@ namespace SqlServerReplacement
             code = Regex.Replace(code, @"^(\s*)UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\[?\w+\]?)\s+(AS\s+)?\2\s+(WHERE\b.*)$", m =>
                 m.Groups[1].Value + "UPDATE " + m.Groups[4].Value + " AS " + m.Groups[2].Value + " SET "
                 + Regex.Replace(m.Groups[3].Value, @"(^|,)\s*" + m.Groups[2].Value + @"\s*\.\s*", "$1 ", Options) + " " + m.Groups[6].Value, Options | RegexOptions.Singleline);
+            // UPDATE a SET a.x = e FROM t a [LEFT] JOIN u b ON c WHERE w: each value comes from a subquery over u (as the
+            // left join gives it); an inner join also updates only the rows that have a match.
+            code = Regex.Replace(code, @"^(\s*)UPDATE\s+(\w+)\s+SET\s+(.*?)\s+FROM\s+(\[?\w+\]?)\s+(AS\s+)?\2\s+(LEFT\s+(OUTER\s+)?|INNER\s+)?JOIN\s+(\[?\w+\]?)\s+(AS\s+)?(\w+)\s+ON\s+(.*?)\s+(WHERE\b.*)$", m =>
+            {
+                string from = " FROM " + m.Groups[8].Value + " AS " + m.Groups[10].Value + " WHERE " + m.Groups[11].Value;
+                IEnumerable<string> sets = m.Groups[3].Value.Split(',').Select(item =>
+                {
+                    Match set = Regex.Match(item, @"^\s*(\w+\s*\.\s*)?(\[?\w+\]?)\s*=\s*(.*)$", Options | RegexOptions.Singleline);
+                    return set.Groups[2].Value + " = (SELECT " + set.Groups[3].Value + from + ")";
+                });
+                string where = m.Groups[12].Value.TrimEnd();
+                if (!m.Groups[6].Value.StartsWith("LEFT", StringComparison.OrdinalIgnoreCase))
+                {
+                    where = where.TrimEnd(';') + " AND EXISTS (SELECT 1" + from + ")";
+                }
+                return m.Groups[1].Value + "UPDATE " + m.Groups[4].Value + " AS " + m.Groups[2].Value + " SET " + string.Join(", ", sets) + " " + where;
+            }, Options | RegexOptions.Singleline);
             // DELETE table (T-SQL may leave out FROM).
             code = Regex.Replace(code, @"\bDELETE\s+(?!FROM\b)(?=[\[\w])", "DELETE FROM ", Options);
             code = Top(code);

@@ -38,6 +38,10 @@ namespace Mirara.Tests
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             AppDomain.CurrentDomain.SetData(".appPath", folder.EndsWith("/") ? folder : folder + "/");
             AppDomain.CurrentDomain.SetData(".appVPath", "/");
+            // System.Web starts once per process; started here, the jobs that use it later (HttpUtility among them)
+            // leave the test's settings in place.
+            WebRequest();
+            HttpContext.Current = null;
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Web;
 using Mirara.Business;
 using Mirara.Business.Ali;
+using Mirara.Entity;
 using Newtonsoft.Json.Linq;
 using Top.Api.Request;
 using Xunit;
@@ -97,6 +98,86 @@ namespace Mirara.Tests
             {
                 Assert.Equal("<bill>出库</bill>", new StreamReader(gzip).ReadToEnd());
             }
+        }
+
+        /// <summary>
+        /// A report script in the form the engine reads (its own small script, as the product's report tools would
+        /// write it): Base64 of the text's Base64 with each byte shifted by the hours, the padding noted by a letter.
+        /// </summary>
+        private static string EncodeReportScript(string sql, int hours)
+        {
+            byte[] inner = Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(sql)));
+            for (int i = 0; i < inner.Length; i++) inner[i] = (byte)(inner[i] - (i % 2 == 0 ? hours + 3 : hours));
+            string outer = Convert.ToBase64String(inner);
+            char padding = outer.EndsWith("==") ? 'B' : outer.EndsWith("=") ? 'A' : 'N';
+            return outer.TrimEnd('=') + hours.ToString("00") + padding;
+        }
+
+        [Fact]
+        public void ReportFolderRenderedToFilesWithItsErrorAnswers()
+        {
+            Sql("INSERT INTO TRC_TrackCode_Export (JCode, [Level], TaskNo) VALUES ('BOX1', 2, 'W1'), ('S1', 1, 'W1'), ('X1', 1, 'W2')");
+            string plugIns = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportPlugIn");
+            string folder = Path.Combine(plugIns, "TaskCodes");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "TaskCodes.rdlc"), "<Report><DataSets><DataSet Name=\"Codes\" /><DataSet Name=\"Spare\" /></DataSets></Report>");
+            File.WriteAllText(Path.Combine(folder, "TaskCodes.sql"), EncodeReportScript("SELECT JCode, [Level] FROM TRC_TrackCode_Export WHERE TaskNo = @TaskNo ORDER BY JCode", 7));
+            Dictionary<string, object> task = new Dictionary<string, object> { { "TaskNo", "W1" } };
+
+            Microsoft.Reporting.WebForms.ReportViewer viewer = ZENLENIA.Track.Report.ReportEngine.GetReportViewer("TaskCodes", task);
+            Assert.Equal(new[] { "Codes", "Spare" }, viewer.LocalReport.DataSources.Select(d => d.Name).ToArray());
+            Assert.Equal(2, ((System.Data.DataTable)viewer.LocalReport.DataSources[0].Value).Rows.Count);
+
+            string pdf = ZENLENIA.Track.Report.ReportEngine.GetPDFReport("TaskCodes", task);
+            string text = Encoding.ASCII.GetString(File.ReadAllBytes(pdf));
+            Assert.StartsWith("%PDF", text);
+            Assert.Contains("BOX1 | 2", text);
+            Assert.DoesNotContain("X1 | 1", text);
+            string named = ZENLENIA.Track.Report.ReportEngine.GetPDFReport("TaskCodes", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "out"), "task-W1", task);
+            Assert.EndsWith(Path.Combine("out", "ReportExportData", "task-W1.pdf"), named);
+            Assert.EndsWith(".xlsx", ZENLENIA.Track.Report.ReportEngine.GetExcelReport("TaskCodes", task));
+            string word = ZENLENIA.Track.Report.ReportEngine.GetWordReport("TaskCodes", task);
+            Assert.True(File.Exists(word));
+            ZENLENIA.Track.Report.ReportEngine.DeleteFile(word);
+            Assert.False(File.Exists(word));
+
+            Func<string, string> error = name => Assert.ThrowsAny<Exception>(() => ZENLENIA.Track.Report.ReportEngine.GetPDFReport(name, task)).Message;
+            Assert.Equal("未指定报表名称！", error(""));
+            Assert.Equal("报表名称无效！", error("../TaskCodes"));
+            Assert.Equal("找不到对应报表目录！", error("Missing"));
+            Directory.CreateDirectory(Path.Combine(plugIns, "NoDesign"));
+            Assert.Equal("没有找到对应的报表模板文件！", error("NoDesign"));
+            Directory.CreateDirectory(Path.Combine(plugIns, "NoScript"));
+            File.WriteAllText(Path.Combine(plugIns, "NoScript", "a.rdlc"), "<Report />");
+            Assert.Equal("没有找到SQL脚本文件！", error("NoScript"));
+        }
+
+        [Fact]
+        public void UdiProductsAddedAndUpdatedFromTheSignedApi()
+        {
+            Sql(@"INSERT INTO TRC_Product (ID, TypeNo, ProductNo, ProductName, Status) VALUES (1, 'SKU-1', 'SKU-1', '旧名', 0);
+                  INSERT INTO TRC_Product_RCode (ProductID, TypeNo, RCode, [Level]) VALUES (1, 'SKU-1', '0690001', 1)");
+            string answer = @"{""code"":""200"",""success"":true,""result"":[
+                {""sku"":""SKU-1"",""productCname"":""新名"",""packageUnit"":""盒"",""spec"":""5ml"",""qualityPeriod"":""730"",""udiPackageList"":[{""productKey"":""0690001"",""packageLevel"":""1""},{""productKey"":""1690001"",""packageLevel"":""2""}]},
+                {""sku"":""SKU-2"",""productCname"":""人工晶体"",""licenseNumber"":""国械注准1"",""qualityPeriod"":""1095"",""udiPackageList"":[{""productKey"":""0690002"",""packageLevel"":""1""}]}]}";
+            Task api = Listen("http://127.0.0.1:28743/udi/", 1, (request, body) =>
+            {
+                string appId = request.Headers["Access_AppId"], time = request.Headers["Access_Timestamp"];
+                string expected = BitConverter.ToString(SHA512.Create().ComputeHash(Encoding.UTF8.GetBytes("app-1@$@udi-secret@$@@$@" + time + "@$@udi-secret@$@app-1"))).Replace("-", "").ToLowerInvariant();
+                return appId == "app-1" && request.Headers["Access_Siganature"] == expected ? answer : "{\"success\":false,\"msg\":\"签名错误\"}";
+            });
+
+            UDIResponseDto response = new TRC_ProductBll().GetProductInfoFromUDIWebApi();
+
+            Assert.True(api.Wait(10000));
+            Assert.True(response.success, response.msg);
+            Assert.Equal(" 新增成功：共1个；更新成功：共1个；", response.sysReturnMsg);
+            TRC_Product added = new TRC_ProductBll().Repository().FindEntity("TypeNo", "SKU-2");
+            Assert.Equal(1095, added.ValidityTerm);
+            Assert.Equal(added.ID, new TRC_Product_RCodeBll().GetRCodeEntyByRCode("0690002").ProductID);
+            Assert.Equal("新名", new TRC_ProductBll().Repository().FindEntity("TypeNo", "SKU-1").ProductName);
+            Assert.Equal(1, new TRC_Product_RCodeBll().GetRCodeEntyByRCode("1690001").ProductID);
+            Assert.Equal(new[] { "0690002", "1690001" }, new TRC_SeedBll().Repository().FindListBySql("SELECT * FROM TRC_Seed ORDER BY BatchNo").Select(s => s.BatchNo).ToArray());
         }
     }
 }
