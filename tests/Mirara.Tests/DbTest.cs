@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Data;
 using System.IO;
 using System.Reflection;
 using System.Web;
@@ -76,6 +77,22 @@ namespace Mirara.Tests
             public override int ContentLength { get { return content.Length; } }
             public override Stream InputStream { get { return new MemoryStream(content); } }
             public override void SaveAs(string filename) { File.WriteAllBytes(filename, content); }
+        }
+
+        /// <summary>
+        /// The first page of a grid, twenty rows in ascending order of sidx.
+        /// </summary>
+        protected static JqGridParam Grid(string sidx = "ID")
+        {
+            return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
+        }
+
+        /// <summary>
+        /// The rows of a query on the Track database, as a test reads back what a job wrote.
+        /// </summary>
+        protected static DataTable Rows(string sql)
+        {
+            return new ProviderDatabase("ConnectionString_Track").FindTableBySql(sql);
         }
 
         /// <summary>

@@ -14,10 +14,6 @@ namespace Mirara.Tests
     /// </summary>
     public class ListTests : DbTest
     {
-        private static JqGridParam Grid(string sidx = "ID")
-        {
-            return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
-        }
 
         [Fact]
         public void TemplatePickListsHoldEveryTemplate()

@@ -17,15 +17,6 @@ namespace Mirara.Tests
     /// </summary>
     public class PartnerTests : DbTest
     {
-        private static JqGridParam Grid(string sidx = "ID")
-        {
-            return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
-        }
-
-        private static DataTable Rows(string sql)
-        {
-            return new TRC_WorkTaskForSqlBll().Database.FindTableBySql(sql);
-        }
 
         [Fact]
         public void ContactsFoundExportedImportedAndPackingChanged()

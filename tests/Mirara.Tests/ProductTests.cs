@@ -16,7 +16,7 @@ namespace Mirara.Tests
     /// </summary>
     public class ProductTests : DbTest
     {
-        private static JqGridParam Grid(string sidx = "id")
+        private static new JqGridParam Grid(string sidx = "id")
         {
             return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
         }

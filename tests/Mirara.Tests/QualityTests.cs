@@ -15,15 +15,6 @@ namespace Mirara.Tests
     /// </summary>
     public class QualityTests : DbTest
     {
-        private static JqGridParam Grid(string sidx = "ID")
-        {
-            return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
-        }
-
-        private static DataTable Rows(string sql)
-        {
-            return new TRC_WorkTaskForSqlBll().Database.FindTableBySql(sql);
-        }
 
         /// <summary>
         /// Task W1 on line L1 packed BOX1 (level 2) with S1 and S2; printed codes N1 (level 1, free) and N2 (level 2);

@@ -21,11 +21,6 @@ namespace Mirara.Tests
     {
         private readonly string output = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "out", Guid.NewGuid().ToString("N"));
 
-        private static DataTable Rows(string sql)
-        {
-            return new TRC_WorkTaskForSqlBll().Database.FindTableBySql(sql);
-        }
-
         private static XDocument Xml(string path)
         {
             using (FileStream stream = File.OpenRead(path))

@@ -17,10 +17,6 @@ namespace Mirara.Tests
     /// </summary>
     public class TrackCodeSourceTests : DbTest
     {
-        private static DataTable Rows(string sql)
-        {
-            return new TRC_WorkTaskForSqlBll().Database.FindTableBySql(sql);
-        }
 
         private static void SeedProduct()
         {

@@ -17,15 +17,6 @@ namespace Mirara.Tests
     /// </summary>
     public class WarehouseTests : DbTest
     {
-        private static JqGridParam Grid(string sidx = "ID")
-        {
-            return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
-        }
-
-        private static DataTable Rows(string sql)
-        {
-            return new TRC_WorkTaskForSqlBll().Database.FindTableBySql(sql);
-        }
 
         /// <summary>
         /// Product T1 (GTIN 690001), task W1 of batch B1 with BOX1 holding S1 and S2 (logistics code LOG1), partners

@@ -14,7 +14,7 @@ namespace Mirara.Tests
     /// </summary>
     public class WorkTaskForSqlTests : DbTest
     {
-        private static JqGridParam Grid(string sidx = "TaskNo")
+        private static new JqGridParam Grid(string sidx = "TaskNo")
         {
             return new JqGridParam { page = 1, rows = 20, sidx = sidx, sord = "asc" };
         }
@@ -22,11 +22,6 @@ namespace Mirara.Tests
         private static TRC_WorkTask Task(string taskNo)
         {
             return new TRC_WorkTaskForSqlBll().GetWorkTaskByTaskNo(taskNo);
-        }
-
-        private static DataTable Rows(string sql)
-        {
-            return new TRC_WorkTaskForSqlBll().Database.FindTableBySql(sql);
         }
 
         [Fact]
