@@ -30,7 +30,7 @@ namespace Mirara.Business
             string fullPath = AppPath.Map(virtualPath);
             Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
             Filedata.SaveAs(fullPath);
-            List<string> codes = File.ReadAllLines(fullPath).Where(l => l.Split(',').Length > 1 && l.Split(',')[1] != "").Select(l => l.Split(',')[1]).ToList();
+            List<string> codes = File.ReadAllLines(fullPath).Select(l => l.Split(',')).Where(f => f.Length > 1 && f[1] != "").Select(f => f[1]).ToList();
             TRC_TrackCode_Trans_Log log = new TRC_TrackCode_Trans_Log
             {
                 TransType = "导入追溯码",

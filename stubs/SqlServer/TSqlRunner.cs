@@ -75,7 +75,14 @@ namespace SqlServerReplacement
             {
                 code = "EXEC " + code;
             }
-            int position = 0;
+            Statements(code, 0);
+        }
+
+        /// <summary>
+        /// Runs the statements of masked code from position on, until its end or a RETURN.
+        /// </summary>
+        private void Statements(string code, int position)
+        {
             while (!returned && Skip(code, ref position) < code.Length)
             {
                 Do(Parse(code, ref position));
@@ -106,12 +113,7 @@ namespace SqlServerReplacement
                 string name = argument.Key == null ? (index < names.Count ? names[index++] : null) : (argument.Key.StartsWith("@") ? argument.Key : "@" + argument.Key);
                 if (name != null && names.Contains(name, StringComparer.OrdinalIgnoreCase)) callee.Set(name, argument.Value);
             }
-            int start = 0;
-            string body = head.Groups[4].Value;
-            while (!callee.returned && Skip(body, ref start) < body.Length)
-            {
-                callee.Do(callee.Parse(body, ref start));
-            }
+            callee.Statements(head.Groups[4].Value, 0);
             Rows += callee.Rows;
         }
 
@@ -134,7 +136,7 @@ namespace SqlServerReplacement
             throw new SqliteException("Could not find '" + name + "'.");
         }
 
-        private static Match Function(string definition)
+        internal static Match Function(string definition)
         {
             return Regex.Match(TSql.Mask(definition, new List<string>()), @"^\s*(CREATE|ALTER)\s+FUNCTION\s+([\w\[\].]+)\s*\((.*?)\)\s*RETURNS\s+.*?\bAS\b(.*)$", Options);
         }
@@ -149,11 +151,7 @@ namespace SqlServerReplacement
             Match head = Function(definition);
             List<string> names = Split(head.Groups[3].Value, ',').Select(p => Regex.Match(p, @"@\w+").Value).ToList();
             for (int i = 0; i < names.Count && i < arguments.Length; i++) Set(names[i], arguments[i]);
-            int start = code.Length - head.Groups[4].Value.Length;
-            while (!returned && Skip(code, ref start) < code.Length)
-            {
-                Do(Parse(code, ref start));
-            }
+            Statements(code, code.Length - head.Groups[4].Value.Length);
             return returnValue;
         }
 
@@ -506,8 +504,7 @@ namespace SqlServerReplacement
             {
                 while (reader.Read())
                 {
-                    Match head = Regex.Match(TSql.Mask(reader.GetString(1), new List<string>()), @"FUNCTION\s+[\w\[\].]+\s*\((.*?)\)\s*RETURNS", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                    added |= Register(reader.GetString(0), head.Groups[1].Value);
+                    added |= Register(reader.GetString(0), TSqlRunner.Function(reader.GetString(1)).Groups[3].Value);
                 }
             }
             return added;
