@@ -47,10 +47,16 @@ namespace Mirara.Business
         }
 
         /// <summary>
-        /// Logs an entity: the log names its table, and the remark ends with the entity as JSON.
+        /// Logs an entity: the log names its table, and the remark ends with the entity as JSON. A string given as
+        /// the entity (WriteLog&lt;string&gt;) is the logged object's id.
         /// </summary>
         public void WriteLog<T>(T entity, OperationType OperationType, string Status, string Remark = "")
         {
+            if (entity is string)
+            {
+                WriteLog(entity as string, OperationType, Status, Remark);
+                return;
+            }
             WriteLog(entity, OperationType, Status, Remark, KeyOf(entity));
         }
 

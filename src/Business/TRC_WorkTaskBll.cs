@@ -69,7 +69,7 @@ namespace Mirara.Business
 									w.AddOn,
 									w.FlagDelete
                             FROM    Trc_WorkTask AS w
-                                    inner join Trc_Product pro on w.ProductId = pro.TypeNo
+                                    inner join Trc_Product pro on w.ProductId = pro.ID
                                     inner join TRC_PackSpec spec on w.PackSpecNo = spec.PackSpecNo
 								    inner join TRC_WorkTask_Line taskLine on taskLine.TaskNo = w.taskNo
 								    inner join TRC_WorkLine workLine on taskLine.[LineNo] = workLine.[LineNo]
@@ -149,7 +149,7 @@ namespace Mirara.Business
 									w.AddOn,
 									w.FlagDelete
                             FROM    Trc_WorkTask AS w
-                                    inner join Trc_Product pro on w.ProductId = pro.TypeNo
+                                    inner join Trc_Product pro on w.ProductId = pro.ID
                                     inner join TRC_PackSpec spec on w.PackSpecNo = spec.PackSpecNo
 								    inner join TRC_WorkTask_Line taskLine on taskLine.TaskNo = w.taskNo
 								    inner join TRC_WorkLine workLine on taskLine.[LineNo] = workLine.[LineNo]

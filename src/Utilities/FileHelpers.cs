@@ -7,7 +7,8 @@ namespace Mirara.Utilities
 {
     /// <summary>
     /// Paths as the web application passes them ("~/files/x", "/files/x", "files\x"): through the web server
-    /// when there is a request, else from the application's folder.
+    /// when there is a request, else from the application's folder. A path beginning with "\" is where its callers
+    /// write it, the program's folder joined with the path as given.
     /// </summary>
     internal static class AppPath
     {
@@ -16,6 +17,10 @@ namespace Mirara.Utilities
             if (Path.IsPathRooted(path) && (File.Exists(path) || Directory.Exists(path)))
             {
                 return path;
+            }
+            if (path.StartsWith("\\"))
+            {
+                return AppDomain.CurrentDomain.BaseDirectory + path;
             }
             if (HttpContext.Current != null)
             {

@@ -54,9 +54,25 @@ namespace Mirara.Tests
         {
             FieldInfo settings = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
             object own = settings.GetValue(null);
-            HttpContext context = HttpContext.Current = new HttpContext(new SimpleWorkerRequest("default.aspx", "", response ?? new StringWriter()));
+            HttpContext context = HttpContext.Current = new HttpContext(new Request(response ?? new StringWriter()));
             settings.SetValue(null, own);
             return context;
+        }
+
+        /// <summary>
+        /// A request whose response also holds the files sent to it, which Mono's SimpleWorkerRequest leaves out.
+        /// </summary>
+        private sealed class Request : SimpleWorkerRequest
+        {
+            public Request(TextWriter response) : base("default.aspx", "", response)
+            {
+            }
+
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                byte[] content = File.ReadAllBytes(filename);
+                SendResponseFromMemory(content, content.Length);
+            }
         }
 
         /// <summary>

@@ -319,15 +319,14 @@ namespace Mirara.Tests
             Sql("UPDATE TRC_WorkTask SET Remark = 'S-9|2026-11-20', OrderNo = 'SO-1' WHERE TaskNo = 'W1'; UPDATE TRC_WorkLine SET CompanyId = 'co1'");
             Sql("INSERT INTO Base_Company (CompanyId, Code, FullName) VALUES ('co1', 'C01', '一厂')", "ConnectionString_Base");
             TRC_WorkTaskForSqlBll bll = new TRC_WorkTaskForSqlBll();
-            string reports = AppDomain.CurrentDomain.BaseDirectory + "\\exportFile\\taskReportExportExcel\\";
-
-            // The report is written, then handed to the web response, which a test has not.
-            Assert.Throws<InvalidOperationException>(() => bll.ExportReportExcel("W1"));
-            string report = File.ReadAllText(reports + "W1任务报表Excel文件.xls");
-            Assert.Contains(">S-9<", report);
-            Assert.Contains(">BOX1-10<", report);
-            Assert.Throws<InvalidOperationException>(() => bll.ExportReportExcelForRENRIZA("W1"));
-            Assert.Contains(">SO-1<", File.ReadAllText(reports + "W1任务报表Excel文件.xls"));
+            StringWriter response = new StringWriter();
+            WebRequest(response);
+            bll.ExportReportExcel("W1");
+            Assert.Contains(">S-9<", response.ToString());
+            Assert.Contains(">BOX1-10<", response.ToString());
+            WebRequest(response = new StringWriter());
+            bll.ExportReportExcelForRENRIZA("W1");
+            Assert.Contains(">SO-1<", response.ToString());
             Assert.Contains("无数据", Assert.Throws<Exception>(() => bll.ExportReportExcelForRENRIZA("W9")).Message);
 
             string msg, files;

@@ -13,7 +13,8 @@ using Xunit;
 namespace Mirara.Tests
 {
     /// <summary>
-    /// Every code operation of TrackCodeSource on the "SqlServer" path (TrackCodeDBType in the test's config).
+    /// Every code operation of TrackCodeSource on the "SqlServer" path (TrackCodeDBType in the test's config); making,
+    /// counting and exporting codes on the engine path too.
     /// </summary>
     public class TrackCodeSourceTests : DbTest
     {
@@ -50,11 +51,13 @@ namespace Mirara.Tests
             Assert.Equal(4, source.GetPageList("TRC_TrackCode_Export#JCode#=:Level:2", "", ref grid).Rows.Count);
         }
 
-        [Fact]
-        public void MakesCodesFromSeedsAndExportsThemForPrinting()
+        [Theory]
+        [InlineData("SqlServer")]
+        [InlineData("Engine")]
+        public void MakesCodesFromSeedsAndExportsThemForPrinting(string trackCodeDBType)
         {
             SeedProduct();
-            TrackCodeSource source = new TrackCodeSource();
+            TrackCodeSource source = new TrackCodeSource { SetSource = trackCodeDBType };
             TRC_Product_RCode rcode = new TRC_Product_RCodeBll().GetRCodeEntyByRCode("690001");
             TRC_SeedBll seeds = new TRC_SeedBll();
             Mirara.DataAccess.IDatabase database = seeds.Database;
@@ -66,6 +69,7 @@ namespace Mirara.Tests
             Assert.Equal(new[] { "A0100", "A0101", "A0102" }, Rows("SELECT JCode FROM TRC_TrackCode_Import ORDER BY JCode").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
             Assert.Equal(new[] { "L001", "L002" }, Rows("SELECT AppendCode FROM TRC_AppendCode ORDER BY AppendCode").Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
             Assert.Equal("102", seeds.GetSeedBytypeNo("690001", "1").Seed);
+            Sql("UPDATE TRC_TrackCode_Import SET Status = NULL WHERE JCode = 'A0102'");
             Assert.Equal("3", source.GetJcodeCount("1", "690001", "1", ""));
 
             transaction = database.BeginTrans();

@@ -72,9 +72,13 @@ namespace Mirara.Tests
             grid = Grid();
             Assert.Equal(3, details.GetDetailJCode("5", "0", "", ref grid).Rows.Count);
 
-            string folder = AppDomain.CurrentDomain.BaseDirectory + "\\exportFile\\";
-            Assert.Throws<InvalidOperationException>(() => bll.ExportAppendCodeForInv("CK1"));
-            Assert.Contains(">LOG1<", File.ReadAllText(folder + "appendCodeExcel\\出库单CK1物流码文件.xls"));
+            StringWriter response = new StringWriter();
+            WebRequest(response);
+            bll.ExportAppendCodeForInv("CK1");
+            Assert.Contains(">LOG1<", response.ToString());
+            WebRequest(response = new StringWriter());
+            bll.ExportAppendCodeForInv("CK1,CK9");
+            Assert.StartsWith("PK", response.ToString());
         }
 
         [Fact]
@@ -139,8 +143,10 @@ namespace Mirara.Tests
             grid = Grid();
             Assert.Equal(3, details.GetDetailJCode("6", "0", "", ref grid).Rows.Count);
 
-            Assert.Throws<InvalidOperationException>(() => bll.ExportAppendCodeForRec("RK1"));
-            Assert.Contains(">LOG1<", File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "\\exportFile\\appendCodeExcel\\入库单RK1物流码文件.xls"));
+            StringWriter response = new StringWriter();
+            WebRequest(response);
+            bll.ExportAppendCodeForRec("RK1");
+            Assert.Contains(">LOG1<", response.ToString());
 
             string file = "{\"RecTaskNo\":\"RK7\",\"RecType\":1,\"RecScanQueryDtoList\":[{\"JCode\":\"S1\",\"ScanTime\":\"2026-12-11 09:00:00\"}]}";
             bll.ImportRecFile(new UploadedFile("rk7.json", Encoding.UTF8.GetBytes(file)));

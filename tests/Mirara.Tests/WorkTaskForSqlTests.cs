@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Linq;
 using Mirara.Business;
+using Mirara.DataAccess;
 using Mirara.Entity;
 using Mirara.Utilities;
 using Xunit;
@@ -111,6 +112,8 @@ namespace Mirara.Tests
             Assert.Equal("质检员", Task("W1").AuditBy);
             Assert.Equal(1, Rows("SELECT * FROM TRC_WorkTask_Line WHERE [LineNo] = 'L2'").Rows.Count);
             Assert.Equal(0, bll.SaveAuditTask("W9", "质检员"));
+            bll.WriteLog("W1", OperationType.Update, "1", "审核");
+            Assert.Equal("W1", new ProviderDatabase("ConnectionString_Base").FindTableBySql("SELECT ObjectId FROM Base_SysLog WHERE Remark = '审核'").Rows.Cast<DataRow>().Single()[0]);
 
             bll.SaveTaskExtendValues(new Trc_WorkTaskExtend { TaskNo = "W1", Mapings = "[{\"Name\":\"班长\",\"Value\":\"O'Neil\",\"IsDisplay\":true},{\"Name\":\"温度\",\"Value\":\"20\"}]" });
             bll.SaveTaskExtendValues(new Trc_WorkTaskExtend { TaskNo = "W1", Mapings = "[{\"Name\":\"班长\",\"Value\":\"李四\",\"IsDisplay\":true}]" });
@@ -135,7 +138,7 @@ namespace Mirara.Tests
             Assert.Equal(1, bll.ChangeWorkTaskStute("W1", "3", "暂停说明"));
             bll.ChangeWorkTaskStuteNew("W1", "5");
             Assert.Equal(5, Task("W1").Status);
-            Mirara.DataAccess.IDatabase database = bll.Database;
+            IDatabase database = bll.Database;
             System.Data.Common.DbTransaction transaction = database.BeginTrans();
             bll.ChangeWorkTaskStute("W1", "6", database, transaction);
             database.Rollback();

@@ -21,9 +21,9 @@ namespace Mirara.Tests
     {
         /// <summary>
         /// A product (ID 1, type T1), the pack spec PS1 (1:10: ten singles a box), line L1 of department dep1, and
-        /// a task on that line whose ProductId holds productId.
+        /// a task of that product on that line.
         /// </summary>
-        internal static void SeedTask(string taskNo, string productId = "1", int status = 0, int finishCount = 0)
+        internal static void SeedTask(string taskNo, int status = 0, int finishCount = 0)
         {
             Sql(@"INSERT INTO TRC_Product (ID, TypeNo, ProductNo, ProductName, Spec, PackageSpec, ContactNo, Status, FlagDelete) SELECT 1, 'T1', 'P001', '阿莫西林', '0.25g', '10粒', 'C1', 0, 0
                   WHERE NOT EXISTS (SELECT 1 FROM TRC_Product WHERE ID = 1);
@@ -32,8 +32,8 @@ namespace Mirara.Tests
                   INSERT INTO TRC_PackSpec_Detail (PackSpecNo, [Level], [Count]) SELECT 'PS1', 1, 10 WHERE NOT EXISTS (SELECT 1 FROM TRC_PackSpec_Detail);
                   INSERT INTO TRC_WorkLine ([LineNo], LineName, DepartmentId) SELECT 'L1', '一线', 'dep1' WHERE NOT EXISTS (SELECT 1 FROM TRC_WorkLine);");
             Sql(string.Format(@"INSERT INTO TRC_WorkTask (TaskNo, ProductId, TypeNo, PackSpecNo, BatchNo, Status, FlagDelete, FinishCount, TaskCount, ProductOn, OverdueDate, AddOn, Source)
-                  VALUES ('{0}', '{1}', 'T1', 'PS1', 'B-{0}', {2}, 0, {3}, 100, '2026-12-01', '2028-11-30', '2026-12-1{4} 08:00:00', 0);
-                  INSERT INTO TRC_WorkTask_Line (TaskNo, [LineNo]) VALUES ('{0}', 'L1');", taskNo, productId, status, finishCount, taskNo.Last()));
+                  VALUES ('{0}', '1', 'T1', 'PS1', 'B-{0}', {1}, 0, {2}, 100, '2026-12-01', '2028-11-30', '2026-12-1{3} 08:00:00', 0);
+                  INSERT INTO TRC_WorkTask_Line (TaskNo, [LineNo]) VALUES ('{0}', 'L1');", taskNo, status, finishCount, taskNo.Last()));
         }
 
         /// <summary>
@@ -95,8 +95,8 @@ namespace Mirara.Tests
         [Fact]
         public void PagesReadsAndSearchesTasks()
         {
-            SeedTask("W1", "T1");
-            SeedTask("W2", "T1", 4, 20);
+            SeedTask("W1");
+            SeedTask("W2", status: 4, finishCount: 20);
             SeedCodes("TRC_TrackCode_Export", "W2", "BOX1", 3);
             Sql("UPDATE TRC_TrackCode_Export SET PackFlag = 4 WHERE JCode = 'BOX1-1'; UPDATE TRC_WorkTask SET E1 = '7' WHERE TaskNo = 'W2'");
             TRC_WorkTaskBll bll = new TRC_WorkTaskBll();

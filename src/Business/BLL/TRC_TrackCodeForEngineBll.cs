@@ -1,6 +1,5 @@
 using Mirara.Entity;
 using Mirara.Utilities;
-using System;
 using System.Data;
 using System.Data.Common;
 using System.Web;
@@ -8,9 +7,9 @@ using System.Web;
 namespace Mirara.Business.BLL
 {
     /// <summary>
-    /// The code operations of TrackCodeSource when TrackCodeDBType is not "SqlServer" (the code engine). What this
-    /// project's own classes do is handed to them; making and exporting codes belong to the code engine itself, a
-    /// server no file of the project describes, so those two refuse.
+    /// The code operations of TrackCodeSource when TrackCodeDBType is not "SqlServer" (the code engine). No file of
+    /// the project describes the engine's protocol, so on this machine the project's own classes do the engine's work:
+    /// each operation is handed to the class that does it on the SQL Server path.
     /// </summary>
     public class TRC_TrackCodeForEngineBll
     {
@@ -36,17 +35,17 @@ namespace Mirara.Business.BLL
 
         public string GetJcodeCount(string RCode, string Level, string Version)
         {
-            return new TRC_WorkTaskForSqlBll().GetJcodeCountByProduct(RCode, Level, "0").ToString();
+            return new TRC_TrackCode_ImportBll().GetJcodeCount(new TRC_Product_RCodeBll().GetRCodeEntyByRCode(RCode).ID.ToString(), Level);
         }
 
         public int ProductionTrackCode(TRC_Seed seed, int count, TRC_Product_RCode rcode, DbTransaction trans)
         {
-            throw new NotSupportedException("追溯码生成需要编码引擎");
+            return new TRC_TrackCode_ImportBll().ProductionTrackCode(seed, count, rcode, trans);
         }
 
         public string TrackCodeExport(TRC_TrackCode_Trans_Log translog)
         {
-            throw new NotSupportedException("追溯码导出需要编码引擎");
+            return new TRC_TrackCode_ImportBll().TrackCodeExport(translog);
         }
     }
 }
