@@ -134,9 +134,18 @@ namespace Mirara.DataAccess
             return Run(text, CommandType.Text, parameters, null, c => c.ExecuteScalar());
         }
 
+        /// <summary>
+        /// The first result, as a table of its own that a caller may add to a DataSet.
+        /// </summary>
         private static DataTable First(DataSet dataSet)
         {
-            return dataSet.Tables.Count > 0 ? dataSet.Tables[0] : new DataTable();
+            if (dataSet.Tables.Count == 0)
+            {
+                return new DataTable();
+            }
+            DataTable table = dataSet.Tables[0];
+            dataSet.Tables.Remove(table);
+            return table;
         }
 
         public int ExecuteBySql(StringBuilder strSql)

@@ -505,6 +505,77 @@ CREATE TABLE [TRC_Product] (
 )
 GO
 
+-- A product download is staged here by batch (TRC_ProductBll.BatchAddProductInfo), as EnsureProductDownLoadTable makes them.
+CREATE TABLE [TRC_Product_DownLoadTemp] (
+    OperationBatch       VARCHAR(100),
+    TypeNo               VARCHAR (60),
+    ProductNo            VARCHAR (60),
+    ProdType             VARCHAR (60),
+    Spec                 VARCHAR (512),
+    ProductName          VARCHAR (256),
+    AuthorizedNo         VARCHAR (60),
+    PackageSpec          VARCHAR (60),
+    PackUnit             VARCHAR (60),
+    Remark               VARCHAR (60),
+    Status               INT,
+    CITICVersion         VARCHAR (20),
+    AddBy                VARCHAR (50),
+    AddOn                DATETIME,
+    EditBy               VARCHAR (50),
+    EditOn               DATETIME,
+    FlagDelete           INT,
+    ComeFrom             INT,
+    PhysicDetailType     INT,
+    SourceCode           VARCHAR (32),
+    ValidityTerm         INT,
+    WeighStart           FLOAT,
+    WeighEnd             FLOAT,
+    E1                   INT,
+    ProductCategory      VARCHAR (50),
+    TotalContent         VARCHAR (50),
+    StandardNo           VARCHAR (50),
+    ValidUntil           VARCHAR (20),
+    Toxicity             VARCHAR (20),
+    PesticideProduceType VARCHAR (50),
+    ImageUrl             VARCHAR (200),
+    ContactNo            VARCHAR (32),
+    CountryDrugCode      VARCHAR (32),
+    CountryDrugCodeType  VARCHAR (32),
+    Print1               VARCHAR (50),
+    Print2               VARCHAR (50),
+    Print3               VARCHAR (50),
+    Print4               VARCHAR (50)
+)
+GO
+
+CREATE TABLE [TRC_Product_RCode_DownLoadTemp] (
+    OperationBatch  VARCHAR(100),
+    TypeNo          VARCHAR (50),
+    ProductID       INT NOT NULL,
+    RCode           VARCHAR (60),
+    Version         VARCHAR (20),
+    [Level]         INT,
+    CITICVersion    VARCHAR (20),
+    PackageSpec     VARCHAR (60),
+    AddBy           VARCHAR (50),
+    AddOn           DATETIME,
+    EditBy          VARCHAR (50),
+    EditOn          DATETIME,
+    FlagDelete      INT,
+    PkgRatio        VARCHAR (32),
+    SeedTemplateNo  VARCHAR (32),
+    SeedTemplateNo2 VARCHAR (32),
+    IdentityType    INT DEFAULT ((0)),
+    PackingType     VARCHAR (32),
+    AI              VARCHAR (32),
+    Filter          VARCHAR (32),
+    SnSource        INT DEFAULT ((0)),
+    GCP             VARCHAR (16),
+    SubRCode        VARCHAR (50),
+    SubRCodeCount   INT
+)
+GO
+
 CREATE TABLE [Trc_ProductRCode_Log] (
     [ID] int IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [DataName] nvarchar(max) NULL,
@@ -1576,6 +1647,20 @@ CREATE TABLE [Trc_TrackCode_Extend] (
 )
 GO
 
+-- Codes received from the HUAXI UDI system (appSetting IsHUAXIUDIUpload): looked up by code, and counted as stock.
+CREATE TABLE [Trc_TrackCode_FromHuaxi] (
+    [Code] nvarchar(100) NULL,
+    [Level] int NULL,
+    [TaskNo] nvarchar(50) NULL
+)
+GO
+
+CREATE TABLE [Trc_TrackCode_FromJalberio] (
+    [Code] nvarchar(100) NULL,
+    [Level] int NULL
+)
+GO
+
 -- Codes per resource code (RID) and state: S0..S8 the codes of TRC_TrackCode by Status, S11 imported codes not yet
 -- used, S12 codes packed into tasks (usp_FreshTrackCodeCounting).
 CREATE TABLE [TRC_TrackCode_Counting] (
@@ -1893,5 +1978,68 @@ BEGIN
         RETURN (SELECT COUNT(*) FROM WMS_InvDetailObj o WHERE o.InvNo = @InvNo AND o.[Level] = 1);
     RETURN (SELECT COUNT(*) FROM TRC_TrackCode_Export e JOIN TRC_WorkTask w ON w.TaskNo = e.TaskNo
             WHERE (w.TaskNo = @BatchNo OR w.BatchNo = @BatchNo) AND e.[Level] = 1);
+END
+GO
+
+-- Moves one batch of a product download (TRC_ProductBll.BatchAddProductInfo) from the temp tables into the real tables:
+-- products known by their type number and codes known by their resource code are updated, the others added (a new code
+-- belongs to the product of its type number); then the batch's staged rows are deleted.
+CREATE PROCEDURE Usp_TransTempDownloadProductInfo
+    @OperationBatch varchar(100)
+AS
+BEGIN
+    UPDATE p SET
+        ProductNo = t.ProductNo, ProdType = t.ProdType, Spec = t.Spec, ProductName = t.ProductName,
+        AuthorizedNo = t.AuthorizedNo, PackageSpec = t.PackageSpec, PackUnit = t.PackUnit, Remark = t.Remark,
+        Status = t.Status, CITICVersion = t.CITICVersion, EditBy = t.EditBy, EditOn = t.EditOn,
+        FlagDelete = t.FlagDelete, ComeFrom = t.ComeFrom, PhysicDetailType = t.PhysicDetailType,
+        SourceCode = t.SourceCode, ValidityTerm = t.ValidityTerm, WeighStart = t.WeighStart,
+        WeighEnd = t.WeighEnd, ProductCategory = t.ProductCategory, TotalContent = t.TotalContent,
+        StandardNo = t.StandardNo, ValidUntil = t.ValidUntil, Toxicity = t.Toxicity,
+        PesticideProduceType = t.PesticideProduceType, ImageUrl = t.ImageUrl, ContactNo = t.ContactNo,
+        CountryDrugCode = t.CountryDrugCode, CountryDrugCodeType = t.CountryDrugCodeType, Print1 = t.Print1,
+        Print2 = t.Print2, Print3 = t.Print3, Print4 = t.Print4
+    FROM TRC_Product p
+    INNER JOIN TRC_Product_DownLoadTemp t ON t.TypeNo = p.TypeNo AND t.OperationBatch = @OperationBatch
+    WHERE p.TypeNo IN (SELECT TypeNo FROM TRC_Product_DownLoadTemp WHERE OperationBatch = @OperationBatch);
+    INSERT INTO TRC_Product (
+        TypeNo, ProductNo, ProdType, Spec, ProductName, AuthorizedNo, PackageSpec, PackUnit, Remark, Status,
+        CITICVersion, AddBy, AddOn, EditBy, EditOn, FlagDelete, ComeFrom, PhysicDetailType, SourceCode,
+        ValidityTerm, WeighStart, WeighEnd, ProductCategory, TotalContent, StandardNo, ValidUntil, Toxicity,
+        PesticideProduceType, ImageUrl, ContactNo, CountryDrugCode, CountryDrugCodeType, Print1, Print2,
+        Print3, Print4)
+    SELECT
+        t.TypeNo, t.ProductNo, t.ProdType, t.Spec, t.ProductName, t.AuthorizedNo, t.PackageSpec, t.PackUnit,
+        t.Remark, t.Status, t.CITICVersion, t.AddBy, t.AddOn, t.EditBy, t.EditOn, t.FlagDelete, t.ComeFrom,
+        t.PhysicDetailType, t.SourceCode, t.ValidityTerm, t.WeighStart, t.WeighEnd, t.ProductCategory,
+        t.TotalContent, t.StandardNo, t.ValidUntil, t.Toxicity, t.PesticideProduceType, t.ImageUrl,
+        t.ContactNo, t.CountryDrugCode, t.CountryDrugCodeType, t.Print1, t.Print2, t.Print3, t.Print4
+    FROM TRC_Product_DownLoadTemp t
+    WHERE t.OperationBatch = @OperationBatch AND NOT EXISTS (SELECT 1 FROM TRC_Product p WHERE p.TypeNo = t.TypeNo);
+
+    UPDATE r SET
+        TypeNo = t.TypeNo, Version = t.Version, [Level] = t.[Level], CITICVersion = t.CITICVersion,
+        PackageSpec = t.PackageSpec, EditBy = t.EditBy, EditOn = t.EditOn, FlagDelete = t.FlagDelete,
+        PkgRatio = t.PkgRatio, SeedTemplateNo = t.SeedTemplateNo, SeedTemplateNo2 = t.SeedTemplateNo2,
+        IdentityType = t.IdentityType, PackingType = t.PackingType, AI = t.AI, Filter = t.Filter,
+        SnSource = t.SnSource, GCP = t.GCP, SubRCode = t.SubRCode, SubRCodeCount = t.SubRCodeCount
+    FROM TRC_Product_RCode r
+    INNER JOIN TRC_Product_RCode_DownLoadTemp t ON t.RCode = r.RCode AND t.OperationBatch = @OperationBatch
+    WHERE r.RCode IN (SELECT RCode FROM TRC_Product_RCode_DownLoadTemp WHERE OperationBatch = @OperationBatch);
+    INSERT INTO TRC_Product_RCode (
+        ProductID, TypeNo, RCode, Version, [Level], CITICVersion, PackageSpec, AddBy, AddOn, EditBy, EditOn,
+        FlagDelete, PkgRatio, SeedTemplateNo, SeedTemplateNo2, IdentityType, PackingType, AI, Filter,
+        SnSource, GCP, SubRCode, SubRCodeCount)
+    SELECT
+        (SELECT TOP 1 p.ID FROM TRC_Product p WHERE p.TypeNo = t.TypeNo), t.TypeNo, t.RCode, t.Version,
+        t.[Level], t.CITICVersion, t.PackageSpec, t.AddBy, t.AddOn, t.EditBy, t.EditOn, t.FlagDelete,
+        t.PkgRatio, t.SeedTemplateNo, t.SeedTemplateNo2, t.IdentityType, t.PackingType, t.AI, t.Filter,
+        t.SnSource, t.GCP, t.SubRCode, t.SubRCodeCount
+    FROM TRC_Product_RCode_DownLoadTemp t
+    WHERE t.OperationBatch = @OperationBatch
+      AND NOT EXISTS (SELECT 1 FROM TRC_Product_RCode r WHERE r.RCode = t.RCode);
+
+    DELETE FROM TRC_Product_DownLoadTemp WHERE OperationBatch = @OperationBatch;
+    DELETE FROM TRC_Product_RCode_DownLoadTemp WHERE OperationBatch = @OperationBatch;
 END
 GO

@@ -256,7 +256,7 @@ namespace SqlServerReplacement
             ReplacementTransaction transaction = CurrentTransaction();
             foreach (string batch in TSql.SplitBatches(CommandText))
             {
-                string sql = TSql.Translate(batch);
+                string sql = TSql.NumericParameters(TSql.Translate(batch), parameters.Items.Where(p => IsNumber(TSql.ToSqlite(p.Value))).Select(p => "@" + p.ParameterName.TrimStart('@')));
                 SqliteCommand command = new SqliteCommand(sql, transaction != null ? transaction.Sqlite.Connection : connection.Inner);
                 ScriptFunction.Use(command.Connection, transaction != null ? transaction.Sqlite : null);
                 if (transaction != null)
@@ -274,6 +274,12 @@ namespace SqlServerReplacement
                 }
                 yield return command;
             }
+        }
+
+        private static bool IsNumber(object value)
+        {
+            TypeCode type = Convert.GetTypeCode(value);
+            return type >= TypeCode.SByte && type <= TypeCode.Decimal;
         }
 
         /// <summary>

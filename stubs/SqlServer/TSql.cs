@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using Mono.Data.Sqlite;
 
 namespace SqlServerReplacement
 {
@@ -57,6 +58,21 @@ namespace SqlServerReplacement
             return code;
         }
 
+        /// <summary>
+        /// SQL Server compares text with a number as a number: each parameter given a number is one to SQLite too
+        /// (CAST(@p AS NUMERIC) makes SQLite compare the other side as a number).
+        /// </summary>
+        public static string NumericParameters(string sql, IEnumerable<string> names)
+        {
+            List<string> literals = new List<string>();
+            string code = Mask(sql, literals);
+            foreach (string name in names)
+            {
+                code = Regex.Replace(code, Regex.Escape(name) + @"\b", "CAST(" + name + " AS NUMERIC)", Options);
+            }
+            return Unmask(code, literals);
+        }
+
         public static string Unmask(string code, List<string> literals)
         {
             return Regex.Replace(code, "\u0001(\\d+)\u0001", m => literals[int.Parse(m.Groups[1].Value)]);
@@ -69,9 +85,9 @@ namespace SqlServerReplacement
             // Table and index hints.
             code = Regex.Replace(code, @"\bWITH\s*\(\s*(NOLOCK|INDEX\s*\([^)]*\))\s*\)", "", Options);
             code = Regex.Replace(code, @"\(\s*NOLOCK\s*\)", "", Options);
-            // The catalogue: sysobjects and sys.objects list the tables (type U) and views (V); OBJECT_ID('[t]') is its name.
+            // The catalogue: sysobjects and sys.objects list the tables (type and xtype U) and views (V); OBJECT_ID('[t]') is its name.
             code = Regex.Replace(code, @"\bsys\s*\.\s*objects\b|\bsysobjects\b",
-                "(SELECT name, name AS id, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE type END AS type FROM sqlite_master)", Options);
+                "(SELECT name, name AS id, type, type AS xtype FROM (SELECT name, CASE type WHEN 'table' THEN 'U' WHEN 'view' THEN 'V' ELSE type END AS type FROM sqlite_master))", Options);
             code = Regex.Replace(code, @"\bOBJECT_ID\s*\(\s*\u0001(\d+)\u0001\s*(,[^)]*)?\)", m =>
             {
                 string[] parts = literals[int.Parse(m.Groups[1].Value)].Trim('\'').Replace("[", "").Replace("]", "").Split('.');
@@ -85,6 +101,10 @@ namespace SqlServerReplacement
             // + beside a string literal joins strings.
             code = Regex.Replace(code, @"(\u0001\d+\u0001)\s*\+", "$1 ||");
             code = Regex.Replace(code, @"\+(?=\s*\u0001\d+\u0001)", "||");
+            // + between columns: SQL Server joins two strings and adds two numbers, which only the values tell (TSqlPlus).
+            string column = @"(?<![\w@.\]])(?!(?:END|NULL)\b)(?:\[?[^\W\d]\w*\]?\s*\.\s*)?\[?[^\W\d]\w*\]?(?![\w.(\[])";
+            code = Regex.Replace(code, @"(?<![*/%\-+|]\s*)" + column + @"(\s*\+\s*" + column + @")+(?!\s*[*/%])", m =>
+                m.Value.Split('+').Select(operand => operand.Trim()).Aggregate((sum, operand) => "tsql_plus(" + sum + ", " + operand + ")"), Options);
             // Column types of CREATE TABLE.
             code = Regex.Replace(code, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s*(NOT\s+NULL\s+)?PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", Options);
             code = Regex.Replace(code, @"\(\s*max\s*\)", "", Options);
@@ -213,7 +233,7 @@ namespace SqlServerReplacement
         }
 
         /// <summary>
-        /// CONVERT(type, value[, style]): text of a length (style 112 gives yyyymmdd), a number, or a date as stored.
+        /// CONVERT(type, value[, style]): text of a length (style 112 gives yyyymmdd, 23 yyyy-mm-dd), a number, or a date as stored.
         /// </summary>
         private static string Convert(List<string> arguments)
         {
@@ -223,12 +243,29 @@ namespace SqlServerReplacement
             if (name.EndsWith("char"))
             {
                 if (arguments.Count > 2 && arguments[2] == "112") return "strftime('%Y%m%d', " + value + ")";
+                if (arguments.Count > 2 && arguments[2] == "23") return "strftime('%Y-%m-%d', " + value + ")";
                 return type.Groups[4].Success ? "substr(CAST(" + value + " AS TEXT), 1, " + type.Groups[4].Value + ")" : "CAST(" + value + " AS TEXT)";
             }
             if (name == "int" || name == "bigint") return "CAST(" + value + " AS INTEGER)";
             if (name == "date") return "substr(" + value + ", 1, 10)";
             if (name == "datetime") return value;
             return "CAST(" + value + " AS REAL)";
+        }
+
+        /// <summary>
+        /// T-SQL's + where the text does not show the operands' types (two columns): two strings are joined, else the
+        /// values are added; NULL with either gives NULL.
+        /// </summary>
+        [SqliteFunction(Name = "tsql_plus", Arguments = 2, FuncType = FunctionType.Scalar)]
+        public sealed class TSqlPlus : SqliteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[0] is DBNull || args[1] is DBNull) return DBNull.Value;
+                if (args[0] is string && args[1] is string) return (string)args[0] + (string)args[1];
+                if (args[0] is long && args[1] is long) return (long)args[0] + (long)args[1];
+                return System.Convert.ToDouble(args[0], CultureInfo.InvariantCulture) + System.Convert.ToDouble(args[1], CultureInfo.InvariantCulture);
+            }
         }
 
         /// <summary>

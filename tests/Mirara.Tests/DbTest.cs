@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using System.IO;
@@ -24,6 +25,11 @@ namespace Mirara.Tests
             Create("ConnectionString_Base", "Base");
             Create("ConnectionString_Track", "Track");
             HttpContext.Current = null;
+            foreach (var setting in changed)
+            {
+                Setting(setting.Key, setting.Value);
+            }
+            changed.Clear();
             ManageProvider.Provider.AddCurrent(new IManageUser { UserId = "u1", Account = "admin", UserName = "管理员", ObjectId = "d1" });
         }
 
@@ -57,6 +63,28 @@ namespace Mirara.Tests
             HttpContext context = HttpContext.Current = new HttpContext(new Request(response ?? new StringWriter()));
             settings.SetValue(null, own);
             return context;
+        }
+
+        private static readonly Dictionary<string, string> changed = new Dictionary<string, string>();
+
+        /// <summary>
+        /// An appSetting as a site's config file would hold it (null: none), until the next test starts. The settings the
+        /// process has read are changed where ConfigurationManager keeps them.
+        /// </summary>
+        protected static void Setting(string key, string value)
+        {
+            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Configuration configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(system, null);
+            KeyValueConfigurationCollection settings = configuration.AppSettings.Settings;
+            if (!changed.ContainsKey(key))
+            {
+                changed[key] = settings[key] == null ? null : settings[key].Value;
+            }
+            settings.Remove(key);
+            if (value != null)
+            {
+                settings.Add(key, value);
+            }
         }
 
         /// <summary>

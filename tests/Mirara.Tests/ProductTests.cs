@@ -141,6 +141,30 @@ namespace Mirara.Tests
         }
 
         [Fact]
+        public void ProductDownloadIsStagedThenMovedByBatch()
+        {
+            SeedProducts();
+            TRC_ProductBll bll = new TRC_ProductBll();
+            DataSet download = bll.GetProductAndRCodeDownloadDS();
+            Assert.Equal("OperationBatch", download.Tables["TRC_Product_RCode_DownLoadTemp"].Columns[0].ColumnName);
+
+            // The staging tables are made when missing; the bulk copies then need a real SQL Server.
+            Sql("DROP TABLE TRC_Product_DownLoadTemp");
+            download.Tables[0].Rows.Add("D1", "T1");
+            Assert.Throws<ArgumentException>(() => bll.BatchAddProductInfo(download, "r1"));
+            Assert.Equal(0, Rows("SELECT * FROM TRC_Product_DownLoadTemp").Rows.Count);
+
+            Sql(@"INSERT INTO TRC_Product_DownLoadTemp (OperationBatch, TypeNo, ProductName, Status) VALUES ('D1', 'T1', '阿莫西林胶囊', 0), ('D1', 'T9', '新药', 0), ('D2', 'T2', '旧名', 0);
+                  INSERT INTO TRC_Product_RCode_DownLoadTemp (OperationBatch, TypeNo, ProductID, RCode, [Level]) VALUES ('D1', 'T1', 99, '690001', 3), ('D1', 'T9', 99, '690009', 1)");
+            Sql("exec Usp_TransTempDownloadProductInfo 'D1'");
+            Assert.Equal(new[] { "T1 阿莫西林胶囊", "T2 布洛芬", "NDC1 序列化药", "T9 新药" },
+                Rows("SELECT TypeNo, ProductName FROM TRC_Product ORDER BY ID").Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]).ToArray());
+            Assert.Equal(new[] { "690001 1 3", "690002 1 2", "0301 3 1", "690009 4 1" },
+                Rows("SELECT RCode, ProductID, [Level] FROM TRC_Product_RCode ORDER BY ID").Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1] + " " + r[2]).ToArray());
+            Assert.Equal("D2", Rows("SELECT OperationBatch FROM TRC_Product_DownLoadTemp UNION ALL SELECT OperationBatch FROM TRC_Product_RCode_DownLoadTemp").Rows.Cast<DataRow>().Single()[0]);
+        }
+
+        [Fact]
         public void LinksProductsToALineAndMaterials()
         {
             SeedProducts();

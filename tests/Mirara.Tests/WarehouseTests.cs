@@ -28,7 +28,8 @@ namespace Mirara.Tests
                   INSERT INTO TRC_Product_RCode (ID, ProductID, TypeNo, RCode, [Level]) VALUES (1, 1, 'T1', '690001', 1);
                   INSERT INTO TRC_WorkTask (TaskNo, ProductId, TypeNo, BatchNo, Status) VALUES ('W1', '1', 'T1', 'B1', 4);
                   INSERT INTO TRC_TrackCode_Export (JCode, [Level], ParentJCode, TaskNo, RID, AppendCode) VALUES ('BOX1', 2, NULL, 'W1', 2, 'LOG1'), ('S1', 1, 'BOX1', 'W1', 1, NULL), ('S2', 1, 'BOX1', 'W1', 1, NULL);
-                  INSERT INTO Trc_Contact (ContactNo, ContactName, GLN, SGLN) VALUES ('C1', '甲药业', '0690000000001.1', '0690000000001'), ('C2', '乙医药', '0690000000002.1', '0690000000002')");
+                  INSERT INTO Trc_Contact (ContactNo, ContactName, GLN, SGLN) VALUES ('C1', '甲药业', '0690000000001.1', '0690000000001'), ('C2', '乙医药', '0690000000002.1', '0690000000002');
+                  UPDATE Trc_Contact SET Add_Country = '中国', Add_State = '浙江', Add_City = '杭州', Add_Street = '文一路' WHERE ContactNo = 'C2'");
             Sql(@"INSERT INTO Base_User (UserId, Account, RealName) VALUES ('m1', 'li', '李经理');
                   INSERT INTO Base_Department (DepartmentId, FullName, Manager) VALUES ('dep1', '物流部', 'm1');
                   INSERT INTO Base_DataDictionary (DataDictionaryId, Code) VALUES ('d1', 'InvType'), ('d2', 'RecType');
@@ -59,6 +60,7 @@ namespace Mirara.Tests
             grid = Grid("InvNo");
             DataRow flow = bll.GetFlowList("S1", "", ref grid).Rows.Cast<DataRow>().Single();
             Assert.Equal("销售出库", flow["invtypename"]);
+            Assert.Equal("中国浙江杭州文一路", flow["address"]);
 
             Assert.Equal(3, bll.GetInvExportProc("CK1").Rows.Count);
             Assert.Equal("C2", bll.GetInvExportScanData("CK1").Rows[0]["Reciever"]);
@@ -76,6 +78,7 @@ namespace Mirara.Tests
             WebRequest(response);
             bll.ExportAppendCodeForInv("CK1");
             Assert.Contains(">LOG1<", response.ToString());
+            Assert.Contains(">2026-12-10<", response.ToString());
             WebRequest(response = new StringWriter());
             bll.ExportAppendCodeForInv("CK1,CK9");
             Assert.StartsWith("PK", response.ToString());

@@ -86,6 +86,9 @@ namespace Mirara.Tests
             Assert.Equal("BOX2", boxes.Rows.Cast<DataRow>().Single()["JCode"]);
             grid = Grid("JCode");
             Assert.Equal(0, bll.GetTaskPageCodes("", "W1", -1, new DateTime(2027, 1, 1), new DateTime(2027, 1, 2), -1, ref grid).Rows.Count);
+            Sql("UPDATE TRC_TrackCode_Export SET VerNo = '1' WHERE JCode = 'BOX1'");
+            grid = Grid("JCode");
+            Assert.Equal("BOX1", bll.GetTaskPageCodes("", "W1", -1, new DateTime(2026, 12, 1), new DateTime(2026, 12, 31), 1, ref grid).Rows.Cast<DataRow>().Single()["JCode"]);
             grid = Grid("JCode");
             Assert.Equal(new[] { "LOOSE", "LOOSE-1" }, bll.GetSanzhuangCodes("", "W1", ref grid).Rows.Cast<DataRow>().Select(r => r["JCode"]).ToArray());
 
