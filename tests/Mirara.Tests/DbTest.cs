@@ -58,12 +58,16 @@ namespace Mirara.Tests
         /// </summary>
         protected static HttpContext WebRequest(StringWriter response = null)
         {
-            FieldInfo settings = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
-            object own = settings.GetValue(null);
+            object own = ConfigSystem.GetValue(null);
             HttpContext context = HttpContext.Current = new HttpContext(new Request(response ?? new StringWriter()));
-            settings.SetValue(null, own);
+            ConfigSystem.SetValue(null, own);
             return context;
         }
+
+        /// <summary>
+        /// Where ConfigurationManager keeps the settings it has read.
+        /// </summary>
+        private static readonly FieldInfo ConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic);
 
         private static readonly Dictionary<string, string> changed = new Dictionary<string, string>();
 
@@ -73,7 +77,7 @@ namespace Mirara.Tests
         /// </summary>
         protected static void Setting(string key, string value)
         {
-            object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            object system = ConfigSystem.GetValue(null);
             Configuration configuration = (Configuration)system.GetType().GetProperty("Configuration", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(system, null);
             KeyValueConfigurationCollection settings = configuration.AppSettings.Settings;
             if (!changed.ContainsKey(key))
