@@ -254,9 +254,13 @@ namespace SqlServerReplacement
         {
             ReplacementConnection connection = (ReplacementConnection)Connection;
             ReplacementTransaction transaction = CurrentTransaction();
+            // Each parameter under the name SQLite binds, with its value as SQLite stores it.
+            List<KeyValuePair<string, object>> values = parameters.Items.Select(p => new KeyValuePair<string, object>(
+                p.ParameterName.StartsWith("@") ? p.ParameterName : "@" + p.ParameterName, TSql.ToSqlite(p.Value))).ToList();
+            string[] numbers = values.Where(v => IsNumber(v.Value)).Select(v => v.Key).ToArray();
             foreach (string batch in TSql.SplitBatches(CommandText))
             {
-                string sql = TSql.NumericParameters(TSql.Translate(batch), parameters.Items.Where(p => IsNumber(TSql.ToSqlite(p.Value))).Select(p => "@" + p.ParameterName.TrimStart('@')));
+                string sql = TSql.NumericParameters(TSql.Translate(batch), numbers);
                 SqliteCommand command = new SqliteCommand(sql, transaction != null ? transaction.Sqlite.Connection : connection.Inner);
                 ScriptFunction.Use(command.Connection, transaction != null ? transaction.Sqlite : null);
                 if (transaction != null)
@@ -267,10 +271,9 @@ namespace SqlServerReplacement
                         transaction.Wrote();
                     }
                 }
-                foreach (DbParameter parameter in parameters.Items)
+                foreach (KeyValuePair<string, object> value in values)
                 {
-                    string name = parameter.ParameterName.StartsWith("@") ? parameter.ParameterName : "@" + parameter.ParameterName;
-                    command.Parameters.Add(new SqliteParameter(name, TSql.ToSqlite(parameter.Value)));
+                    command.Parameters.Add(new SqliteParameter(value.Key, value.Value));
                 }
                 yield return command;
             }
