@@ -48,21 +48,7 @@ namespace Mirara.Business
                 // restarts at 1.
                 string sql = @"select row_number()over(order by id )as RowNum,JCode,JCode_New from TRC_CheckOrder_Detail where CheckNo=@CheckNo";
                 DataTable dt = Database.FindTableBySql(sql, new DbParameter[] { DbFactory.CreateDbParameter("@CheckNo", CheckNo) });
-                // The timestamp runs down to ten-thousandths of a second, so repeated exports of
-                // the same check order get distinct file names.
-                string title_date = CheckNo + "阿里替换报表_" + DateTime.Now.ToString("yyyyMMddHHmmssffff") + ".xls";
-                string exportPath_serverweb = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "exportFile", "CheckOrderFiles");
-                if (!Directory.Exists(exportPath_serverweb))
-                {
-                    Directory.CreateDirectory(exportPath_serverweb);
-                }
-                // The generated name is checked again because it embeds CheckNo as well as the
-                // timestamp.
-                if (!IsInsideFolder(exportPath_serverweb, title_date))
-                {
-                    throw new ArgumentException("CheckNo");
-                }
-                string path = Path.Combine(exportPath_serverweb, title_date);
+                string path = exportFilesPath + CheckNo + "阿里替换报表Excel文件.xls";
                 IWorkbook workbook = new HSSFWorkbook(); //工作簿对象
                 workbook.CreateSheet();
                 ISheet sheet = workbook.GetSheetAt(0);
@@ -84,19 +70,8 @@ namespace Mirara.Business
                 {
                     workbook.Write(fs);
                 }
-                FileInfo fileInfo;
-                fileInfo = new FileInfo(path);
-                System.Web.HttpContext.Current.Response.Clear();
-                System.Web.HttpContext.Current.Response.ClearContent();
-                System.Web.HttpContext.Current.Response.ClearHeaders();
-                System.Web.HttpContext.Current.Response.ContentType = "application/vnd.ms-excel";
-                System.Web.HttpContext.Current.Response.AddHeader("Content-Disposition", "attachment; filename=" + fileInfo.Name);
-                System.Web.HttpContext.Current.Response.AddHeader("Content-Length", fileInfo.Length.ToString());
-                System.Web.HttpContext.Current.Response.WriteFile(fileInfo.FullName);
-                System.Web.HttpContext.Current.Response.Flush();
-                System.Web.HttpContext.Current.Response.End();
                 StringBuilder sb = new StringBuilder();
-                // Status 2 is written per check order once its sheet has been sent.
+                // Status 2 is written per check order once its sheet has been written.
                 sb.Append("update TRC_CheckOrder set Status=2 where CheckNo=@CheckNo");
                 Database.ExecuteBySql(sb, new DbParameter[] { DbFactory.CreateDbParameter("@CheckNo", CheckNo) });
             }

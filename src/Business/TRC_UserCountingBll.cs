@@ -111,18 +111,27 @@ namespace Mirara.Business
                                              where 1=1 ");//查询主数据
             if (!string.IsNullOrEmpty(UserCode))
             {
-                UserCode = UserCode.Replace("'", "''").Replace(",", "','");
-                UserCode = "'" + UserCode + "'";
-                strSql.Append(@" AND c.usercode in(" + UserCode + ")");
+                string[] userCodes = UserCode.Split(',');
+                List<string> userCodeNames = new List<string>();
+                for (int i = 0; i < userCodes.Length; i++)
+                {
+                    userCodeNames.Add("@UserCode" + i);
+                    dbParameter.Add(DbFactory.CreateDbParameter("@UserCode" + i, userCodes[i]));
+                }
+                strSql.Append(@" AND c.usercode in(" + string.Join(",", userCodeNames) + ")");
             }
             if (!string.IsNullOrEmpty(TaskNo))
             {
-                TaskNo = TaskNo.Replace("'", "''").Replace(",", "','");
-                TaskNo = "'" + TaskNo + "'";
-                strSql.Append(@" AND t.taskno in(" + TaskNo + ")");
+                string[] taskNos = TaskNo.Split(',');
+                List<string> taskNoNames = new List<string>();
+                for (int i = 0; i < taskNos.Length; i++)
+                {
+                    taskNoNames.Add("@TaskNo" + i);
+                    dbParameter.Add(DbFactory.CreateDbParameter("@TaskNo" + i, taskNos[i]));
+                }
+                strSql.Append(@" AND t.taskno in(" + string.Join(",", taskNoNames) + ")");
             }
-            // Only the first table of the returned DataSet is used.
-            return this.Repository().FindDataSetBySql(strSql.ToString()).Tables[0];
+            return this.Repository().FindTableBySql(strSql.ToString(), dbParameter.ToArray());
         }
       
         #region  获取P层数据

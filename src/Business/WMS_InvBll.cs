@@ -495,7 +495,7 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             fileName = Filedata.FileName.Substring(index, Filedata.FileName.Length - index);
 
             string fileNameOriginalNoExtension = fileName.Substring(0, fileName.LastIndexOf('.'));
-            string fileZero = fileNameOriginalNoExtension + "_" + Guid.NewGuid().ToString().Replace("-", "") + ".xml";
+            string fileZero = Path.GetFileName(fileNameOriginalNoExtension) + "_" + Guid.NewGuid().ToString().Replace("-", "") + ".xml";
             string dirLocalTemp = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "L4FileUploadTemp");
             if (!Directory.Exists(dirLocalTemp))
             {

@@ -88,21 +88,19 @@ namespace Mirara.Tests
         {
             SeedCodes();
             Submit("CK1", "[{\"JCode\":\"S1\",\"JCode_New\":\"N1\"}]");
-            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "exportFile", "CheckOrderFiles");
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
             StringWriter response = new StringWriter();
             WebRequest(response);
 
-            Assert.ThrowsAny<Exception>(() => new TRC_CheckOrderBll().ExportReportExcelForALi("CK1"));
+            new TRC_CheckOrderBll().ExportReportExcelForALi("CK1");
 
-            string file = Directory.GetFiles(folder, "CK1阿里替换报表_*.xls").Single();
-            using (FileStream stream = File.OpenRead(file))
+            Assert.Contains("N1", response.ToString());
+            using (FileStream stream = File.OpenRead(AppDomain.CurrentDomain.BaseDirectory + @"\exportFile\taskReportExportExcel\CK1阿里替换报表Excel文件.xls"))
             {
                 NPOI.SS.UserModel.ISheet sheet = new NPOI.HSSF.UserModel.HSSFWorkbook(stream).GetSheetAt(0);
                 Assert.Equal("新追溯码", sheet.GetRow(0).GetCell(2).StringCellValue);
                 Assert.Equal("1|S1|N1", string.Join("|", sheet.GetRow(1).Cells.Select(c => c.StringCellValue)));
             }
-            File.Delete(file);
+            Assert.Equal("2", Rows("SELECT Status FROM TRC_CheckOrder WHERE CheckNo = 'CK1'").Rows[0][0].ToString());
         }
 
         [Fact]
