@@ -26,7 +26,7 @@ namespace Mirara.Business
             List<DbParameter> dbParameter = new List<DbParameter>();
             dbParameter.Add(DbFactory.CreateDbParameter("@typeno", typeno));
             dbParameter.Add(DbFactory.CreateDbParameter("@levelno", level));
-            var entity = this.Database.FindEntityByWhere<TRC_Seed>(" and BatchNo=@typeno and levelno=@levelno", dbParameter.ToArray());
+            var entity = this.Database.FindEntityByWhere<TRC_Seed>(" and CodeType='追溯码' and BatchNo=@typeno and levelno=@levelno", dbParameter.ToArray());
             return entity;
         }
         /// <summary>

@@ -176,13 +176,11 @@ namespace Mirara.Business
                 lp.Add(DBP("StartNo", req.JCode.Trim()));
                 lp.Add(DBP("EndNo", req.JCode.Trim()));
             }
-            // This reuses the @StartNo and @EndNo names used for JCode, so giving both JCode and
-            // ParentJCode adds those parameters twice to the same command.
             if (!string.IsNullOrEmpty(req.ParentJCode.Trim()))
             {
-                strSql.Append(" And (l.StartNo=@StartNo or l.EndNo=@EndNo) ");
-                lp.Add(DBP("StartNo", req.ParentJCode.Trim()));
-                lp.Add(DBP("EndNo", req.ParentJCode.Trim()));
+                strSql.Append(" And (l.StartNo=@ParentStartNo or l.EndNo=@ParentEndNo) ");
+                lp.Add(DBP("ParentStartNo", req.ParentJCode.Trim()));
+                lp.Add(DBP("ParentEndNo", req.ParentJCode.Trim()));
             }
             strSql.Append(" And l.AddOn>=@BeginOn ");
             lp.Add(DBP("BeginOn", req.BeginTime));

@@ -258,6 +258,12 @@ namespace SqlServerReplacement
             List<KeyValuePair<string, object>> values = parameters.Items.Select(p => new KeyValuePair<string, object>(
                 p.ParameterName.StartsWith("@") ? p.ParameterName : "@" + p.ParameterName, TSql.ToSqlite(p.Value))).ToList();
             string[] numbers = values.Where(v => IsNumber(v.Value)).Select(v => v.Key).ToArray();
+            // As on SQL Server, a command declares each variable name once.
+            string twice = values.GroupBy(v => v.Key, StringComparer.OrdinalIgnoreCase).Where(g => g.Count() > 1).Select(g => g.Key).FirstOrDefault();
+            if (twice != null)
+            {
+                throw new SqliteException("The variable name '" + twice + "' has already been declared.");
+            }
             foreach (string batch in TSql.SplitBatches(CommandText))
             {
                 string sql = TSql.NumericParameters(TSql.Translate(batch), numbers);
