@@ -272,7 +272,7 @@ namespace Mirara.Business
                 strSql.Append(" AND TaskNo = @MergerTaskNo");
                 parameter.Add(DbFactory.CreateDbParameter("@MergerTaskNo", MergerTaskNo));
                 // Index 0 throws if the merged task does not exist or is flagged deleted. The
-                // catch then rolls back and nothing changes.
+                // catch then rolls back, nothing changes, and the error goes to the caller.
                 List<TRC_WorkTask> modelTaskMerger = this.Database.FindListBySql<TRC_WorkTask>(strSql.ToString(), parameter.ToArray());
                 int? MergerFinishCount = modelTaskMerger[0].FinishCount;
                 //把合并的数据加到另一个任务去
@@ -291,6 +291,7 @@ namespace Mirara.Business
             catch (Exception)
             {
                 idatabase.Rollback();
+                throw;
             }
 
         }
@@ -305,13 +306,14 @@ namespace Mirara.Business
             try
             {
                 // Status 3 is the status this method moves a task back to. Errors are rolled back
-                // and swallowed, so the caller is not told if it failed.
+                // and passed on to the caller.
                 ChangeWorkTaskStatus(TaskNo, "3", idatabase, isOpenTrans);
                 idatabase.Commit();
             }
             catch (Exception)
             {
                 idatabase.Rollback();
+                throw;
             }
         }
         /// <summary>
@@ -410,9 +412,9 @@ namespace Mirara.Business
             {
 
                 batchElem.SetAttribute("TaskNo", task.TaskNo);
-                productElem.SetAttribute("productName", "product.ProductName");
-                productElem.SetAttribute("productID", "product.ID.ToString()");
-                productElem.SetAttribute("productNo", "product.ProductNo");
+                productElem.SetAttribute("productName", product.ProductName);
+                productElem.SetAttribute("productID", product.ID.ToString());
+                productElem.SetAttribute("productNo", product.ProductNo);
                 productElem.SetAttribute("TaskCount", task.TaskCount.ToString());
                 productElem.SetAttribute("ProductOn", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
                 productElem.SetAttribute("OverdueDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
@@ -466,10 +468,8 @@ namespace Mirara.Business
                             batchElem.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
                             batchElem.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
                             batchElem.SetAttribute("workshop", task.WorkGroup);
-                            // On later files, lineName and lineManager get these fixed values
-                            // instead of the LineName and LineNo arguments.
-                            batchElem.SetAttribute("lineName", "lineName");
-                            batchElem.SetAttribute("lineManager", "");
+                            batchElem.SetAttribute("lineName", LineName);
+                            batchElem.SetAttribute("lineManager", LineNo);
                             batchElem.SetAttribute("TaskNo", task.TaskNo);
                             fileNumber++;
                         }
@@ -566,8 +566,7 @@ namespace Mirara.Business
             // 95.
             model.FinishCount = model.FinishCount - FinishCount;
             #region 操作
-            // This update is not passed the transaction opened above.
-            int result = idatabase.Update(model);
+            int result = idatabase.Update(model, isOpenTrans);
             #endregion
             #endregion
 
@@ -672,6 +671,7 @@ namespace Mirara.Business
                                   where    TaskNo = @MergerTaskNo ");
                 parameter.Add(DbFactory.CreateDbParameter("@MergerTaskNo", TaskNo));
                 List<TRC_WorkTask> model = this.Database.FindListBySql<TRC_WorkTask>(strSql.ToString(), parameter.ToArray());
+                idatabase.Commit();
                 return model;
                 #endregion
                 #endregion
@@ -680,6 +680,7 @@ namespace Mirara.Business
             {
                 // null is returned on error, so callers must check for it as well as for the row
                 // count.
+                idatabase.Rollback();
                 return null;
             }
         }
@@ -950,8 +951,7 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
                         Desc = "工单号" + findTask.ProductOdd + "的任务已开始生产，无法更新";
                         //有任务开始生产
                         Base_SysLogBll.Instance.WriteLog(workTask.TaskNo, OperationType.other, "-1", Desc, "", true);
-                        // This return exits without commit or rollback of the transaction opened
-                        // above.
+                        idatabase.Rollback();
                         return new JsonMessage { Success = false, Code = "-1", Message = Desc };
                     }
                     else

@@ -769,11 +769,10 @@ namespace Mirara.Business
 
                 dbcontext.Commit();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // The exception is swallowed after the rollback, so callers cannot tell a failed
-                // merge from a successful one.
                 dbcontext.Rollback();
+                throw;
             }
         }
 
@@ -812,10 +811,10 @@ namespace Mirara.Business
                 dbcontext.Commit();
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                // Errors are swallowed after the rollback.
                 dbcontext.Rollback();
+                throw;
             }
         }
 
@@ -845,7 +844,7 @@ namespace Mirara.Business
                 parameter.Add(DbFactory.CreateDbParameter("@Jcode1", leftJcode));
                 parameter.Add(DbFactory.CreateDbParameter("@Jcode2", rightJcode));
                 // The task's current status is passed so the procedure can act on it. An unknown
-                // TaskNo throws here and returns the default "替换成功" text.
+                // TaskNo throws here.
                 parameter.Add(DbFactory.CreateDbParameter("@TaskStatus", model.Status));
                 parameter.Add(DbFactory.CreateDbParameter("@operator", ManageProvider.Provider.Current().UserId));
                 DataTable dt = base.Database.FindTableBySql("exec usp_DataFix_PackCodeReplace_1 @Jcode1,@Jcode2,@TaskStatus,@operator", parameter.ToArray());
@@ -861,7 +860,7 @@ namespace Mirara.Business
             catch (Exception ex)
             {
                 // The procedure's message is returned instead of being rethrown.
-                return result;
+                return ex.Message;
             }
         }
 

@@ -126,6 +126,9 @@ namespace Mirara.Tests
 
             System.Data.Common.DbTransaction transaction;
             bll.TaskFinishCount("W1", 1, out transaction);
+            transaction.Rollback();
+            Assert.Equal(21, bll.GetWorkTaskByTaskNo("W1").FinishCount);
+            bll.TaskFinishCount("W1", 1, out transaction);
             transaction.Commit();
             Assert.Equal(20, bll.GetWorkTaskByTaskNo("W1").FinishCount);
         }

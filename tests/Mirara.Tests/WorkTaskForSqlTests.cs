@@ -137,6 +137,7 @@ namespace Mirara.Tests
             bll.BackTaskAction("W1");
             Assert.Equal(3, Task("W1").Status);
             Assert.Equal(0, Task("W1").FinishCount);
+            Assert.ThrowsAny<Exception>(() => bll.BackTaskAction("W9"));
 
             Assert.Equal(1, bll.ChangeWorkTaskStute("W1", "3", "暂停说明"));
             bll.ChangeWorkTaskStuteNew("W1", "5");
@@ -152,6 +153,7 @@ namespace Mirara.Tests
             Assert.Equal(5, Task("W1").FinishCount);
             Assert.Equal(1, Task("W2").FlagDelete);
             Assert.Equal(2, Rows("SELECT * FROM TRC_TrackCode_Export WHERE TaskNo = 'W1'").Rows.Count);
+            Assert.ThrowsAny<Exception>(() => bll.MergerJcode(Task("W1").ID.ToString(), "999", out merge));
 
             Assert.Equal(1, bll.DeleteTask("W3"));
             Assert.Null(Task("W3"));
@@ -170,6 +172,7 @@ namespace Mirara.Tests
             Assert.Equal(2, Rows("SELECT * FROM TRC_TrackCode_Export WHERE ParentJCode = 'BOX9'").Rows.Count);
             Assert.Equal("原码不存在", bll.ReplaceJcode("W1", "P001", "BOX1", "BOX8"));
             Assert.Equal("新码已使用", bll.ReplaceJcode("W1", "P001", "BOX1-1", "BOX1-2"));
+            Assert.NotEqual("替换成功", bll.ReplaceJcode("W9", "P001", "BOX1-1", "BOX1-3"));
 
             Assert.Equal("2", bll.RelieveJcode("BOX9", "1"));
             Assert.Equal(0, Rows("SELECT * FROM TRC_TrackCode_Export WHERE ParentJCode IS NOT NULL").Rows.Count);

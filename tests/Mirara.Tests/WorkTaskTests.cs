@@ -132,8 +132,12 @@ namespace Mirara.Tests
             bll.MergerJcode("W1", "W2");
             Assert.Equal(130, Task("W1").FinishCount);
             Assert.Null(Task("W2"));
+            Assert.ThrowsAny<Exception>(() => bll.MergerJcode("W1", "W2"));
 
             System.Data.Common.DbTransaction transaction;
+            bll.TaskFinishCount("W1", 5, out transaction);
+            transaction.Rollback();
+            Assert.Equal(130, Task("W1").FinishCount);
             bll.TaskFinishCount("W1", 5, out transaction);
             transaction.Commit();
             Assert.Equal(125, Task("W1").FinishCount);
@@ -204,6 +208,9 @@ namespace Mirara.Tests
             Assert.Equal(10, first.Descendants("Code").Count());
             Assert.Equal("B-W1", first.Descendants("Batch").Single().Attribute("batchNo").Value);
             Assert.Equal("2", first.Descendants("Code").Last().Attribute("batchNum").Value);
+            Assert.Equal("阿莫西林", first.Descendants("Relation").Single().Attribute("productName").Value);
+            XElement second = XDocument.Load(File.OpenRead(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "exportFile\\", names[1]))).Descendants("Batch").Single();
+            Assert.Equal("一线:L1", second.Attribute("lineName").Value + ":" + second.Attribute("lineManager").Value);
             Assert.Equal(6, Task("W1").Status);
         }
 
