@@ -74,7 +74,7 @@ namespace Mirara.Business
                 msg = "任务【" + TaskInfo.TaskNo + "】对应的产品不存在";
                 return 0;
             }
-            TRC_PackSpec PackSpec = trcpackspec.GetPackSpecList(TaskInfo.PackSpecNo)[0];
+            TRC_PackSpec PackSpec = trcpackspec.GetPackSpecList(TaskInfo.PackSpecNo).FirstOrDefault();
             if (PackSpec == null)
             {
                 msg = "该任务【" + TaskInfo.TaskNo + "】下的包装不存在，不能导出关联关系";
@@ -398,9 +398,8 @@ namespace Mirara.Business
 
                         if (isHaoHiUDI)//加一个UDI码属性
                         {
-                            // Unlike the main loop, this assumes every mixed code has an
-                            // AppendCode.
-                            string[] arryAppendCode = GetExit_Track.AppendCode.Split('|');
+                            // A mixed code without an AppendCode gets empty values.
+                            string[] arryAppendCode = (GetExit_Track.AppendCode ?? "").Split('|');
                             xmlSellPackage.SetAttribute("traceCode", arryAppendCode[0]);
                             xmlSellPackage.SetAttribute("RFIDcode", arryAppendCode.Length > 1 ? arryAppendCode[1] : "");
                         }
@@ -485,14 +484,16 @@ namespace Mirara.Business
             try
             {
                 // The status change to 6 (exported) and the log entry are committed together. If
-                // either fails, both are rolled back, but the method still reports success.
+                // either fails, both are rolled back and the method reports the error.
                 ChangeWorkTaskStute(TaskInfo.TaskNo, "6", db, trans); //6：导出
                 taskLog.AddWorkTaskLog(TaskInfo.TaskNo, lang.TRC_WorkTaskForSqlBll_状态, lang.TRC_WorkTaskForSqlBll_导出任务, trans, "");
                 db.Commit();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
                 db.Rollback();
+                msg = ex.Message;
+                return 0;
             }
             finally
             {

@@ -345,7 +345,7 @@ namespace Mirara.Business
                         element55.SetAttribute("curCode", code.JCode);
                         if (isFormatFileName)
                         {
-                            string[] arrayCode = code.AppendCode.Split('|');
+                            string[] arrayCode = (code.AppendCode ?? "").Split('|');
                             element55.SetAttribute("traceCode", arrayCode[0]);
                             element55.SetAttribute("RFIDcode", arrayCode.Length > 1 ? arrayCode[1] : "");
                         }
@@ -419,7 +419,7 @@ namespace Mirara.Business
 
             var valQUEUE = Database;
             // The status change to "6" and the log entry commit together or not at all. Any error
-            // is rolled back and swallowed.
+            // is rolled back and returned.
             var dbtran = valQUEUE.BeginTrans();
             try
             {
@@ -428,16 +428,17 @@ namespace Mirara.Business
                 taskLog.AddWorkTaskLog(task.TaskNo, lang.TRC_WorkTaskForSqlBll_状态, lang.TRC_WorkTaskForSqlBll_导出任务, dbtran, "");
                 valQUEUE.Commit();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 valQUEUE.Rollback();
+                msg = ex.Message;
+                return 0;
             }
             finally
             {
                
                 // These exports run in finally, so they run whether or not the status update
-                // succeeded. Their messages and file lists are discarded. The method returns 1 in
-                // either case.
+                // succeeded. Their messages and file lists are discarded.
                 string _IsRalationFileToWMS = ConfigHelper.AppSettings("IsRalationFileToWMS");
                 if (!string.IsNullOrEmpty(_IsRalationFileToWMS) && Boolean.Parse(_IsRalationFileToWMS))
                 {

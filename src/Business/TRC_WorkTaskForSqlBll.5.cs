@@ -419,17 +419,18 @@ namespace Mirara.Business
             IDatabase db = this.Database;
             DbTransaction trans = db.BeginTrans();
             // Status "6" and its log entry are committed together. A failure there is rolled back
-            // without being reported, so the method still returns 1 with the success message after
-            // the files are written.
+            // and its message returned with 0, after the files are written.
             try
             {
                 this.ChangeWorkTaskStute(taskinfo.TaskNo, "6", db, trans);
                 taskLog.AddWorkTaskLog(taskinfo.TaskNo, Mirara.Resource.Areas.AreaWorkTaskForSql.lang.TRC_WorkTaskForSqlBll_状态, Mirara.Resource.Areas.AreaWorkTaskForSql.lang.TRC_WorkTaskForSqlBll_导出任务, trans, "");
                 db.Commit();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 db.Rollback();
+                msg = ex.Message;
+                return 0;
             }
             msg = string.Format(Mirara.Resource.Areas.AreaWorkTaskForSql.lang.TRC_WorkTaskForSqlBll_任务导出成功, TaskNumber);
             return 1;
@@ -761,17 +762,18 @@ namespace Mirara.Business
             files = fileString;
             IDatabase db = this.Database;
             DbTransaction trans = db.BeginTrans();
-            // As in ExportALL, a rollback here is not reported and the method still returns
-            // success.
+            // As in ExportALL, a rollback here is reported with 0.
             try
             {
                 this.ChangeWorkTaskStute(taskinfo.TaskNo, "6", db, trans);
                 taskLog.AddWorkTaskLog(taskinfo.TaskNo, Mirara.Resource.Areas.AreaWorkTaskForSql.lang.TRC_WorkTaskForSqlBll_状态, Mirara.Resource.Areas.AreaWorkTaskForSql.lang.TRC_WorkTaskForSqlBll_导出任务, trans, "");
                 db.Commit();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 db.Rollback();
+                msg = ex.Message;
+                return 0;
             }
             msg = string.Format(Mirara.Resource.Areas.AreaWorkTaskForSql.lang.TRC_WorkTaskForSqlBll_任务导出成功, TaskNumber);
             return 1;

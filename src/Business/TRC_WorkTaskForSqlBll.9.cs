@@ -643,6 +643,7 @@ namespace Mirara.Business
                 catch (Exception)
                 {
                     db.Rollback();
+                    throw;
                 }
             }
             catch (Exception ex)

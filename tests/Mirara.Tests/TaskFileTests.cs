@@ -64,15 +64,20 @@ namespace Mirara.Tests
             Assert.Equal("BOX2", batches[1].Elements("Code").Single().Attribute("parentCode").Value);
             Assert.Equal(6, new TRC_WorkTaskForSqlBll().GetWorkTaskByTaskNo("W1").Status);
 
+            Setting("CustomizeRelationFormat", "HaoHaiUDI");
             Assert.True(new TRC_WorkTaskForSqlBll().Export("W1", output, "一线", "BOX2", out msg, out files) == 1, msg);
-            Assert.Equal(12, Xml(Path.Combine(output, files)).Descendants("Code").Count());
+            Assert.Equal(12, Xml(Path.Combine(output, files)).Descendants("Code").Count(c => c.Attribute("traceCode").Value == ""));
             Assert.Equal(0, new TRC_WorkTaskForSqlBll().Export("W9", output, "一线", "", out msg, out files));
+            Sql("UPDATE TRC_WorkTask SET PackSpecNo = 'PS9' WHERE TaskNo = 'W1'");
+            Assert.Equal(0, new TRC_WorkTaskForSqlBll().Export("W1", output, "一线", "", out msg, out files));
+            Assert.Contains("包装不存在", msg);
         }
 
         [Fact]
         public void ExportForBriletroYinNiWritesRelationFiles()
         {
             SeedExport();
+            Setting("CustomizeRelationFormat", "HaoHaiUDI");
             string msg, files;
 
             Assert.True(new TRC_WorkTaskForSqlBll().ExportForBriletroYinNi("W1", output, "一线", out msg, out files) == 1, msg);
