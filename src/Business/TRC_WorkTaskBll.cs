@@ -841,6 +841,7 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
             filelength = (int)fs.Length; //获得文件长度   
             Byte[] image = new Byte[filelength]; //建立一个字节数组   
             fs.Read(image, 0, filelength); //按字节流读取
+            fs.Close();
             byte[] gzBase64 = Compress(image);
             Convert = System.Convert.ToBase64String(gzBase64);//将 8 位无符号整数数组的子集转换为它的等效字符串表示形式，该形式的底为 64。   
             return Convert;

@@ -21,8 +21,7 @@ namespace Mirara.Business
     {
         public int ExportTaskForPesticide(string TaskNo ,string filePath, out  string msg )
         {
-            // Not found leaves workTask null, and the message lines below would then throw on
-            // workTask.TaskNo.
+            // Not found gives an empty task, whose product is then not found either.
             var workTask = this.Repository().FindEntity("TaskNo", TaskNo);
             var product = this.Database.FindEntity<TRC_Product>("TypeNo", workTask.TypeNo);
                     #region 校验
@@ -156,7 +155,7 @@ namespace Mirara.Business
         public List<Mirara.ServerforDN.E9_TrcModule.TRC_TrackCode> TrackCode_Export_Mixed(string TaskNo)
         {
             IDatabase db = this.Database;
-            // This transaction is opened but nothing here commits or rolls it back.
+            // This transaction is opened here and ended once the codes are read.
             DbTransaction isOpenTran = db.BeginTrans();
 
             DataTable dt = new DataTable();
@@ -179,6 +178,7 @@ namespace Mirara.Business
             {
 
             }
+            db.Commit();
             return list;
         }
 

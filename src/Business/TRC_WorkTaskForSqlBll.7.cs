@@ -135,7 +135,7 @@ namespace Mirara.Business {
                     var tprModel=tprBll.GetRCodesByRCode(rCodeElements.First().Value);
                     // Resource codes from the coding system are merged into the cache by key. The
                     // first entry seen for a key is kept.
-                    if (tprModel==null&&tprModel.Count==0)
+                    if (tprModel==null||tprModel.Count==0)
                     {
                         throw new Exception($"没有从赋码系统提取到{rCodeElements.First().Value}对应的资源码信息，请到系统中维护，否则后续执行数据会缺失");
                     }
@@ -443,7 +443,7 @@ namespace Mirara.Business {
                 row["RCode"] = tc.RCode;
 
                 // The row is linked to the cached resource code entry with the same RCode.
-                row["RID"] = dicRCodes.Values.First(k => k.RCode == tc.RCode)?.ID;
+                row["RID"] = (object)dicRCodes.Values.FirstOrDefault(k => k.RCode == tc.RCode)?.ID ?? DBNull.Value;
                 row["FlagDelete"] = 0;
                 //序列号，从JCode中截取得到，如果Jcode中包含ssc需要截取第一位
 
@@ -533,6 +533,10 @@ namespace Mirara.Business {
                 tx.Rollback();
 
                 throw e;
+            }
+            finally
+            {
+                conn.Dispose();
             }
             
             // An empty table still commits the empty transaction and returns 0.
@@ -772,6 +776,7 @@ namespace Mirara.Business {
             int pFileLength = (int)pFileStream.Length; //获取下载文件的大小 
             byte[] pReadByte = new byte[pFileLength]; //创建一个临时byte数组 
             pFileStream.Read(pReadByte, 0, pFileLength); //将下载文件写入到临时byte数组 
+            pFileStream.Close();
             byte[] GzR = Compress(pReadByte);
             Gzbase64 = System.Convert.ToBase64String(GzR);
             return Gzbase64;

@@ -267,6 +267,9 @@ namespace Mirara.Tests
             {
                 Assert.Equal("追溯码", reader.ReadToEnd());
             }
+            File.WriteAllText(path, "");
+            new TRC_WorkTaskForSqlBll().ConvertGzBase(path);
+            File.WriteAllText(path, "");
         }
     }
 }
