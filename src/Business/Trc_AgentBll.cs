@@ -137,7 +137,7 @@ namespace Mirara.Business
 
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    if (arr[i] != "" && arr[i].Split(',').Length!=0)
+                    if (arr[i] != "" && arr[i].Split(',').Length > 2)
                     {
                         mess = arr[i] + "----" + i.ToString();
 
@@ -177,13 +177,15 @@ namespace Mirara.Business
                 }
 
 
-                db.Insert(list);
+                db.Insert(list, tran);
+                db.Commit();
 
 
                 return (string.Format("文件总数：{0},成功上传：{1},重复上传：{2}",  count_zs.ToString(), count_cg.ToString(), count_xc.ToString()));
             }
             catch (Exception e)
             {
+                db.Rollback();
                 sr.Close();
                 return "False";
             }

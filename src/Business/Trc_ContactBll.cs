@@ -46,8 +46,8 @@ namespace Mirara.Business
 	                                ContactNo,
                                     FullName,
 	                                ContactName,                                    
-                                    SGLN,
                                     GLN,
+                                    SGLN,
                                     Add_State,
                                     Add_City,
                                     Add_Street,
@@ -246,12 +246,10 @@ namespace Mirara.Business
 
                 for (int i = 0; i < ss.Length; i++)
                 {
-                    if (ss[i] != "" && ss[i].Split(',').Length > 0)
+                    if (ss[i] != "" && ss[i].Split(',').Length > 2)
                     {
                         fullName = ss[i].Split(',')[0].Replace("\r", "").Replace("\n", "");
-                        // A line with fewer than three commas-separated fields throws, and the
-                        // whole import returns "False". Rows already inserted stay in the table,
-                        // because there is no transaction.
+                        // A line with fewer than three commas-separated fields is skipped.
                         contactName = ss[i].Split(',')[1].Replace("\r", "").Replace("\n", "");
                         ContactNo = ss[i].Split(',')[2].Replace("\r", "").Replace("\n", "");
 
@@ -332,11 +330,10 @@ namespace Mirara.Business
                 }
                 else ListAdd.Add(contact);
             }
-            this.Repository().Update(ListEdit);
+            int Ucount = this.Repository().Update(ListEdit);
             int Icount = this.Repository().Insert(ListAdd);
-            // Success is judged only by the insert count. A file that only updates existing
-            // contacts reports "导入失败".
-            return Icount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, ListAdd.Count, ListEdit.Count) : "导入失败";
+            // Success is judged by the rows inserted and updated together.
+            return Icount + Ucount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, ListAdd.Count, ListEdit.Count) : "导入失败";
         }
         #endregion
 

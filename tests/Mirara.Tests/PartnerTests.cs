@@ -39,6 +39,7 @@ namespace Mirara.Tests
             string columns, name;
             bll.GetExcellTemperature(out data, out detail, out columns, out name);
             Assert.Equal(columns.Split('|').Length, data.Columns.Count);
+            Assert.Equal("GLN|SGLN", data.Columns[3].ColumnName + "|" + data.Columns[4].ColumnName);
             Assert.Equal("2027-12-31", data.Rows[0]["LicenseExp"]);
 
             IWorkbook book = new NPOI.HSSF.UserModel.HSSFWorkbook();
@@ -55,10 +56,11 @@ namespace Mirara.Tests
             Assert.Equal("导入成功，总数量：2，导入新增：1，导入更新：1", bll.ImportExcelContact(file));
             Assert.Equal("杭州", bll.GetFormList("C3").Rows[0]["Add_City"]);
             Assert.Equal("甲药业新名", bll.GetFormList("C1").Rows[0]["FullName"]);
+            Assert.Equal("导入成功，总数量：2，导入新增：0，导入更新：2", bll.ImportExcelContact(file));
 
             string text = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agents.txt");
-            File.WriteAllText(text, "丁公司全称,丁公司,C4\r\n甲全称,甲,C1\r\n", Encoding.UTF8);
-            Assert.Equal("文件总数：2,成功上传：1,重复上传：1", bll.ExpTextAgent(text));
+            File.WriteAllText(text, "丁公司全称,丁公司,C4\r\n\r\n甲全称,甲,C1\r\n", Encoding.UTF8);
+            Assert.Equal("文件总数：3,成功上传：1,重复上传：1", bll.ExpTextAgent(text));
             Assert.Equal(10, bll.Repository().FindEntity("C4").Category);
 
             Assert.Equal(3, bll.Group("BOX1", "S2,S3"));
@@ -89,8 +91,8 @@ namespace Mirara.Tests
             Assert.Null(bll.GetAgnetInfo("A9").AgnetNo);
 
             string text = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "agent-list.txt");
-            File.WriteAllText(text, "西南代理,备注,A2\r\n华北代理,,A3\r\n", Encoding.UTF8);
-            Assert.Equal("文件总数：2,成功上传：2,重复上传：0", bll.ExpTextAgent(text, "E1"));
+            File.WriteAllText(text, "西南代理,备注,A2\r\n\r\n华北代理,,A3\r\n", Encoding.UTF8);
+            Assert.Equal("文件总数：3,成功上传：2,重复上传：0", bll.ExpTextAgent(text, "E1"));
             Assert.Equal("备注", bll.GetAgnetInfo("A2").Memo);
         }
 
