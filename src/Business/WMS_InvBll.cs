@@ -76,7 +76,7 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             }
             else
             {
-                Common.BatDownload(OutNoArr, VirtualPath, "明细码报表Bat" + DateTime.Now.ToString("yyyyMMddHHmmss"), "{0}明细码报表Excel文件.xls");
+                Common.BatDownload(OutNoArr, VirtualPath, "明细码报表Bat" + DateTime.Now.ToString("yyyyMMddHHmmss"), "{0}-出库明细码Excel文件.xls");
             }
         }
 
@@ -682,33 +682,44 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             {
                 invDetail.ProductNo = product.TypeNo;
             }
-            this.Database.Insert(invDetail);
-
-            // 获取刚插入出库单明细的Id
-            var sqlQueryInvDetailId = this.Database.FindTableBySql("Select ID From WMS_InvDetail WITH(nolock) where InvNo='" + invEntity.InvNo + "' AND ProductNo='" + EscapeSql(product.TypeNo) + "'");
-            int invDetailId = 0;
-            if (sqlQueryInvDetailId != null && sqlQueryInvDetailId.Rows.Count > 0)
+            // The detail, its code objects and the order header are written in one transaction.
+            DbTransaction isOpenTrans = this.Database.BeginTrans();
+            try
             {
-                invDetailId = Convert.ToInt32(sqlQueryInvDetailId.Rows[0][0]);
-            }
+                this.Database.Insert(invDetail, isOpenTrans);
 
-            #region 采用批量插入WMS_InvDetailObj
-            // 批量插入出库单物流码对象
-            StringBuilder strSB = new StringBuilder();
-            String strSQL;
-            foreach (XElement e in txPickedItems.Descendants(nss + "Serial"))
+                // 获取刚插入出库单明细的Id
+                var sqlQueryInvDetailId = this.Database.FindTableBySql("Select ID From WMS_InvDetail WITH(nolock) where InvNo='" + invEntity.InvNo + "' AND ISNULL(ProductNo,'')='" + EscapeSql(invDetail.ProductNo ?? "") + "'");
+                int invDetailId = 0;
+                if (sqlQueryInvDetailId != null && sqlQueryInvDetailId.Rows.Count > 0)
+                {
+                    invDetailId = Convert.ToInt32(sqlQueryInvDetailId.Rows[0][0]);
+                }
+
+                #region 采用批量插入WMS_InvDetailObj
+                // 批量插入出库单物流码对象
+                StringBuilder strSB = new StringBuilder();
+                String strSQL;
+                foreach (XElement e in txPickedItems.Descendants(nss + "Serial"))
+                {
+                    //新增出库物流码追溯对象
+                    string serial = EscapeSql(e.Value);
+                    strSQL = string.Format(@"INSERT INTO WMS_InvDetailObj (InvDetailID, InvNo, JCode, ParentJCode, [Level], AddOn) VALUES( {0},'{1}','{2}',(SELECT ParentJCode FROM TRC_TrackCode_Export WITH(nolock) WHERE JCode='{3}'),(SELECT LEVEL FROM TRC_TrackCode_Export WITH(nolock) WHERE JCode='{4}'),'{5}' );",
+                        invDetailId, invEntity.InvNo, serial, serial, serial, invEntity.AddOn.Value.ToString("yyyy-MM-dd HH:mm:ss"));
+                    strSB.AppendLine(strSQL);
+                }
+
+                this.Database.ExecuteBySql(strSB, isOpenTrans);
+                #endregion
+
+                this.Database.Insert(invEntity, isOpenTrans);
+                this.Database.Commit();
+            }
+            catch (Exception)
             {
-                //新增出库物流码追溯对象
-                string serial = EscapeSql(e.Value);
-                strSQL = string.Format(@"INSERT INTO WMS_InvDetailObj (InvDetailID, InvNo, JCode, ParentJCode, [Level], AddOn) VALUES( {0},'{1}','{2}',(SELECT ParentJCode FROM TRC_TrackCode_Export WITH(nolock) WHERE JCode='{3}'),(SELECT LEVEL FROM TRC_TrackCode_Export WITH(nolock) WHERE JCode='{4}'),'{5}' );",
-                    invDetailId, invEntity.InvNo, serial, serial, serial, invEntity.AddOn.Value.ToString("yyyy-MM-dd HH:mm:ss"));
-                strSB.AppendLine(strSQL);
+                this.Database.Rollback();
+                throw;
             }
-
-            this.Database.ExecuteBySql(strSB);
-            #endregion
-
-            this.Database.Insert(invEntity);
             //记录日志
             this.WriteLog("", OperationType.Upload, "1", "Shipping文件导入自动生成出库单  出库单号：" + invEntity.InvNo);
             return invEntity.InvNo;

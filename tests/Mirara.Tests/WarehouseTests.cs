@@ -117,6 +117,12 @@ namespace Mirara.Tests
             Assert.Equal("C2", shipped.Reciever);
             Assert.Equal("BOX1:2", string.Join("|", Rows("SELECT JCode, [Level] FROM WMS_InvDetailObj WHERE InvNo = '" + shipped.InvNo + "' AND ParentJCode IS NULL").Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1])));
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "L4FileUploadTemp", stored)));
+
+            shipping.Descendants(c + "PackagingItemCode").Single().Value = "699999";
+            shipping.Descendants(c + "TransactionIdentifier").Single().Value = "PO-8";
+            answer = bll.ImportShippingFile(new UploadedFile("ship8.xml", Encoding.UTF8.GetBytes(shipping.ToString())));
+            bll.SubmitUploadShippingFile(new List<L4FileObject> { new L4FileObject { FileName = "ship8.xml", FileName2 = Newtonsoft.Json.Linq.JObject.Parse(answer)["rows"][0]["FileName2"].ToString() } });
+            Assert.Equal(2, Rows("SELECT * FROM WMS_InvDetailObj o JOIN WMS_InvDetail d ON d.ID = o.InvDetailID JOIN WMS_Inv i ON i.InvNo = d.InvNo WHERE i.PO = 'PO-8'").Rows.Count);
         }
 
         [Fact]
