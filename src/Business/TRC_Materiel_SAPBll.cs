@@ -69,8 +69,7 @@ namespace Mirara.Business
                     int recordCount = Wdatabase.FindCount<TRC_MaterielProduct>(" and MaterielID = '" + EscapeSql(MaterielID) + "' and ProductID = '" + EscapeSql(arrayObjectId[0]) + "'");
                     if (recordCount > 0)
                     {
-                        // This return happens without Commit or Rollback, so the transaction
-                        // opened above stays open.
+                        Wdatabase.Rollback();
                         return 0;
                     }
                 }

@@ -61,14 +61,17 @@ namespace Mirara.Business
             data.TableName = "TRC_Product";
 
             strSql = new StringBuilder();
-            // The SnSource labels are the reverse of the mapping used by ImportExcelContact, so an
-            // exported file can be imported again.
+            // The IdentityType and SnSource labels are the reverse of the mapping used by
+            // ImportExcelContact, so an exported file can be imported again.
             strSql = strSql.Append(@"SELECT
                                         TypeNo,
                                         RCode,
                                         Version,
                                         [Level],
-                                        IdentityType,
+                                         CASE IdentityType
+                                        WHEN 0 THEN 'GTIN'
+                                        WHEN 1 THEN 'NTIN'
+                                        ELSE CONVERT(VARCHAR(10), IdentityType) END,
                                         PackingType,
                                         Filter,
                                          CASE SnSource
@@ -419,7 +422,7 @@ namespace Mirara.Business
                                     OR p.productname LIKE @keyword
                                     or  p.typeno like @keyword
                                     or  p.sourcecode like @keyword)");
-                parameter.Add(DbFactory.CreateDbParameter("@keyword", "%" + keyword.Replace("'", "''") + "%"));
+                parameter.Add(DbFactory.CreateDbParameter("@keyword", "%" + keyword + "%"));
             }
             if (!string.IsNullOrEmpty(ContactNo))
             {
@@ -1063,6 +1066,10 @@ END";
             {
                 throw e;
             }
+            finally
+            {
+                conn.Dispose();
+            }
             // Returns the number of rows supplied. The number deleted is not counted.
             return dt.Rows.Count;
         }
@@ -1157,6 +1164,10 @@ END";
             {
                 throw e;
             }
+            finally
+            {
+                conn.Dispose();
+            }
             return prodTypenos.Count;
         }
 
@@ -1239,6 +1250,10 @@ END";
             catch (System.Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                conn.Dispose();
             }
             return dt.Rows.Count;
         }

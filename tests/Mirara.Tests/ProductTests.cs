@@ -105,6 +105,7 @@ namespace Mirara.Tests
         public void ExportsAndImportsSerializedProductsAndCustomerMasterData()
         {
             SeedProducts();
+            Sql("UPDATE TRC_Product_RCode SET IdentityType = 0");
             TRC_ProductBll bll = new TRC_ProductBll();
             DataTable data, detail;
             string columns, name;
@@ -113,6 +114,7 @@ namespace Mirara.Tests
             Assert.Equal("序列化药", data.Rows.Cast<DataRow>().Single()["ProductName"]);
             Assert.Equal("启用", data.Rows[0][13]);
             Assert.Equal("0301", detail.Rows.Cast<DataRow>().Single()["RCode"]);
+            Assert.Equal("GTIN", detail.Rows[0][4]);
             Assert.Equal(columns.Split('|').Length, data.Columns.Count + detail.Columns.Count);
 
             string[] head = columns.Split('|').Take(14).ToArray();
