@@ -104,14 +104,9 @@ namespace Mirara.Entity
 			// New detail rows start not deleted, using the same int flag as the parent order.
 			this.FlagDelete = 0;
 		}
-		/// <summary>
-		/// The primary key is ID, but Modify writes the passed value into CheckNo, which links the
-		/// row to its order. The string key is not an ID.
-		/// </summary>
 		public override void Modify(string KeyValue)
 		{
-			// This overwrites the link to the parent order with whatever value the caller passes.
-			this.CheckNo=KeyValue;
+			this.ID = Convert.ToInt32(KeyValue);
 		}
 	}
 }

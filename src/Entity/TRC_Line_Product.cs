@@ -52,8 +52,7 @@ namespace Mirara.Entity
 		
 		public override void Modify(string KeyValue)
 		{
-			// The key value goes into LineNo, even though the declared primary key is ID.
-			this.LineNo = KeyValue;
+			this.ID = Convert.ToInt32(KeyValue);
 		}
 	}
 }

@@ -218,11 +218,10 @@ namespace Mirara.Entity
             // Code that creates a product in another state has to change these after Create runs,
             // or set them through a later update.
             this.FlagDelete = 0;
-            // Only AddBy is stamped here. AddOn is not set by Create, so unlike
-            // TRC_PackSpec_Detail a new product gets its creation time only if the caller or the
-            // data layer supplies it. The current user is read from ManageProvider and needs a
-            // signed-in session.
+            // AddBy and AddOn are stamped here, as in TRC_PackSpec_Detail. The current user is read
+            // from ManageProvider and needs a signed-in session.
             this.AddBy = ManageProvider.Provider.Current().UserId;
+            this.AddOn = DateTime.Now;
             this.Status = 0;
         }
 

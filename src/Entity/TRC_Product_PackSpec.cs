@@ -50,9 +50,7 @@ namespace Mirara.Entity
 		
 		public override void Modify(string KeyValue)
 		{
-			// The key value goes into PackRoleNo, not ID, even though the declared primary key is
-			// ID.
-			this.PackRoleNo = KeyValue;
+			this.ID = Convert.ToInt32(KeyValue);
 		}
 	}
 }

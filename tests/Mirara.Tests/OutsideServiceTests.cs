@@ -174,6 +174,7 @@ namespace Mirara.Tests
             Assert.Equal(" 新增成功：共1个；更新成功：共1个；", response.sysReturnMsg);
             TRC_Product added = new TRC_ProductBll().Repository().FindEntity("TypeNo", "SKU-2");
             Assert.Equal(1095, added.ValidityTerm);
+            Assert.NotNull(added.AddOn);
             Assert.Equal(added.ID, new TRC_Product_RCodeBll().GetRCodeEntyByRCode("0690002").ProductID);
             Assert.Equal("新名", new TRC_ProductBll().Repository().FindEntity("TypeNo", "SKU-1").ProductName);
             Assert.Equal(1, new TRC_Product_RCodeBll().GetRCodeEntyByRCode("1690001").ProductID);

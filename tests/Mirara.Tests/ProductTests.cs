@@ -186,6 +186,27 @@ namespace Mirara.Tests
         }
 
         [Fact]
+        public void EditedLinksAndCheckDetailsUpdateTheRowOfTheirKey()
+        {
+            Sql(@"INSERT INTO TRC_Product_PackSpec (ProductID, TypeNo, PackRoleNo) VALUES (1, 'T1', 'PS2');
+                  INSERT INTO TRC_Line_Product ([LineNo], ProductID, TypeNo, ProdSpeed) VALUES ('L1', 1, 'T1', 120);
+                  INSERT INTO TRC_CheckOrder_Detail (CheckNo, JCode) VALUES ('CK1', 'S1')");
+            TRC_Product_PackSpec packSpec = new TRC_Product_PackSpec { ProductID = 1, TypeNo = "T1", PackRoleNo = "PS3" };
+            packSpec.Modify("1");
+            new Mirara.Repository.RepositoryFactory<TRC_Product_PackSpec>().Repository().Update(packSpec);
+            TRC_Line_Product line = new TRC_Line_Product { LineNo = "L1", ProductID = 1, TypeNo = "T2" };
+            line.Modify("1");
+            new Mirara.Repository.RepositoryFactory<TRC_Line_Product>().Repository().Update(line);
+            TRC_CheckOrder_Detail detail = new TRC_CheckOrder_Detail { CheckNo = "CK1", JCode = "S1", JCode_New = "N1" };
+            detail.Modify("1");
+            new Mirara.Repository.RepositoryFactory<TRC_CheckOrder_Detail>().Repository().Update(detail);
+
+            Assert.Equal("PS3", Rows("SELECT PackRoleNo FROM TRC_Product_PackSpec").Rows[0][0]);
+            Assert.Equal("L1:T2", string.Join(":", Rows("SELECT [LineNo], TypeNo FROM TRC_Line_Product").Rows[0].ItemArray));
+            Assert.Equal("CK1:N1", string.Join(":", Rows("SELECT CheckNo, JCode_New FROM TRC_CheckOrder_Detail").Rows[0].ItemArray));
+        }
+
+        [Fact]
         public void ProductCodesAndPackSpecs()
         {
             SeedProducts();
