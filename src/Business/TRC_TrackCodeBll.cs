@@ -31,7 +31,7 @@ namespace Mirara.Business
             string tableName = QuoteSqlName(ParmContent.Split('#')[0]);
             strSql.Append("SELECT top 100 percent t.*,e.E1 as weigh FROM    " + tableName);
             strSql.Append(" as t left join Trc_TrackCode_Extend as e on t.JCode=e.JCode" + " where 1=1 ");
-            string newStr = "select *,'' as weigh from " + tableName + " where ParentJCode=@ParentJCode";
+            string newStr = "select *,'' as weigh from " + tableName + " as t where ParentJCode=@ParentJCode";
 
             List<DbParameter> parameter = new List<DbParameter>();
             if (string.IsNullOrEmpty(ParameterJson))
@@ -183,7 +183,7 @@ namespace Mirara.Business
                 {
                     var entity = base.Database.FindEntity<TRC_TrackCode_Trans_Log>(idlist[i]);
                     entity.ActionCount = 0;
-                    base.Database.Update(entity);
+                    base.Database.Update(entity, db2);
                 }
              
                 TRC_TrackCode_Trans_Log log = new TRC_TrackCode_Trans_Log()
@@ -215,7 +215,7 @@ namespace Mirara.Business
             //获取请求参数
             List<DbParameter> parameter = new List<DbParameter>();
             string[] list = Parm.Split('#');
-            StringBuilder strSql = new StringBuilder("update TRC_TrackCode set Status=1,PackFlag=0 where [PackFlag] = 2 and (ParentJCode is null or ParentJCode='' or ParentJCode = 'empty' or ParentJCode = '0' ) and [level] < (select max([level]) from  TRC_TrackCode where TaskNo = @TaskNo) and Status= @Status");
+            StringBuilder strSql = new StringBuilder("update TRC_TrackCode set Status=1,PackFlag=0 where [PackFlag] = 2 and (ParentJCode is null or ParentJCode='' or ParentJCode = 'empty' or ParentJCode = '0' ) and [level] < (select max([level]) from  TRC_TrackCode as m where m.TaskNo = TRC_TrackCode.TaskNo) and Status= @Status");
             parameter.Add(DbFactory.CreateDbParameter("@Status", list[0]));
 
             if (!string.IsNullOrEmpty(list[1]))//任务单
@@ -358,7 +358,7 @@ namespace Mirara.Business
                 if (!string.IsNullOrEmpty(isHuaxiuDiUpload) && Convert.ToBoolean(isHuaxiuDiUpload) && !string.IsNullOrEmpty(Code.JCode) && Code.JCode.Length <= 21)
                 {
                     strSql.Append(" AND a.[Code] = @JCode");
-                    strSql2.Append(" AND a.[Code] = @JCode");
+                    strSql2.Append(" AND a.[JCode] = @JCode");
                 }
                 else
                 {
