@@ -613,7 +613,7 @@ END
                 }
                 else
                 {
-                    string safeJcode = jcode.Replace("'", "''");
+                    string safeJcode = jcode.TrimStart('\'').TrimEnd('\'').Replace("'", "''");
                     strSql = string.Format(@"IF NOT EXISTS (Select TOP 1 jcode From TRC_TrackCode WITH(nolock) WHERE JCode='{0}')
 BEGIN
 
