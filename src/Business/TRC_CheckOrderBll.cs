@@ -571,10 +571,9 @@ END
             {
                 if (!ls.Contains(item.JCode))
                     ls.Add(item.JCode);
-                // The recursion here reads TRC_TrackCode, not TRC_TrackCode_Export.
                 if (item.Level > 1)
                 {
-                    GetDownJCode(ls, item.JCode);
+                    GetDownJCodeExport(ls, item.JCode);
                 }
             }
             return ls;
@@ -639,6 +638,7 @@ END
                             }
                             else
                             {
+                                database.Rollback();
                                 return "0,取件码（" + item.JCode + "）不存在";
                             }
                         }
@@ -649,6 +649,7 @@ END
                             if (!IsSelected)
                             {
                                 NewJCode = item.JCode_New;
+                                database.Rollback();
                                 return "0," + lang.TRC_CheckOrderCtl_替换码 + "(" + NewJCode + ")" + lang.TRC_CheckOrderCtl_必须是生产中已打印状态的追溯码级别与被替换码相同且未被添加到其它取检单;
                             }
                         }
@@ -668,9 +669,8 @@ END
                 entity.CheckOn = DateTime.Now;
                 entity.FlagDelete = 0;
                 entity.Status = 0;
-                // CheckCount is set to the number of submitted rows, including any rows with an
-                // empty JCode that were skipped.
-                entity.CheckCount = detailList.Count;
+                // CheckCount is set to the number of submitted rows that carry a JCode.
+                entity.CheckCount = detailList.FindAll(d => !string.IsNullOrEmpty(d.JCode)).Count;
                 bol = database.Insert(entity, Trans);
                 Base_SysLogBll.Instance.WriteLog<TRC_CheckOrder>(entity, OperationType.Insert, "1", "取检成功", "");
                 if (bol > 0)

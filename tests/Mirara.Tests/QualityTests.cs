@@ -45,8 +45,9 @@ namespace Mirara.Tests
             TRC_CheckOrderBll bll = new TRC_CheckOrderBll();
 
             Assert.Equal("0,替换码(N2)必须是生产中已打印状态的追溯码级别与被替换码相同且未被添加到其它取检单", Submit("CK1", "[{\"JCode\":\"S1\",\"JCode_New\":\"N2\"}]"));
-            Assert.Equal("0,取件码（X9）不存在", Submit("CK1", "[{\"JCode\":\"X9\"}]"));
-            Assert.Equal("2,取检成功", Submit("CK1", "[{\"JCode\":\"S1\",\"JCode_New\":\"N1\"},{\"JCode\":\"S2\"}]"));
+            Assert.Equal("0,取件码（X9）不存在", Submit("CK1", "[{\"JCode\":\"S2\"},{\"JCode\":\"X9\"}]"));
+            Assert.Empty(Rows("SELECT * FROM TRC_CheckOrder_Detail").Rows);
+            Assert.Equal("2,取检成功", Submit("CK1", "[{\"JCode\":\"S1\",\"JCode_New\":\"N1\"},{\"JCode\":\"S2\"},{\"JCode\":\"\"}]"));
             Assert.False(bll.CheckNewJCode("N1", 1, 1));
             Assert.True(bll.CheckNewJCode("N3", 1, 1));
             Assert.Equal("N3", Rows("SELECT JCode FROM TRC_TrackCode WHERE JCode = 'N3'").Rows[0][0]);
@@ -72,6 +73,10 @@ namespace Mirara.Tests
             Assert.Equal("S2:3:2|N1:2:2|BOX1:2:3", string.Join("|", Rows("SELECT JCode, Status, PackFlag FROM TRC_TrackCode_Export ORDER BY [Level], JCode DESC").Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1] + ":" + r[2])));
             Assert.Equal(2, Convert.ToInt32(Rows("SELECT Status FROM TRC_TrackCode WHERE JCode = 'N1'").Rows[0][0]));
             Assert.Equal(2, Rows("SELECT * FROM Trc_RemoveReport WHERE Reason = '取检CK1'").Rows.Count);
+            Sql("INSERT INTO TRC_TrackCode_Export (JCode, [Level], ParentJCode, RID, TaskNo, PackFlag, Status) VALUES ('PAL1', 3, NULL, 3, 'W1', 2, 2), ('BOX2', 2, 'PAL1', 2, 'W1', 2, 2), ('S7', 1, 'BOX2', 1, 'W1', 2, 2)");
+            Assert.Equal("1,取检成功", Submit("CK3", "[{\"JCode\":\"PAL1\"}]"));
+            Assert.Equal("审核成功", bll.CheckOrderAudit("CK3"));
+            Assert.Equal(3, Convert.ToInt32(Rows("SELECT Status FROM TRC_TrackCode_Export WHERE JCode = 'S7'").Rows[0][0]));
 
             DataRow[] changes = bll.GetCheckCodeStateChanges("S2").Rows.Cast<DataRow>().OrderBy(r => r["JCode"]).ToArray();
             Assert.Equal("BOX1:整箱:零箱", changes[0]["JCode"] + ":" + changes[0]["OldPackFlag"] + ":" + changes[0]["NewPackFlag"]);
