@@ -110,11 +110,11 @@ namespace Mirara.Business
 
             foreach (DataRow row in dataTable2.Rows)
             {
-                if (row["realcount"] != DBNull.Value && row["LastImportCount"] != DBNull.Value && row["productname"] != DBNull.Value && row["statusn"] != DBNull.Value && row["warncount"] != DBNull.Value && row["realcount"] != DBNull.Value && row["rcode"] != DBNull.Value)
+                if (row["realcount"] != DBNull.Value && row["LastImportCount"] != DBNull.Value && row["productname"] != DBNull.Value && row["statusn"] != DBNull.Value && row["warncount"] != DBNull.Value && row["realcount"] != DBNull.Value && row["rcode"] != DBNull.Value && Convert.ToDecimal(row["LastImportCount"]) != 0)
                 {
                     // Remaining stock is taken as a share of the last import, for example 200 /
                     // 1000 = 0.2, and compared with the ParaValue ratio, for example 0.3. A
-                    // LastImportCount of 0 throws DivideByZeroException.
+                    // LastImportCount of 0 gives no share, so that row is skipped.
                     decimal realcount = Convert.ToDecimal(row["realcount"]) / Convert.ToDecimal(row["LastImportCount"]);
                     decimal warncount = Convert.ToDecimal(row["ParaValue"]);
                     // Status 0 is used in the key so it matches a first-pass entry for the same
