@@ -589,8 +589,7 @@ namespace Mirara.Business
             if (isSingalcode) //无中包强制指定virtual规格
                 RelationNode.SetAttribute("drugType", "A");
             string batchNo = string.IsNullOrEmpty(taskinfo.SubBatchNo) ? taskinfo.BatchNo : string.Format("{0}(分装批号{1})", taskinfo.BatchNo, taskinfo.SubBatchNo);
-            // batchNode is never attached to the document in this layout, so what the split and
-            // mixed-task steps write to it does not appear in the output.
+            // batchNode is never attached to the document in this layout; codes go under Relation.
             XmlElement batchNode = document.CreateElement("Batch");
             batchNode.SetAttribute("batchNo", batchNo);
             batchNode.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", taskinfo.ProductOn));
@@ -613,9 +612,8 @@ namespace Mirara.Business
                     pageindex++;
                     if (ParaSetMoreFile == null || ParaSetMoreFile.ParaValue == "1")
                     {
-                        // Splitting follows the same rule as ExportALL, but the Code rows sit
-                        // under Relation and are never cleared, so each later file also repeats
-                        // all rows of the earlier ones.
+                        // Splitting follows the same rule as ExportALL. The Code rows sit under
+                        // Relation, so they are removed there once a file is saved.
                         if (_level > 0 && pageindex > MaxRowNumber + 600000 && _level == layerCount && layerCount > 1)
                         {
                             pageindex = 1;
@@ -623,6 +621,8 @@ namespace Mirara.Business
                             listfiles.Add(_path);
                             document.Save(_path);
                             //删除之前所有节点
+                            foreach (XmlNode saved in RelationNode.SelectNodes("Code").Cast<XmlNode>().ToList())
+                                RelationNode.RemoveChild(saved);
                             batchNode.RemoveAll();
                             batchNode.SetAttribute("batchNo", batchNo);
                             batchNode.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", taskinfo.ProductOn));
@@ -729,7 +729,7 @@ namespace Mirara.Business
                                     code2.SetAttribute("packLayer", _level.ToString());
                                     code2.SetAttribute("flag", item.PackFlag.ToString());
                                     code2.SetAttribute("batchNum", num2.ToString());
-                                    batchNode.AppendChild(code2);
+                                    RelationNode.AppendChild(code2);
                                 }
                                 if (num2 > 0)
                                     code1.SetAttribute("batchNum", num1.ToString());
