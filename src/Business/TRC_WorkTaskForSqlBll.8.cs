@@ -274,6 +274,7 @@ namespace Mirara.Business
 								logs.Status = 0;
 								logs.Message = msg;
 								base.Database.Insert<WMS_ConvertLogs>(logs);
+								trans.Rollback();
 								return false;
 							}
 						}
@@ -287,6 +288,7 @@ namespace Mirara.Business
 								logs.Status = 0;
 								logs.Message = msg;
 								base.Database.Insert<WMS_ConvertLogs>(logs);
+								trans.Rollback();
 								return false;
 							}
 						}
@@ -296,6 +298,7 @@ namespace Mirara.Business
 							logs.Status = 0;
 							logs.Message = msg;
 							base.Database.Insert<WMS_ConvertLogs>(logs);
+							trans.Rollback();
 							return false;
 						}
 						//3.封装实体
@@ -312,6 +315,7 @@ namespace Mirara.Business
 							logs.Status = 0;
 							logs.Message = msg;
 							base.Database.Insert<WMS_ConvertLogs>(logs);
+							trans.Rollback();
 							return false;
 						}
 						else
@@ -333,6 +337,7 @@ namespace Mirara.Business
 						logs.Status = 0;
 						logs.Message = msg;
 						base.Database.Insert<WMS_ConvertLogs>(logs);
+						trans.Rollback();
 						return false;
 					}
 					item.JCode = trc.JCode;
@@ -495,9 +500,9 @@ namespace Mirara.Business
 				path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"exportFile\inv\");
 				if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 				//生成文件名称
-				FileName = GetPathInside(path, InvNo);
+				FileName = GetPathInside(path, string.IsNullOrEmpty(InvNo) ? str : InvNo);
 
-				string XmlNewFileName = InvNo;
+				string XmlNewFileName = string.IsNullOrEmpty(InvNo) ? str : InvNo;
 				string manCode = ConfigHelper.AppSettings("manCode");
 				//构建XmlDocument
 				System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();

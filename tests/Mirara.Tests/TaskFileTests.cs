@@ -289,8 +289,8 @@ namespace Mirara.Tests
             Assert.Equal(-1, Convert.ToInt32(Rows("SELECT Status FROM WMS_Inv WHERE InvNo = 'CK02'").Rows[0][0]));
             Assert.Equal(new[] { 1, 0 }, Rows("SELECT Status FROM WMS_ConvertLogs ORDER BY ID").Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r[0])).ToArray());
 
-            Assert.Equal("_1.xml", bll.ExportInvS("W1", "浙江", "杭州", "西湖", "经销商", "李四", "", "2026-12-10", "0", ""));
-            XElement batch = Xml(Path.Combine(inv, "_1.xml")).Descendants("Batch").Single();
+            Assert.Equal("阿莫西林B-W1_1.xml", bll.ExportInvS("W1", "浙江", "杭州", "西湖", "经销商", "李四", "", "2026-12-10", "0", ""));
+            XElement batch = Xml(Path.Combine(inv, "阿莫西林B-W1_1.xml")).Descendants("Batch").Single();
             Assert.Equal("2026/12/10", batch.Attribute("oprDate").Value);
             Assert.Equal(new[] { "BOX1", "BOX2" }, batch.Elements("Data").Select(d => d.Attribute("code").Value).Take(2).ToArray());
 
