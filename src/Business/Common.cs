@@ -32,10 +32,12 @@ namespace Mirara.Business
                 } 
                 if (dtto.Rows.Count > 0)
                     no = dtto.Rows[0][0].ToString().Replace("\"", "");
+                db.Commit();
             }
             catch (Exception)
             {
-
+                db.Rollback();
+                throw;
             }
             return no;
 

@@ -48,8 +48,8 @@ namespace Mirara.Business
             }
             if (!string.IsNullOrEmpty(EndDate))
             {
-                strSql.Append(" and AddOn <@EndDate ");
-                parameter.Add(DbFactory.CreateDbParameter("@EndDate", EndDate + " 23:59:59.000"));
+                strSql.Append(" and AddOn <=@EndDate ");
+                parameter.Add(DbFactory.CreateDbParameter("@EndDate", EndDate + " 23:59:59.997"));
             }
             return this.Repository().FindTablePageBySql(strSql.ToString(), parameter.ToArray(), ref jqgridparam);
         }

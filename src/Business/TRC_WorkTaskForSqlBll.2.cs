@@ -589,7 +589,7 @@ namespace Mirara.Business
                 }
                 else
                 {
-                    throw new Exception(returnResult.resultMessage + " " + returnResult.data.desc);
+                    throw new Exception(returnResult?.resultMessage + " " + returnResult?.data?.desc);
                 }
                 return 1;
             }

@@ -706,6 +706,7 @@ namespace Mirara.Business
             }
             catch (Exception)
             {
+                throw;
             }
         }
 

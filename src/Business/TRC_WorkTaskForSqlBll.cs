@@ -215,10 +215,10 @@ namespace Mirara.Business
             }
             if (TaskNos != null)
             {
-                // This matches when w.TaskNo occurs anywhere inside the joined text. An empty
-                // array joins to an empty string, CHARINDEX then returns 0, and no rows come back.
-                strSql.Append(" AND CHARINDEX(w.TaskNo,@TaskNos,0)>0 ");
-                parameter.Add(DbFactory.CreateDbParameter("@TaskNos", string.Join("'',''", TaskNos)));
+                // This matches when w.TaskNo, between commas, occurs inside the joined text. An
+                // empty array matches no task, and no rows come back.
+                strSql.Append(" AND CHARINDEX(','+w.TaskNo+',',@TaskNos,0)>0 ");
+                parameter.Add(DbFactory.CreateDbParameter("@TaskNos", "," + string.Join(",", TaskNos) + ","));
             }
             if (!string.IsNullOrEmpty(StrDate))
             {

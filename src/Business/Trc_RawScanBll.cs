@@ -42,9 +42,8 @@ namespace Mirara.Business
             if (!string.IsNullOrEmpty(AddOnEnd))
             {
                 strSql.Append(" and r.AddOn <=@AddOnE");
-                // The end bound becomes 23:59:59.000 of that day, so a row stamped later within
-                // that final second falls outside the range.
-                dbParameter.Add(DbFactory.CreateDbParameter("@AddOnE", AddOnEnd + " 23:59:59.000" ));
+                // The end bound becomes 23:59:59.997 of that day, the last time a datetime holds.
+                dbParameter.Add(DbFactory.CreateDbParameter("@AddOnE", AddOnEnd + " 23:59:59.997" ));
             }
             strSql.Append(" order by addon desc ");
             // Each filter is added only when it is non-empty. With no filters, every scan is

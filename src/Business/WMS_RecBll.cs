@@ -170,7 +170,7 @@ namespace Mirara.Business
             var existrecNo = base.Repository().FindCount("RecNo", recdto?.RecTaskNo) > 0;
 
             if(existrecNo) throw new Exception($"文件内入库单号'{recdto?.RecTaskNo}'已存在系统中，无法进行导入！"); 
-                if (recdto.RecScanQueryDtoList.Count == 0)
+                if (recdto?.RecScanQueryDtoList == null || recdto.RecScanQueryDtoList.Count == 0)
             {
                 throw new Exception("入库文件内不存在追溯码信息！");
             }
