@@ -500,9 +500,9 @@ namespace Mirara.Business
 				path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"exportFile\inv\");
 				if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 				//生成文件名称
-				FileName = GetPathInside(path, string.IsNullOrEmpty(InvNo) ? str : InvNo);
-
 				string XmlNewFileName = string.IsNullOrEmpty(InvNo) ? str : InvNo;
+				FileName = GetPathInside(path, XmlNewFileName);
+
 				string manCode = ConfigHelper.AppSettings("manCode");
 				//构建XmlDocument
 				System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
