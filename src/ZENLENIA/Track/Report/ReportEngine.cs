@@ -56,8 +56,7 @@ namespace ZENLENIA.Track.Report
                         parArr.Add(new SqlParameter("@" + item.Key, item.Value));
                     }
                 }
-                DataSet ds = MasterDB.ExecuteDataSet(sql, parArr.ToArray());
-                return ds;
+                return MasterDB.ExecuteDataSet(sql, parArr.ToArray());
             }
             catch (Exception ex)
             {
@@ -79,19 +78,19 @@ namespace ZENLENIA.Track.Report
             }
             // reportName comes from the caller and may contain "..", separators or a rooted path,
             // so the next check rejects any result outside the plug-in folder.
-            string reportDictionary = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportPlugIn", reportName);
+            string reportDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportPlugIn", reportName);
             //检测报表目录是否位于报表插件目录内
-            if (!IsPathWithin(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportPlugIn"), reportDictionary))
+            if (!IsPathWithin(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportPlugIn"), reportDirectory))
             {
                 throw new Exception("报表名称无效！");
             }
             //检测报表是否存在
-            if (!Directory.Exists(reportDictionary))
+            if (!Directory.Exists(reportDirectory))
             {
                 throw new Exception("找不到对应报表目录！");
             }
             //获取对应目录下的RDLC文件
-            DirectoryInfo info = new DirectoryInfo(reportDictionary);
+            DirectoryInfo info = new DirectoryInfo(reportDirectory);
             // Only the first match of each pattern is used, and GetFiles does not guarantee an
             // order, so a folder should hold exactly one of each.
             FileInfo[] rdlcFile = info.GetFiles("*.rdlc");
@@ -147,13 +146,13 @@ namespace ZENLENIA.Track.Report
         /// <returns></returns>
         private static string DeSecurityString(string value)
         {
-            System.Text.Encoding Default = System.Text.Encoding.GetEncoding("utf-8");
+            System.Text.Encoding utf8 = System.Text.Encoding.GetEncoding("utf-8");
             // Layout: the last character is a padding flag, the two before it are a decimal shift,
             // and the rest is Base64 with its "=" padding removed. 'A' restores one "=", 'B'
             // restores two, and any other flag adds none.
             string temp = value.Substring(0, value.Length - 3);
-            string array = value.Substring(value.Length - 3, 2);
-            int hours = Convert.ToInt32(array);
+            string shiftDigits = value.Substring(value.Length - 3, 2);
+            int shift = Convert.ToInt32(shiftDigits);
             char flagChar = value[value.Length - 1];
             switch (flagChar)
             {
@@ -172,18 +171,18 @@ namespace ZENLENIA.Track.Report
             {
                 if (i % 2 == 0)
                 {
-                    bytes1[i] = (byte)(bytes1[i] + hours + 3);
+                    bytes1[i] = (byte)(bytes1[i] + shift + 3);
                 }
                 else
                 {
-                    bytes1[i] = (byte)(bytes1[i] + hours);
+                    bytes1[i] = (byte)(bytes1[i] + shift);
                 }
             }
             // The shifted bytes are themselves UTF-8 Base64 text, so a second Base64 decode is
             // needed to reach the script.
-            string result = Default.GetString(bytes1);
+            string result = utf8.GetString(bytes1);
             byte[] bytes2 = Convert.FromBase64String(result);
-            string retn = Default.GetString(bytes2);
+            string retn = utf8.GetString(bytes2);
             return retn;
         }
 
@@ -272,18 +271,18 @@ namespace ZENLENIA.Track.Report
             string[] streams;
             // HumanReadablePDF False asks the renderer for compressed PDF content.
             byte[] bytes = localreport.Render("PDF", "<DeviceInfo><OutputFormat>PDF</OutputFormat><HumanReadablePDF>False</HumanReadablePDF></DeviceInfo>", out outmimeType, out outencoding, out outextension, out streams, out warnings);
-            string dictionary = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportExportData");
-            if (!Directory.Exists(dictionary))
+            string exportDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportExportData");
+            if (!Directory.Exists(exportDirectory))
             {
-                Directory.CreateDirectory(dictionary);
+                Directory.CreateDirectory(exportDirectory);
             }
 
             // The timestamp has one-second resolution. Two exports of the same report within one
             // second share a name, and FileMode.Create overwrites the first.
-            string fullPath = Path.Combine(dictionary, string.Format("{0}_{1}.pdf", reportName, DateTime.Now.ToString("yyyyMMddHHmmss")));
+            string fullPath = Path.Combine(exportDirectory, string.Format("{0}_{1}.pdf", reportName, DateTime.Now.ToString("yyyyMMddHHmmss")));
             // reportName is part of the file name, so the result is checked again against the
             // export folder.
-            if (!IsPathWithin(dictionary, fullPath))
+            if (!IsPathWithin(exportDirectory, fullPath))
             {
                 throw new Exception("报表名称无效！");
             }
@@ -316,16 +315,16 @@ namespace ZENLENIA.Track.Report
             byte[] bytes = localreport.Render("PDF", "<DeviceInfo><OutputFormat>PDF</OutputFormat><HumanReadablePDF>False</HumanReadablePDF></DeviceInfo>", out outmimeType, out outencoding, out outextension, out streams, out warnings);
             // The export folder goes under the caller-supplied reportPath rather than the
             // application base directory.
-            string dictionary = Path.Combine(reportPath, "ReportExportData");
-            if (!Directory.Exists(dictionary))
+            string exportDirectory = Path.Combine(reportPath, "ReportExportData");
+            if (!Directory.Exists(exportDirectory))
             {
-                Directory.CreateDirectory(dictionary);
+                Directory.CreateDirectory(exportDirectory);
             }
 
             // fileName comes from the caller, so the check below rejects names that leave the
             // export folder. An existing file of the same name is replaced.
-            string fullPath = Path.Combine(dictionary, string.Format("{0}.pdf", fileName));
-            if (!IsPathWithin(dictionary, fullPath))
+            string fullPath = Path.Combine(exportDirectory, string.Format("{0}.pdf", fileName));
+            if (!IsPathWithin(exportDirectory, fullPath))
             {
                 throw new Exception("文件名无效！");
             }
@@ -357,13 +356,13 @@ namespace ZENLENIA.Track.Report
                 string[] streams;
                 // A null device info uses the renderer's default settings.
                 byte[] bytes = localreport.Render("Excel", null, out outmimeType, out outencoding, out outextension, out streams, out warnings);
-                string dictionary = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportExportData");
-                if (!Directory.Exists(dictionary))
+                string exportDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportExportData");
+                if (!Directory.Exists(exportDirectory))
                 {
-                    Directory.CreateDirectory(dictionary);
+                    Directory.CreateDirectory(exportDirectory);
                 }
-                string fullPath = Path.Combine(dictionary, string.Format("{0}_{1}.xlsx", reportName, DateTime.Now.ToString("yyyyMMddHHmmss")));
-                if (!IsPathWithin(dictionary, fullPath))
+                string fullPath = Path.Combine(exportDirectory, string.Format("{0}_{1}.xlsx", reportName, DateTime.Now.ToString("yyyyMMddHHmmss")));
+                if (!IsPathWithin(exportDirectory, fullPath))
                 {
                     throw new Exception("报表名称无效！");
                 }
@@ -399,13 +398,13 @@ namespace ZENLENIA.Track.Report
                 string outextension;
                 string[] streams;
                 byte[] bytes = localreport.Render("Word", null, out outmimeType, out outencoding, out outextension, out streams, out warnings);
-                string dictionary = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportExportData");
-                if (!Directory.Exists(dictionary))
+                string exportDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportExportData");
+                if (!Directory.Exists(exportDirectory))
                 {
-                    Directory.CreateDirectory(dictionary);
+                    Directory.CreateDirectory(exportDirectory);
                 }
-                string fullPath = Path.Combine(dictionary, string.Format("{0}_{1}.docx", reportName, DateTime.Now.ToString("yyyyMMddHHmmss")));
-                if (!IsPathWithin(dictionary, fullPath))
+                string fullPath = Path.Combine(exportDirectory, string.Format("{0}_{1}.docx", reportName, DateTime.Now.ToString("yyyyMMddHHmmss")));
+                if (!IsPathWithin(exportDirectory, fullPath))
                 {
                     throw new Exception("报表名称无效！");
                 }
