@@ -16,7 +16,7 @@ namespace Mirara.Business
         public string GetAuto(string Key)
         {
             var db = this.Database;
-            var dbTran = db.BeginTrans();
+            db.BeginTrans();
             string no = string.Empty;
             try
             {

@@ -24,11 +24,6 @@ namespace Mirara.Business
     {
         public void ExportReportExcelForALi(string CheckNos)
         {
-            //得到jqgrid列信息
-            string[] colName = new string[] { "RowNum", "JCode", "JCode_New" };
-            string[] colValue = new string[] { "序号", "原追溯码", "新追溯码" };
-            int[] cellWidth = new int[] { 100, 300, 300 };
-            List<JqGridColumn> columns = Common.GetJqGridColumnList(colName, colValue, cellWidth);
             string FilesPath = @"\" + "exportFile" + @"\" + "taskReportExportExcel" + @"\";
             string exportFilesPath = AppDomain.CurrentDomain.BaseDirectory + FilesPath;
             if (!System.IO.Directory.Exists(exportFilesPath))
@@ -281,7 +276,6 @@ namespace Mirara.Business
             {
                 string[] jcodeArr = jcode.Split(',');
                 string insertSql = string.Empty;
-                string deleteSql = string.Empty;
                 if (jcodeArr.Length > 1)//批量导入操作，比单次操作高效
                 {
                     StringBuilder insertSb = new StringBuilder();
@@ -661,7 +655,7 @@ END
                         item.Status = Convert.ToInt32(ht["Status"]);
                         item.CheckNo = entity.CheckNo;
                         item.FlagDelete = 0;
-                        int boool = database.Insert(item, Trans);
+                        database.Insert(item, Trans);
                         entity.CheckCount = entity.CheckCount + 1;
                     }
                 }

@@ -231,7 +231,6 @@ namespace Mirara.Business
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow dr = dt.Rows[i];
-                var typeno = DataHelper.ReadString(dt.Rows[i], 0);
                 //修改:查重
                 Trc_MidSkuData_FromRENRIZA trcMidSkuEntity = new Trc_MidSkuData_FromRENRIZA()
                 {

@@ -99,7 +99,6 @@ namespace Mirara.Business
         public DataTable GetPageList()
         {
             var strSql = new StringBuilder();
-            List<System.Data.Common.DbParameter> lp = new List<System.Data.Common.DbParameter>();
             // Returns all rows without paging or filters, using the view's fixed column subset.
             strSql.Append(@"select 品牌商,产品名称,资源码,包装级别,可用合计,总量 from uv_TrackCode_Counting WHERE 1=1 ");
             return this.Repository().FindDataSetBySql(strSql.ToString()).Tables[0];

@@ -566,7 +566,7 @@ namespace Mirara.Business
             // 95.
             model.FinishCount = model.FinishCount - FinishCount;
             #region 操作
-            int result = idatabase.Update(model, isOpenTrans);
+            idatabase.Update(model, isOpenTrans);
             #endregion
             #endregion
 
@@ -833,7 +833,7 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
         /// <returns>压缩后的base64字符串</returns>
         public string ConvertGzBase(string path)
         {
-            string Convert = null;
+            string base64 = null;
             // The whole file is read into memory with one Read call. The int cast limits the
             // length to under 2 GB.
             FileStream fs = System.IO.File.OpenRead(path);
@@ -843,8 +843,8 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
             fs.Read(image, 0, filelength); //按字节流读取
             fs.Close();
             byte[] gzBase64 = Compress(image);
-            Convert = System.Convert.ToBase64String(gzBase64);//将 8 位无符号整数数组的子集转换为它的等效字符串表示形式，该形式的底为 64。   
-            return Convert;
+            base64 = System.Convert.ToBase64String(gzBase64);//将 8 位无符号整数数组的子集转换为它的等效字符串表示形式，该形式的底为 64。   
+            return base64;
         }
         /// <summary>
         /// 压缩

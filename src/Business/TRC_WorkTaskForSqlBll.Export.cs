@@ -55,7 +55,6 @@ namespace Mirara.Business
             #region 参数
             int lastIsPallet = 0;
             string tasknoStr = TaskInfo.TaskNo;
-            string errmsg = ""; //错误消息记录
             string PackageSpec = "";
             // An empty workgroup gets a default name, because later files write it as the
             // workshop.
@@ -247,7 +246,7 @@ namespace Mirara.Business
                 isHaoHiUDI = true;
             }
             List<TrackCodeExport> trc_tracecodelist = TrackCodeExportToCITIC(TaskInfo.TaskNo, SelectCodes);
-            int iIsDelete = 1, bytCount = 1;
+            int bytCount = 1;
             //获取数量层数
             foreach (var GetExit_Track in trc_tracecodelist)
             {
@@ -363,7 +362,6 @@ namespace Mirara.Business
             #region 归档组文件---无箱托模式
             Count = 0;
             var trc_trackcodelist_mixed = TrackCode_Export_Mixed(TaskNo);
-            iIsDelete = 1;
             if (trc_trackcodelist_mixed!=null &&trc_trackcodelist_mixed.Count>0)
             {
                 // Mixed codes come from another task (TaskNo1). They get their own Batch element

@@ -220,7 +220,6 @@ namespace Mirara.Business
             int pageindex = 0;
             int FileIndex = 1;
             int circleNum = 1;
-            int bachCircleNum = 1;
             foreach (TrackCodeExport exportDto in exportListBak)
             {
                 try
@@ -603,7 +602,6 @@ namespace Mirara.Business
             int pageindex = 0;
             int FileIndex = 1;
             int circleNum = 1;
-            int bachCircleNum = 1;
             foreach (TrackCodeExport exportDto in exportListBak)
             {
                 try

@@ -262,7 +262,7 @@ namespace Mirara.Business
             DbTransaction tran = db.BeginTrans();
             try
             {
-                List<TRC_TrackCode_Trans_Log> ls = (List<TRC_TrackCode_Trans_Log>)JsonHelper.JonsToList<TRC_TrackCode_Trans_Log>(HttpUtility.UrlDecode(lsLog));
+                List<TRC_TrackCode_Trans_Log> ls = JsonHelper.JonsToList<TRC_TrackCode_Trans_Log>(HttpUtility.UrlDecode(lsLog));
                 foreach (TRC_TrackCode_Trans_Log tl in ls)
                 {
                     if (tl.Count > 0)
@@ -556,8 +556,7 @@ namespace Mirara.Business
         {
 
             TRC_TrackCodeBll tcProvider = new TRC_TrackCodeBll();
-            TRC_WorkTask workTask = new TRC_WorkTask();
-            workTask = GetWorkTask("", TaskNo)[0];
+            TRC_WorkTask workTask = GetWorkTask("", TaskNo)[0];
             msg = "文件导出成功！";
             files = "";
             try

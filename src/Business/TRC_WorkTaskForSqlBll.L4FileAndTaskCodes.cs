@@ -662,14 +662,13 @@ namespace Mirara.Business {
         /// <param name="FileName"></param>
         public void DownFiles(string FilePath, string FileName, out string path, out string destFileName)
         {
-            GZipHelper helper = new GZipHelper();
             var FilesName = FileName.Split(',').ToList();
             // The folder name is a timestamp to the second. Two requests in the same second share
             // one folder.
             destFileName = DateTime.Now.ToString("yyyyMMddHHmmss");
             string txtpath = AppDomain.CurrentDomain.BaseDirectory
               + "\\files\\exp\\exportTask\\Down\\" + destFileName;
-            DirectoryInfo td = Directory.CreateDirectory(txtpath);
+            Directory.CreateDirectory(txtpath);
             foreach (string fileName in FilesName)
             {
 

@@ -194,7 +194,7 @@ namespace Mirara.Business
             // FinishCount is subtracted from the stored finished count, so a positive argument
             // lowers it. No lower bound is enforced.
             workTask.FinishCount = workTask.FinishCount - FinishCount;
-            var fs = db.Update<TRC_WorkTask>(workTask, isOpenTran);
+            db.Update<TRC_WorkTask>(workTask, isOpenTran);
         }
         /// <summary>
         /// 任务完成数量详细信息

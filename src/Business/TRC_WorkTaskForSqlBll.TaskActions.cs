@@ -192,7 +192,6 @@ namespace Mirara.Business
             {
                 isOpenTrans = dbcontext.BeginTrans();
             }
-            TRC_WorkTaskLogBll taskLogBll = new TRC_WorkTaskLogBll();
             try
             {
                 var strSql = new StringBuilder();
@@ -651,8 +650,6 @@ namespace Mirara.Business
         {
             // No transaction is opened here. The procedure runs in the caller's transaction, or in
             // none when isOpenTrans is null.
-            IDatabase dbcontext = this.Database;
-            TRC_WorkTaskLogBll taskLogBll = new TRC_WorkTaskLogBll();
             try
             {
                 StringBuilder strSql = new StringBuilder();
@@ -835,7 +832,6 @@ namespace Mirara.Business
         /// <param name="rightJcode"></param>
         public string ReplaceJcode(string TaskNo, string ProductNo, string leftJcode, string rightJcode)
         {
-            IDatabase dbcontext = this.Database;
             string result = "替换成功";
             try
             {

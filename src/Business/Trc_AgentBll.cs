@@ -101,7 +101,6 @@ namespace Mirara.Business
             DbTransaction tran = db.BeginTrans();
             int count_zs = 0;//总数
             int count_cg = 0;//成功上传
-            int count_sb = 0;//失败上傳
             int count_xc = 0;//重复上传
             string mess = string.Empty;
  
@@ -148,7 +147,6 @@ namespace Mirara.Business
                      
 
                         IList<Trc_Agent> listcusId = new List<Trc_Agent>();
-                        int countidentit = 0;
 
                         Trc_Agent trc_id = GetAgnetInfo(AgentNo); 
 

@@ -483,7 +483,6 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
         #region+上传WMS释放包装文件
         public string ImportShippingFile(HttpPostedFileBase Filedata)
         {
-            string requestid = Guid.NewGuid().ToString();
 
             //保存文件
             string fileName = string.Empty;
