@@ -334,9 +334,9 @@ END
             System.Data.Common.DbTransaction Trans = database.BeginTrans();
             try
             {
-                // bol adds up the affected row counts from every step. The order is marked audited
+                // affectedRows adds up the affected row counts from every step. The order is marked audited
                 // only when at least one row changed.
-                int bol = 0;
+                int affectedRows = 0;
                 TRC_CheckOrder entity = Database.FindEntity<TRC_CheckOrder>("CheckNo", KeyValue);
                 // For CheckType "88" the code hierarchy is left untouched, and only
                 // usp_TrackCode_CheckOrder runs.
@@ -361,7 +361,7 @@ END
                             List<DbParameter> replp = new List<DbParameter>();
                             replp.Add(DbFactory.CreateDbParameter("@Jcode1", item.JCode));
                             replp.Add(DbFactory.CreateDbParameter("@Jcode2", item.JCode_New));
-                            bol += Database.ExecuteByProc("usp_DataFix_PackCodeReplace", replp.ToArray(), Trans);
+                            affectedRows += Database.ExecuteByProc("usp_DataFix_PackCodeReplace", replp.ToArray(), Trans);
                         }
                         else
                         {
@@ -390,13 +390,13 @@ END
                     // runs only when its list has entries.
                     if (DownJCode.Count > 0)
                     {
-                        bol += database.ExecuteBySql(strSql1, Trans);
-                        bol += database.ExecuteBySql(strSql1_export, Trans);
+                        affectedRows += database.ExecuteBySql(strSql1, Trans);
+                        affectedRows += database.ExecuteBySql(strSql1_export, Trans);
                     }
                     if (UpJCode.Count > 0)
                     {
-                        bol += database.ExecuteBySql(strSql2, Trans);
-                        bol += database.ExecuteBySql(strSql2_export, Trans);
+                        affectedRows += database.ExecuteBySql(strSql2, Trans);
+                        affectedRows += database.ExecuteBySql(strSql2_export, Trans);
                     }
                     foreach (string jcodeTt in ls)
                     {
@@ -407,8 +407,8 @@ END
 
                 List<DbParameter> parameter = new List<DbParameter>();
                 parameter.Add(DbFactory.CreateDbParameter("@CheckNo", KeyValue));
-                bol += Database.ExecuteByProc("usp_TrackCode_CheckOrder", parameter.ToArray(), Trans);
-                if (bol > 0)
+                affectedRows += Database.ExecuteByProc("usp_TrackCode_CheckOrder", parameter.ToArray(), Trans);
+                if (affectedRows > 0)
                 {
                     StringBuilder strSql1 = new StringBuilder("update TRC_CheckOrder set Status=1 where CheckNo='" + KeyValue.Replace("'", "''") + "'");
                     database.ExecuteBySql(strSql1, Trans);
@@ -599,7 +599,7 @@ END
             System.Data.Common.DbTransaction Trans = database.BeginTrans();
             try
             {
-                int bol = 0;
+                int affectedRows = 0;
                 List<TRC_CheckOrder_Detail> detailList = JsonHelper.JonsToList<TRC_CheckOrder_Detail>(entity.CheckDetil);
                 entity.CheckCount = 0;
                 string NewJCode = string.Empty;
@@ -665,9 +665,9 @@ END
                 entity.Status = 0;
                 // CheckCount is set to the number of submitted rows that carry a JCode.
                 entity.CheckCount = detailList.FindAll(d => !string.IsNullOrEmpty(d.JCode)).Count;
-                bol = database.Insert(entity, Trans);
+                affectedRows = database.Insert(entity, Trans);
                 Base_SysLogBll.Instance.WriteLog<TRC_CheckOrder>(entity, OperationType.Insert, "1", "取检成功", "");
-                if (bol > 0)
+                if (affectedRows > 0)
                 {
                     database.Commit();
                     return entity.CheckCount + ",取检成功";

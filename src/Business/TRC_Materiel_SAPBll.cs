@@ -58,25 +58,25 @@ namespace Mirara.Business
         public int BatchAddMaterielPro(string MaterielID, string[] arrayObjectId)
         {
             int msg;
-            var Wdatabase = this.Database;                    
-            var msgForm = Wdatabase.BeginTrans();
+            var database = this.Database;                    
+            var msgForm = database.BeginTrans();
             try
             {
                 if (arrayObjectId != null && arrayObjectId.Length > 0)
                 {
                     // Only the first id is checked. A list that starts with a new id still deletes
                     // and rebuilds all links.
-                    int recordCount = Wdatabase.FindCount<TRC_MaterielProduct>(" and MaterielID = '" + EscapeSql(MaterielID) + "' and ProductID = '" + EscapeSql(arrayObjectId[0]) + "'");
+                    int recordCount = database.FindCount<TRC_MaterielProduct>(" and MaterielID = '" + EscapeSql(MaterielID) + "' and ProductID = '" + EscapeSql(arrayObjectId[0]) + "'");
                     if (recordCount > 0)
                     {
-                        Wdatabase.Rollback();
+                        database.Rollback();
                         return 0;
                     }
                 }
 
                 // The delete always runs. A null or empty id array therefore removes all of the
                 // material's links and still returns 1.
-                Wdatabase.Delete("TRC_MaterielProduct", "MaterielID", MaterielID, msgForm);//先删除该记录对应的所有记录
+                database.Delete("TRC_MaterielProduct", "MaterielID", MaterielID, msgForm);//先删除该记录对应的所有记录
 
                 if (arrayObjectId != null && arrayObjectId.Length > 0)
                 {
@@ -87,14 +87,14 @@ namespace Mirara.Business
                             // MaterielID and each id must be integer strings, or Convert throws
                             // and the transaction rolls back. Empty ids are skipped.
                             TRC_MaterielProduct MaterielProduct = new TRC_MaterielProduct() { MaterielID = Convert.ToInt32(MaterielID), ProductID = Convert.ToInt32(_objectId) };
-                            int r = Wdatabase.Insert(MaterielProduct, msgForm);
+                            int r = database.Insert(MaterielProduct, msgForm);
 
-                            var E9Product = Wdatabase.FindEntity<TRC_Product>(_objectId);
-                            var E9Materiel = Wdatabase.FindEntity<TRC_Materiel_SAP>(MaterielID);
+                            var E9Product = database.FindEntity<TRC_Product>(_objectId);
+                            var E9Materiel = database.FindEntity<TRC_Materiel_SAP>(MaterielID);
                             // The product row is modified and updated for every link added,
                             // through the same transaction.
                             E9Product.Modify(_objectId);
-                            Wdatabase.Update(E9Product, msgForm);
+                            database.Update(E9Product, msgForm);
 
 
                             Base_SysLogBll.Instance.WriteLog(E9Materiel.ProductNo, Mirara.DataAccess.OperationType.InsertAndGetID, r.ToString(), "关联ESC产品成功");
@@ -102,12 +102,12 @@ namespace Mirara.Business
 
                     }
                 }
-                Wdatabase.Commit();
+                database.Commit();
                 msg = 1;
             }
             catch
             {
-                Wdatabase.Rollback();
+                database.Rollback();
                 throw;
             }
             return msg;

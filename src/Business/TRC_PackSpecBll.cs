@@ -101,14 +101,14 @@ namespace Mirara.Business
             foreach (var item in grid)
             {
                 // Every node is a flat root with no children, so the tree is one level deep.
-                var Tree_bool = false;
+                var hasChildren = false;
                 TreeJsonEntity tree = new TreeJsonEntity();
                 tree.id = item.PackSpecNo;
                 tree.text = item.PackageCascade;
                 tree.value = item.PackSpecName;
                 tree.isexpand = true;
                 tree.complete = true;
-                tree.hasChildren = Tree_bool;
+                tree.hasChildren = hasChildren;
                 tree.parentId = "";
                 tree.img = "/Content/Images/Icon16/molecule.png";
                 TreeJsonList.Add(tree);

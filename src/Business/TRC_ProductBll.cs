@@ -193,28 +193,28 @@ namespace Mirara.Business
             // update and insert.
             TRC_Product_RCode product = new RepositoryFactory<TRC_Product_RCode>().Repository().FindEntityBySql("Select * from TRC_Product_RCode with(nolock) Where TypeNo = '" + EscapeSql(entity.TypeNo) + "' and RCode= '" + EscapeSql(entity.RCode) + "'");
             //获取事务
-            IDatabase Deatbase = base.Database;
-            DbTransaction trans = Deatbase.BeginTrans();
+            IDatabase database = base.Database;
+            DbTransaction trans = database.BeginTrans();
             try
             {
                 // The code treats a null ID as no match, which means insert.
                 if (product.ID == null)
                 {
-                    Deatbase.Insert(entity, trans);
+                    database.Insert(entity, trans);
                 }
                 else
                 {
                     // Copying the found ID makes Update overwrite the existing row with every
                     // field of the incoming entity.
                     entity.ID = product.ID;
-                    Deatbase.Update(entity, trans);
+                    database.Update(entity, trans);
                 }
-                Deatbase.Commit();
+                database.Commit();
                 return 1;
             }
             catch
             {
-                Deatbase.Rollback();
+                database.Rollback();
                 throw;
             }
         }
@@ -589,7 +589,7 @@ namespace Mirara.Business
             return new RepositoryFactory<TRC_Product>().Repository().FindTablePageBySql(strSql.ToString(), parameter.ToArray(), ref jqgridparam);
         }
 
-        public List<TRC_Product> GetList(string keyword, string comeform)
+        public List<TRC_Product> GetList(string keyword, string comeFrom)
         {
             StringBuilder strSql = new StringBuilder();
             strSql.Append(@"SELECT  typeno,ProductName,Spec
@@ -598,9 +598,9 @@ namespace Mirara.Business
             {
                 strSql.Append(" AND (typeno Like '%" + EscapeSql(keyword) + "%' OR productname LIKE '%" + EscapeSql(keyword) + "%')");
             }
-            if (!string.IsNullOrEmpty(comeform))
+            if (!string.IsNullOrEmpty(comeFrom))
             {
-                strSql.Append(" AND ComeFrom=" + int.Parse(comeform) + "");
+                strSql.Append(" AND ComeFrom=" + int.Parse(comeFrom) + "");
             }
             strSql.Append(" ORDER BY productname ASC");
             return this.Database.FindListBySql<TRC_Product>(strSql.ToString());
@@ -724,9 +724,9 @@ namespace Mirara.Business
         {
             var requestId = Guid.NewGuid().ToString();
             //获取事务
-            var Deatbase = base.Database;
+            var database = base.Database;
             //打开事务
-            DbTransaction trans = Deatbase.BeginTrans();
+            DbTransaction trans = database.BeginTrans();
             try
             {
                 //启用产品多层级包装配置则关联箱维度产品，同时可获取对应盒，支数等维度的产品
@@ -734,7 +734,7 @@ namespace Mirara.Business
                 {
                     // The line's existing links are deleted first, so the selection replaces the
                     // links instead of adding to them.
-                    Deatbase.Delete("TRC_Line_Product", "LineNo", LineNo, trans);
+                    database.Delete("TRC_Line_Product", "LineNo", LineNo, trans);
                     foreach (var objectId in arrayObjectId)
                     {
                         if (objectId.Length > 0)
@@ -749,7 +749,7 @@ namespace Mirara.Business
                             lineProd.LineNo = LineNo;
                             lineProd.FlagDelete = 0;
                             lineProd.AddBy = ManageProvider.Provider.Current().UserId;
-                            Deatbase.Insert(lineProd, trans);
+                            database.Insert(lineProd, trans);
 
                             //添加关联箱产品的同时添加对应的盒，支，组合等下级产品级关联
                             string addLpProdlistSql = string.Format(@"
@@ -759,7 +759,7 @@ namespace Mirara.Business
  AND NOT EXISTS (SELECT TOP 1 * FROM TRC_Line_Product tp WITH(nolock) WHERE tp.[LineNo]=addLP.[LineNo] AND tp.ProductID=map.ProductId)
  WHERE addLP.ProductId={0}
 ", product.ID);
-                            Deatbase.ExecuteBySql(new StringBuilder(addLpProdlistSql), trans); //关联下级产品到改生产线            
+                            database.ExecuteBySql(new StringBuilder(addLpProdlistSql), trans); //关联下级产品到改生产线            
                         }
                     }
                 }
@@ -794,7 +794,7 @@ namespace Mirara.Business
                     // Commit and Rollback below do not cover the delete and bulk insert done here.
                     BatchAddProductLineInfo(dt, LineNo, requestId);
                 }
-                Deatbase.Commit();
+                database.Commit();
                 // The log is written only after a successful commit and lists every submitted ID,
                 // empty entries included.
                 Base_SysLogBll.Instance.WriteLog(LineNo, OperationType.Insert, "1", "生产线" + LineNo + "关联产品成功,产品ID为" + string.Join(",", arrayObjectId), "", true);
@@ -802,7 +802,7 @@ namespace Mirara.Business
             }
             catch
             {
-                Deatbase.Rollback();
+                database.Rollback();
                 throw;
             }
         }
@@ -1746,8 +1746,8 @@ END";
             string sqlBuilder = @"select * from trc_product_rcode
                 where productId in (select id from TRC_Product
                 where PhysicDetailType = '999')";
-            var rocdes = this.Database.FindListBySql<TRC_Product_RCode>(sqlBuilder);
-            return rocdes;
+            var productRCodes = this.Database.FindListBySql<TRC_Product_RCode>(sqlBuilder);
+            return productRCodes;
         }
     }
 }

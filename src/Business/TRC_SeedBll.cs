@@ -66,8 +66,8 @@ namespace Mirara.Business
             }
             // Seed is stored as text and advanced by count; a non-numeric seed throws here before
             // anything is written.
-            int se = Convert.ToInt32(seed.Seed) + count;
-            seed.Seed = se.ToString();
+            int nextSeed = Convert.ToInt32(seed.Seed) + count;
+            seed.Seed = nextSeed.ToString();
 
             // Both a null ID and -1 mean a new seed; the ID is nulled so the insert gets a
             // database-assigned key.
@@ -84,9 +84,9 @@ namespace Mirara.Business
             {
                 // The stored row is read before the update so the log records both the old and the
                 // new values.
-                var se2 = this.Repository().FindEntity(seed.ID);
+                var storedSeed = this.Repository().FindEntity(seed.ID);
                 result = this.Database.Update(seed, trans);
-                Base_SysLogBll.Instance.WriteLog<TRC_Seed>(se2, seed, OperationType.Update, result.ToString(), "产品" + seed.BatchNo + "追溯码种子更新成功", seed.BatchNo);
+                Base_SysLogBll.Instance.WriteLog<TRC_Seed>(storedSeed, seed, OperationType.Update, result.ToString(), "产品" + seed.BatchNo + "追溯码种子更新成功", seed.BatchNo);
             }
 
             return seed;
@@ -112,8 +112,8 @@ namespace Mirara.Business
             }
             // The seed advances by count before it is saved, so a seed of 100 with count 50 is
             // stored as 150.
-            int se = Convert.ToInt32(seed.Seed) + count;
-            seed.Seed = se.ToString();
+            int nextSeed = Convert.ToInt32(seed.Seed) + count;
+            seed.Seed = nextSeed.ToString();
 
             if (seed.ID == null || seed.ID == -1)
             {
@@ -129,10 +129,10 @@ namespace Mirara.Business
             {
                 // The old row is fetched before the update so the change log can show the before
                 // and after state.
-                var se2 = this.Repository().FindEntity(seed.ID);
+                var storedSeed = this.Repository().FindEntity(seed.ID);
                 result = this.Database.Update(seed, trans);
 
-                Base_SysLogBll.Instance.WriteLog<TRC_Seed>(se2, seed, OperationType.Update, result.ToString(), "产品" + seed.BatchNo + "物流码种子更新成功", seed.BatchNo);
+                Base_SysLogBll.Instance.WriteLog<TRC_Seed>(storedSeed, seed, OperationType.Update, result.ToString(), "产品" + seed.BatchNo + "物流码种子更新成功", seed.BatchNo);
             }
             return seed;
         }

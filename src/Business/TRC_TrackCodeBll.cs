@@ -126,23 +126,23 @@ namespace Mirara.Business
                 string[] sqlwhere = ParameterJson.Split('#');
                 foreach (var item in sqlwhere)
                 {
-                    var zdycx = item.Split(':');
-                    if (!string.IsNullOrEmpty(zdycx[1]))
+                    var condition = item.Split(':');
+                    if (!string.IsNullOrEmpty(condition[1]))
                     {
-                        if (zdycx[0] == "strdate")
+                        if (condition[0] == "strdate")
                         {
-                            strSql.Append(" and l." + "AddOn" + " >@" + zdycx[0]);
-                            parameter.Add(DbFactory.CreateDbParameter("@" + zdycx[0], zdycx[1]));
+                            strSql.Append(" and l." + "AddOn" + " >@" + condition[0]);
+                            parameter.Add(DbFactory.CreateDbParameter("@" + condition[0], condition[1]));
                         }
-                        else if (zdycx[0] == "enddate")
+                        else if (condition[0] == "enddate")
                         {
-                            strSql.Append(" and l." + "AddOn" + " <@" + zdycx[0]);
-                            parameter.Add(DbFactory.CreateDbParameter("@" + zdycx[0], zdycx[1] + " 23:59:59.000"));
+                            strSql.Append(" and l." + "AddOn" + " <@" + condition[0]);
+                            parameter.Add(DbFactory.CreateDbParameter("@" + condition[0], condition[1] + " 23:59:59.000"));
                         }
-                        else if (zdycx[0] == "Level")
+                        else if (condition[0] == "Level")
                         {
-                            strSql.Append(" and l." + zdycx[0] + " =@" + zdycx[0]);
-                            parameter.Add(DbFactory.CreateDbParameter("@" + zdycx[0], zdycx[1]));
+                            strSql.Append(" and l." + condition[0] + " =@" + condition[0]);
+                            parameter.Add(DbFactory.CreateDbParameter("@" + condition[0], condition[1]));
                         }
                     }
                 }

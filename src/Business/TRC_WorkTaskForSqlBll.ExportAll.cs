@@ -100,7 +100,7 @@ namespace Mirara.Business
             // single-code.
             layerCount = packspecentity.LevelCount.Value;
 
-            bool isSingalcode = layerCount == 1;
+            bool isSingleCode = layerCount == 1;
 
             //获取文件名
             string temp = ParaSetTemp.ParaValue;
@@ -130,31 +130,31 @@ namespace Mirara.Business
             // Strips characters from the filled template that are unsafe in file names or used as
             // separators here: "$" and "_" separate the name parts, and "-" is used by the
             // numbering suffix.
-            string filezzz = temp;
-            filezzz = filezzz.Replace("%", "");
-            filezzz = filezzz.Replace("/", "");
-            filezzz = filezzz.Replace("|", "");
-            filezzz = filezzz.Replace("\\", "");
-            filezzz = filezzz.Replace("!", "");
-            filezzz = filezzz.Replace("~", "");
-            filezzz = filezzz.Replace("@", "");
-            filezzz = filezzz.Replace("#", "");
-            filezzz = filezzz.Replace("$", "");
-            filezzz = filezzz.Replace("%", "");
-            filezzz = filezzz.Replace("^", "");
-            filezzz = filezzz.Replace("&", "");
-            filezzz = filezzz.Replace("*", "");
-            filezzz = filezzz.Replace("<", "");
-            filezzz = filezzz.Replace(">", "");
-            filezzz = filezzz.Replace(":", "");
-            filezzz = filezzz.Replace("+", "");
-            filezzz = filezzz.Replace("_", "");
+            string safeName = temp;
+            safeName = safeName.Replace("%", "");
+            safeName = safeName.Replace("/", "");
+            safeName = safeName.Replace("|", "");
+            safeName = safeName.Replace("\\", "");
+            safeName = safeName.Replace("!", "");
+            safeName = safeName.Replace("~", "");
+            safeName = safeName.Replace("@", "");
+            safeName = safeName.Replace("#", "");
+            safeName = safeName.Replace("$", "");
+            safeName = safeName.Replace("%", "");
+            safeName = safeName.Replace("^", "");
+            safeName = safeName.Replace("&", "");
+            safeName = safeName.Replace("*", "");
+            safeName = safeName.Replace("<", "");
+            safeName = safeName.Replace(">", "");
+            safeName = safeName.Replace(":", "");
+            safeName = safeName.Replace("+", "");
+            safeName = safeName.Replace("_", "");
             if (!Directory.Exists(outputPath))
                 Directory.CreateDirectory(outputPath);
 
             // The name is "WMS$" + task number + "$" + batch + "$" + cleaned template; the task
             // and batch are not cleaned, so their characters go into the path as they are.
-            string filepath_xml = Path.Combine(outputPath, "WMS$" + taskinfo.TaskNo + "$" + taskinfo.BatchNo + "$" + filezzz); //"WMS$T23109884$687683$0012$0248$1596007071"
+            string filepath_xml = Path.Combine(outputPath, "WMS$" + taskinfo.TaskNo + "$" + taskinfo.BatchNo + "$" + safeName); //"WMS$T23109884$687683$0012$0248$1596007071"
 
             List<string> listfiles = new List<string>();
             //创建文档对象
@@ -200,7 +200,7 @@ namespace Mirara.Business
             RelationNode.SetAttribute("comment", string.IsNullOrEmpty(taskinfo.Remark) ? "默认备注" : taskinfo.Remark);            
             
 
-            if (isSingalcode) //无中包强制指定virtual规格
+            if (isSingleCode) //无中包强制指定virtual规格
                 RelationNode.SetAttribute("drugType", "A");           
 
             // A sub-batch is written as "batch(分装批号sub)", for example "B01(分装批号2)".
@@ -363,7 +363,7 @@ namespace Mirara.Business
                         // is positive, an extra Code with BatchNum2 goes into the main batch node,
                         // and the mixed code takes BatchNum1 when BatchNum2 is positive, so the
                         // numbers are crossed.
-                        if (isSingalcode)
+                        if (isSingleCode)
                         {
                             code1.SetAttribute("flag", "1");
                             if (circleNum > 0)
@@ -512,7 +512,7 @@ namespace Mirara.Business
             int layerCount = 0;
             layerCount = packspecentity.LevelCount.Value;
 
-            bool isSingalcode = layerCount == 1;
+            bool isSingleCode = layerCount == 1;
 
             //获取文件名
             string temp = ParaSetTemp.ParaValue;
@@ -535,25 +535,25 @@ namespace Mirara.Business
             if (temp.Contains("[生产日期]"))
                 temp = temp.Replace("[生产日期]", taskinfo.ProductOn.Value.ToString("yyyyMMdd"));
 
-            string filezzz = temp;
-            filezzz = filezzz.Replace("%", "");
-            filezzz = filezzz.Replace("/", "");
-            filezzz = filezzz.Replace("|", "");
-            filezzz = filezzz.Replace("\\", "");
-            filezzz = filezzz.Replace("!", "");
-            filezzz = filezzz.Replace("~", "");
-            filezzz = filezzz.Replace("@", "");
-            filezzz = filezzz.Replace("#", "");
-            filezzz = filezzz.Replace("$", "");
-            filezzz = filezzz.Replace("%", "");
-            filezzz = filezzz.Replace("^", "");
-            filezzz = filezzz.Replace("&", "");
-            filezzz = filezzz.Replace("*", "");
-            filezzz = filezzz.Replace("<", "");
-            filezzz = filezzz.Replace(">", "");
-            filezzz = filezzz.Replace(":", "");
-            filezzz = filezzz.Replace("+", "");
-            filezzz = filezzz.Replace("_", "");
+            string safeName = temp;
+            safeName = safeName.Replace("%", "");
+            safeName = safeName.Replace("/", "");
+            safeName = safeName.Replace("|", "");
+            safeName = safeName.Replace("\\", "");
+            safeName = safeName.Replace("!", "");
+            safeName = safeName.Replace("~", "");
+            safeName = safeName.Replace("@", "");
+            safeName = safeName.Replace("#", "");
+            safeName = safeName.Replace("$", "");
+            safeName = safeName.Replace("%", "");
+            safeName = safeName.Replace("^", "");
+            safeName = safeName.Replace("&", "");
+            safeName = safeName.Replace("*", "");
+            safeName = safeName.Replace("<", "");
+            safeName = safeName.Replace(">", "");
+            safeName = safeName.Replace(":", "");
+            safeName = safeName.Replace("+", "");
+            safeName = safeName.Replace("_", "");
             if (!Directory.Exists(outputPath))
                 Directory.CreateDirectory(outputPath);
 
@@ -585,7 +585,7 @@ namespace Mirara.Business
             RelationNode.SetAttribute("ProductNo", product.ProductNo.ToString());
             RelationNode.SetAttribute("TypeNo", product.TypeNo);
             RelationNode.SetAttribute("PackageCascade", packspecentity.PackageCascade);
-            if (isSingalcode) //无中包强制指定virtual规格
+            if (isSingleCode) //无中包强制指定virtual规格
                 RelationNode.SetAttribute("drugType", "A");
             string batchNo = string.IsNullOrEmpty(taskinfo.SubBatchNo) ? taskinfo.BatchNo : string.Format("{0}(分装批号{1})", taskinfo.BatchNo, taskinfo.SubBatchNo);
             // batchNode is never attached to the document in this layout; codes go under Relation.
@@ -711,7 +711,7 @@ namespace Mirara.Business
                         if (!string.IsNullOrEmpty(ParentJcode))
                             code1.SetAttribute("parentCode", ParentJcode);
                         code1.SetAttribute("flag", item.PackFlag.ToString());
-                        if (isSingalcode)
+                        if (isSingleCode)
                         {
                             code1.SetAttribute("flag", "1");
                             if (circleNum > 0)

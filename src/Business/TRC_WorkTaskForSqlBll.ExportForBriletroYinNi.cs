@@ -48,7 +48,7 @@ namespace Mirara.Business
                 msg = "该任务【" + TaskNo + "】信息不完善,不能导出关联关系,请仔细检查任务关联信息是否丢失";
                 return 0;
             }
-            int logIsPalte = 0;
+            int lastIsPallet = 0;
             var taskNo = task.TaskNo;
             string m = "";
             if (string.IsNullOrEmpty(task.WorkGroup))
@@ -95,8 +95,8 @@ namespace Mirara.Business
             {
                 m = curProduct.PackageSpec;
                 // A null LastIsPallet counts as 0, which means no pallet strategy.
-                logIsPalte = PackSpec.LastIsPallet == null ? 0 : (int)PackSpec.LastIsPallet;
-                if (logIsPalte > 0)
+                lastIsPallet = PackSpec.LastIsPallet == null ? 0 : (int)PackSpec.LastIsPallet;
+                if (lastIsPallet > 0)
                 {
                     var details = trcpackspec.GetPackSpecDetailList(PackSpec.PackSpecNo).Where(x => x.Level == (PackSpec.LevelCount - 1)).FirstOrDefault();
                     //28:2:1
@@ -231,7 +231,7 @@ namespace Mirara.Business
                 try
                 {
                     int level = code.Level;
-                    if (logIsPalte > 0)//混合组策略
+                    if (lastIsPallet > 0)//混合组策略
                     {
                         // Under the pallet strategy the outermost level is never written. Its
                         // codes also do not advance the split counter.
@@ -250,7 +250,7 @@ namespace Mirara.Business
                         // maxCount - 1 under the pallet strategy and maxCount otherwise. Splitting
                         // therefore happens at top-level package boundaries, and never for
                         // single-level specs.
-                        if ((level > 0 && count > packspecCount) && level == (logIsPalte > 0 ? maxCount - 1 : maxCount) && (maxCount > 1))
+                        if ((level > 0 && count > packspecCount) && level == (lastIsPallet > 0 ? maxCount - 1 : maxCount) && (maxCount > 1))
                         {
                             count = 1;
                             // The "--0--" marker is a placeholder. After all files are written, it
@@ -289,7 +289,7 @@ namespace Mirara.Business
                     element5.SetAttribute("packLayer", level.ToString());
                     // Under the pallet strategy, codes at the top two levels get no parentCode
                     // attribute.
-                    bool flagWithParent = (logIsPalte > 0 && (level == maxCount || level == maxCount - 1));//混合组策略情况下最后一级产品统一与二级产品关联
+                    bool flagWithParent = (lastIsPallet > 0 && (level == maxCount || level == maxCount - 1));//混合组策略情况下最后一级产品统一与二级产品关联
                     if (!flagWithParent)
                     {
                         string parentCode = code.ParentJCode;
@@ -350,7 +350,7 @@ namespace Mirara.Business
                             element55.SetAttribute("RFIDcode", arrayCode.Length > 1 ? arrayCode[1] : "");
                         }
                         element55.SetAttribute("packLayer", level.ToString());
-                        bool flagWithParent = (logIsPalte > 0 && (level == maxCount || level == maxCount - 1));//混合组策略情况下最后一级产品统一与二级产品关联
+                        bool flagWithParent = (lastIsPallet > 0 && (level == maxCount || level == maxCount - 1));//混合组策略情况下最后一级产品统一与二级产品关联
                         if (!flagWithParent)
                         {
                             string parentCode = code.ParentJCode;
@@ -417,20 +417,20 @@ namespace Mirara.Business
             files = files1;
 
 
-            var valQUEUE = Database;
+            var database = Database;
             // The status change to "6" and the log entry commit together or not at all. Any error
             // is rolled back and returned.
-            var dbtran = valQUEUE.BeginTrans();
+            var dbtran = database.BeginTrans();
             try
             {
                 //修改任务单状态和写任务单日志
-                ChangeWorkTaskStute(task.TaskNo, "6", valQUEUE, dbtran);
+                ChangeWorkTaskStute(task.TaskNo, "6", database, dbtran);
                 taskLog.AddWorkTaskLog(task.TaskNo, lang.TRC_WorkTaskForSqlBll_状态, lang.TRC_WorkTaskForSqlBll_导出任务, dbtran, "");
-                valQUEUE.Commit();
+                database.Commit();
             }
             catch (Exception ex)
             {
-                valQUEUE.Rollback();
+                database.Rollback();
                 msg = ex.Message;
                 return 0;
             }

@@ -196,10 +196,10 @@ namespace Mirara.Business
                 for (int i = 0; i < li.Count; i++)
                 {
 
-                    string lowtxt = "," + li[i].JCode + "," + li[i].Level.ToString() + "," + li[i].RID.ToString() + "," + li[i].RCode + "," + li[i].ParentJCode + "," +
+                    string lineText = "," + li[i].JCode + "," + li[i].Level.ToString() + "," + li[i].RID.ToString() + "," + li[i].RCode + "," + li[i].ParentJCode + "," +
                li[i].Status.ToString() + "," + li[i].PrintCount.ToString() + ",,,0," + li[i].PackFlag.ToString() + ",,,,,,," + li[i].TaskNo + ",," + li[i].ImportBatchNo + "," +
                li[i].PrintBatchNo + "," + li[i].ExportBatchNo + ",System," + li[i].AddOn.ToString() + ",,,,,,,,\r\n";
-                    objFileWrite.Write(lowtxt);
+                    objFileWrite.Write(lineText);
                 }
                 objFileWrite.Close();
                 return fullFileName;
@@ -216,7 +216,7 @@ namespace Mirara.Business
         /// <returns></returns> 随机查询三条
         private bool CheckInsetIs(List<TRC_TrackCode_Export> li)
         {
-            bool flage = true;
+            bool isNew = true;
             if (li.Count > 0)
             {
                 Random random = new Random();
@@ -241,12 +241,12 @@ namespace Mirara.Business
 
                     if (count > 0)
                     {
-                        flage = false;
+                        isNew = false;
                         break;
                     }
                 }
             }
-            return flage;
+            return isNew;
         }
 
 
@@ -272,7 +272,7 @@ namespace Mirara.Business
                     }
                 }
                 string[] filepaths = HttpUtility.UrlDecode(filepathlist).Split('&');
-                int ibool = 0;
+                int importedFiles = 0;
                 foreach (string file in filepaths)
                 {
                     if (file != "")
@@ -281,7 +281,7 @@ namespace Mirara.Business
                         string[] arrNames = ModelHandler<TRC_TrackCode_Export>.GetPropertyStr().Split(',');
                         if (BatchBulkInsertNewSQL("TRC_TrackCode_Export", arrNames, fullFilename))
                         {
-                            ibool++;
+                            importedFiles++;
                         }
                     }
                     
@@ -299,7 +299,7 @@ namespace Mirara.Business
                 }
                
                 db.Commit();
-                if (ibool ==0) return 0;
+                if (importedFiles ==0) return 0;
 
                 return 1;
             }

@@ -157,11 +157,11 @@ namespace Mirara.Business {
                 }
 
                 //L4事件码,插入到数据库中
-                var myEPCS = objectEvent.Descendants("epc");
+                var epcs = objectEvent.Descendants("epc");
                 int icount = 0;
-                foreach (var myEpc in myEPCS)
+                foreach (var myEpc in epcs)
                 {
-                    var epcClazz = new E9_TrcModule.TRC_TrackCode()
+                    var epcTrackCode = new E9_TrcModule.TRC_TrackCode()
                     {
                         JCode = myEpc.Value,
                         Level=currentLevel,
@@ -171,22 +171,22 @@ namespace Mirara.Business {
                     // Codes are keyed by their raw EPC. The aggregation pass below looks parents
                     // and children up by this key, so every aggregated EPC must already have
                     // appeared in an ObjectEvent, or the indexer throws KeyNotFoundException.
-                    dicJCodes[epcClazz.JCode] = epcClazz;
+                    dicJCodes[epcTrackCode.JCode] = epcTrackCode;
 
                     //条码转换
-                    var srcEpcCode = epcClazz.JCode.Substring(epcClazz.JCode.LastIndexOf('.') + 1);
+                    var srcEpcCode = epcTrackCode.JCode.Substring(epcTrackCode.JCode.LastIndexOf('.') + 1);
                     // When a filter value is present, the code is built as "00" + filter + company
                     // prefix + the serial with its first filter-length characters dropped, then
                     // passed to GetCodeWithEndValidateBit. Otherwise it becomes
                     // "01"+RCode+"21"+serial+"17"+expiry as yyMMdd+"10"+batch.
                     if (!string.IsNullOrEmpty(filterValue))
                     {
-                        srcAndDesJCodes[epcClazz.JCode] = GetCodeWithEndValidateBit(
+                        srcAndDesJCodes[epcTrackCode.JCode] = GetCodeWithEndValidateBit(
                                "00" + filterValue + companyPrefix + srcEpcCode.Substring(filterValue.Length));
                     }
                     else
                     {
-                        srcAndDesJCodes[epcClazz.JCode] = "01" + currentRCode + "21" + srcEpcCode +
+                        srcAndDesJCodes[epcTrackCode.JCode] = "01" + currentRCode + "21" + srcEpcCode +
                                "17" + (validityEndDate.ToString("yyMMdd")) + "10" + batchNo;
                     }
 
@@ -197,10 +197,10 @@ namespace Mirara.Business {
                         var sql =
                             "Select count(*) from Trc_TrackCode_Export with(nolock) where JCode=@JCode";
                         var dtCount = Convert.ToInt32(Database.FindTableBySql(sql,
-                            new DbParameter[] { DbFactory.CreateDbParameter("@JCode", srcAndDesJCodes[epcClazz.JCode]) }).Rows[0][0]);
+                            new DbParameter[] { DbFactory.CreateDbParameter("@JCode", srcAndDesJCodes[epcTrackCode.JCode]) }).Rows[0][0]);
                         if (dtCount > 0)
                         {
-                            throw new Exception("文件中的码" + epcClazz.JCode + "已经解析过，文件不能重复导入！");
+                            throw new Exception("文件中的码" + epcTrackCode.JCode + "已经解析过，文件不能重复导入！");
                         }
                         icount++;
                     }
@@ -284,7 +284,7 @@ namespace Mirara.Business {
                 taskNo = commonClass.GetAuto("WorkTask");
                 // For a new task, the number of level-1 codes in this file is both the task count
                 // and the finish count.
-                var maxLevle=dicJCodes.Values.Count(k => k.Level==1);
+                var levelOneCount=dicJCodes.Values.Count(k => k.Level==1);
                 
                 //生成一个生产任务，产品信任码导入入库
                 workTask = new TRC_WorkTask
@@ -297,8 +297,8 @@ namespace Mirara.Business {
                     ProductId = productModel.ID.ToString(),
 
                     Status = 4, //已领取
-                    FinishCount = maxLevle,
-                    TaskCount = maxLevle,
+                    FinishCount = levelOneCount,
+                    TaskCount = levelOneCount,
                     AddBy = userNo,
                     AddOn = DateTime.Now,
                     EditBy = userNo,
@@ -680,12 +680,12 @@ namespace Mirara.Business {
                     System.IO.File.Copy(System.Web.HttpContext.Current.Server.MapPath(FilePath + fileName),
                         txtpath + "\\" + fileName, true);
             }
-            string zp = "~\\files\\exp\\exportTask\\Down\\" + destFileName;
-            string fzp = "~\\files\\exp\\exportTask\\Down\\" + destFileName + ".zip";
+            string zipFolder = "~\\files\\exp\\exportTask\\Down\\" + destFileName;
+            string zipFile = "~\\files\\exp\\exportTask\\Down\\" + destFileName + ".zip";
             // The folder is zipped next to itself and then removed, leaving only the .zip file.
-            GZipHelper.ZipFile(zp, fzp);
-            DirFileHelper.DeleteDirectory(zp);
-            path = System.Web.HttpContext.Current.Server.MapPath(fzp);
+            GZipHelper.ZipFile(zipFolder, zipFile);
+            DirFileHelper.DeleteDirectory(zipFolder);
+            path = System.Web.HttpContext.Current.Server.MapPath(zipFile);
         }
 
         public List<TRC_TrackCode_Export> GetTaskJcode(string TaskNo,string maxLevel="")

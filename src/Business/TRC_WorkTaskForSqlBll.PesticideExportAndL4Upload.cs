@@ -280,7 +280,7 @@ namespace Mirara.Business
             var fileFullPath = Path.Combine(uploadPath, uploadFileName);
             Filedata.SaveAs(fileFullPath);
 
-            string str_ = string.Empty;
+            string excelCode = string.Empty;
             try
             {
                 dtExcelL4.Columns.Add("FileName");
@@ -291,7 +291,7 @@ namespace Mirara.Business
                 dtExcelL4.Rows.Add(newDr);
                 // The success and Msg fields carry the counters as set above, 0 and 1. Only the
                 // data table varies per upload.
-                var model = new { success = DNCount, Msg = rowCount, data = dtExcelL4, ExcelCode = str_ };
+                var model = new { success = DNCount, Msg = rowCount, data = dtExcelL4, ExcelCode = excelCode };
                 return model.ToJson();
 
             }

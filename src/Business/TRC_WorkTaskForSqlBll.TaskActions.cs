@@ -673,13 +673,13 @@ namespace Mirara.Business
         {
             // The state is used as an index: "3" gives "状态", and 0-2 and 4-6 give the digit
             // itself.
-            string[] arrcaozuo = new string[] { "0", "1", "2", "状态", "4", "5", "6" };
-            string caozuoDesc = "状态";
+            string[] actionNames = new string[] { "0", "1", "2", "状态", "4", "5", "6" };
+            string actionDesc = "状态";
             try
             {
                 // A non-numeric state throws FormatException, and a value outside 0-6 throws
                 // IndexOutOfRangeException. The empty finally does not stop either one.
-                caozuoDesc = arrcaozuo[int.Parse(state)];
+                actionDesc = actionNames[int.Parse(state)];
             }
             finally
             {
@@ -689,7 +689,7 @@ namespace Mirara.Business
             TRC_WorkTask Needdata = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
             Needdata.Status = int.Parse(state);
             // The log is written before the status update.
-            taskLog.AddWorkTaskLog(TaskNo, caozuoDesc, Decription);
+            taskLog.AddWorkTaskLog(TaskNo, actionDesc, Decription);
             int res = dbcontext.Update(Needdata);
             dbcontext.Commit();
             return res;

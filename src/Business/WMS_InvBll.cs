@@ -280,9 +280,9 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             }
 
             //获取物理相对路径
-            string vitualPath = @"\exportFile\" + "appendCodeExcel\\";
+            string virtualPath = @"\exportFile\" + "appendCodeExcel\\";
             // 获取绝对路径
-            string saveFilePath = AppDomain.CurrentDomain.BaseDirectory + vitualPath;
+            string saveFilePath = AppDomain.CurrentDomain.BaseDirectory + virtualPath;
             if (!Directory.Exists(saveFilePath))
 
             {
@@ -316,11 +316,11 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
 
             if (invNoArr.Length == 1)
             {
-                FileDownHelper.DownLoad(vitualPath + TypeName + invNoArr[0] + "物流码文件.xls");
+                FileDownHelper.DownLoad(virtualPath + TypeName + invNoArr[0] + "物流码文件.xls");
             }
             else
             {
-                BatDownload(invNoArr, vitualPath, TypeName+"物流码Bat" + DateTime.Now.ToString("yyyyMMddHHmmss"), TypeName + "{0}物流码文件.xls");
+                BatDownload(invNoArr, virtualPath, TypeName+"物流码Bat" + DateTime.Now.ToString("yyyyMMddHHmmss"), TypeName + "{0}物流码文件.xls");
             }
 
         }
@@ -344,21 +344,21 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             {
                 string fileNameOld = string.Format(FileNameFormat, no);
                 string fileVirtualPathIn = string.Empty;
-                string FilrPathOld = string.Empty;
+                string filePathOld = string.Empty;
                 if (FileVirtualPath == null)
                 {
-                    FilrPathOld = AppDomain.CurrentDomain.BaseDirectory + VirtualPath + fileNameOld;
+                    filePathOld = AppDomain.CurrentDomain.BaseDirectory + VirtualPath + fileNameOld;
                 }
                 else
                 {
                     fileVirtualPathIn = string.Format(FileVirtualPath, no);
-                    FilrPathOld = AppDomain.CurrentDomain.BaseDirectory + fileVirtualPathIn + fileNameOld;
+                    filePathOld = AppDomain.CurrentDomain.BaseDirectory + fileVirtualPathIn + fileNameOld;
                 }
 
-                if (File.Exists(FilrPathOld))
+                if (File.Exists(filePathOld))
                 {
                     //拷贝
-                    File.Copy(FilrPathOld, AppDomain.CurrentDomain.BaseDirectory + VirtualPathBat + @"/" + fileNameOld);
+                    File.Copy(filePathOld, AppDomain.CurrentDomain.BaseDirectory + VirtualPathBat + @"/" + fileNameOld);
                 }
                 else
                 {
