@@ -20,23 +20,22 @@ namespace Mirara.Business {
         private string AnalyseL4File(string realFile, string requestId)
         {
             var userNo = ManageProvider.Provider.Current().Account;
-            var filePath = realFile;
             // The whole document is loaded into memory. Everything below reads the SBDH header,
             // then ObjectEvents, then AggregationEvents from this one tree.
-            var descendants = XElement.Load(filePath);
-            XNamespace ns8 = "http://epcis.tracelink.com/ns";
+            var document = XElement.Load(realFile);
+            XNamespace tracelinkNs = "http://epcis.tracelink.com/ns";
                 
 
-            XNamespace rfidNs = "http://www.unece.org/cefact/namespaces/StandardBusinessDocumentHeader";
+            XNamespace sbdhNs = "http://www.unece.org/cefact/namespaces/StandardBusinessDocumentHeader";
             string senderId = null;
             string receiverId = null;
           
             // The first descendant node of Sender must be an element, not text or a comment, or
             // the cast throws. First() also throws when the header has no Sender.
-            var senderElements = descendants.Descendants(rfidNs + "Sender").First();
+            var senderElements = document.Descendants(sbdhNs + "Sender").First();
             senderId = ((XElement)senderElements.DescendantNodes().First()).Value;
 
-            var receiverElements = descendants.Descendants(rfidNs + "Receiver").First();
+            var receiverElements = document.Descendants(sbdhNs + "Receiver").First();
             receiverId = ((XElement)receiverElements.DescendantNodes().First()).Value;
 
             string batchNo=null;
@@ -55,7 +54,7 @@ namespace Mirara.Business {
 
 
             var objectEvents =
-                descendants.Descendants("ObjectEvent").Select(item => item).ToList();
+                document.Descendants("ObjectEvent").ToList();
             //解析ObjectEvent数据
             foreach (var objectEvent in objectEvents)
             {
@@ -67,7 +66,7 @@ namespace Mirara.Business {
                 var time = Convert.ToInt32(timeZoneOffset.Substring(4, 2));
                 var eventTime = Convert.ToDateTime(timeElement.Value);
 
-                var epcisElementLevel = objectEvent.Element(ns8 + "packagingLevel");
+                var epcisElementLevel = objectEvent.Element(tracelinkNs + "packagingLevel");
                 switch (epcisElementLevel.Value)
                 {
                     case "PL":
@@ -82,7 +81,7 @@ namespace Mirara.Business {
                 }
 
 
-                var epcClass = objectEvent.Element(ns8 + "filterValue");
+                var epcClass = objectEvent.Element(tracelinkNs + "filterValue");
                 string filterValue = null;
                 if (epcClass != null)
                 {
@@ -91,7 +90,7 @@ namespace Mirara.Business {
 
 
                 //厂商代码
-                var companyPrefixElement = objectEvent.Descendants(ns8 + "companyPrefix").FirstOrDefault();
+                var companyPrefixElement = objectEvent.Descendants(tracelinkNs + "companyPrefix").FirstOrDefault();
                 string companyPrefix = null;
                 if (companyPrefixElement != null)
                 {
@@ -100,25 +99,25 @@ namespace Mirara.Business {
 
                 // Batch, product code, expiry and manufacturing date are overwritten by each event
                 // that carries them, so the last such event wins for the whole file.
-                var batchElements = objectEvent.Descendants(ns8 + "lot");
+                var batchElements = objectEvent.Descendants(tracelinkNs + "lot");
                 if (batchElements != null && batchElements.Count() > 0)
                 {
                     batchNo = batchElements.First().Value;
                 }
 
-                var productCodeElements = objectEvent.Descendants(ns8 + "countryDrugCode");
+                var productCodeElements = objectEvent.Descendants(tracelinkNs + "countryDrugCode");
                 if (productCodeElements != null && productCodeElements.Count() > 0)
                 {
                     productMainCode = productCodeElements.First().Value;
                 }
 
-                var validityEndDateElements = objectEvent.Descendants(ns8 + "expiry");
+                var validityEndDateElements = objectEvent.Descendants(tracelinkNs + "expiry");
                 if (validityEndDateElements != null && validityEndDateElements.Count() > 0)
                 {
                     validityEndDate = Convert.ToDateTime(validityEndDateElements.First().Value);
                 }
 
-                var produceOnElements = objectEvent.Descendants(ns8 + "manufacturingDate");
+                var produceOnElements = objectEvent.Descendants(tracelinkNs + "manufacturingDate");
                 if (produceOnElements != null && produceOnElements.Count() > 0)
                 {
                     produceOn = Convert.ToDateTime(produceOnElements.First().Value);
@@ -126,7 +125,7 @@ namespace Mirara.Business {
 
                 string currentRCode = null;
                 //解析当前事件的资源码与层级信息
-                var rCodeElements = objectEvent.Descendants(ns8 + "packagingItemCode");
+                var rCodeElements = objectEvent.Descendants(tracelinkNs + "packagingItemCode");
                 if (rCodeElements != null && rCodeElements.Count() > 0)
                 {
                     currentRCode = rCodeElements.First().Value;
@@ -211,7 +210,7 @@ namespace Mirara.Business {
 
             //处理聚合事件
             var aggregationEvents =
-                descendants.Descendants("AggregationEvent").Select(item => item).ToList();
+                document.Descendants("AggregationEvent").ToList();
             foreach (var aggregationEvent in aggregationEvents)
             {
                 // An AggregationEvent without parentID throws here.
@@ -224,7 +223,7 @@ namespace Mirara.Business {
 
                 
 
-                var packedStatus = aggregationEvent.Element(ns8 + "packedStatus").Value;
+                var packedStatus = aggregationEvent.Element(tracelinkNs + "packedStatus").Value;
                 //IFPD包装类型解析
                 var parentJcode = parentElements.Value;
                 // FULL and any unrecognised status both give 2; only PARTIAL gives 3.
