@@ -24,7 +24,7 @@ namespace Mirara.Business
         /// </summary>
         public Trc_WorkTaskExtend GetTaskExtendValues(string taskNo)
         {
-            Trc_WorkTaskExtend exendFeild = new Trc_WorkTaskExtend()
+            Trc_WorkTaskExtend taskExtend = new Trc_WorkTaskExtend()
             {
                 TaskNo = taskNo,
                 DBValues = new List<Trc_WorkTaskExtendObj>()
@@ -43,7 +43,7 @@ namespace Mirara.Business
                 {
                     // Convert.ToBoolean throws InvalidCastException on DBNull, so a row with a
                     // null IsDisplay fails the whole call.
-                    exendFeild.DBValues.Add(new Trc_WorkTaskExtendObj()
+                    taskExtend.DBValues.Add(new Trc_WorkTaskExtendObj()
                     {
                         Name = dr[0].ToString(),
                         Value = dr[1].ToString(),
@@ -51,7 +51,7 @@ namespace Mirara.Business
                     });
                 }
             }
-            return exendFeild;
+            return taskExtend;
         }
 
         /// <summary>
@@ -675,22 +675,16 @@ namespace Mirara.Business
             // itself.
             string[] actionNames = new string[] { "0", "1", "2", "状态", "4", "5", "6" };
             string actionDesc = "状态";
-            try
-            {
-                // A non-numeric state throws FormatException, and a value outside 0-6 throws
-                // IndexOutOfRangeException. The empty finally does not stop either one.
-                actionDesc = actionNames[int.Parse(state)];
-            }
-            finally
-            {
-            }
+            // A non-numeric state throws FormatException, and a value outside 0-6 throws
+            // IndexOutOfRangeException.
+            actionDesc = actionNames[int.Parse(state)];
             IDatabase dbcontext = this.Database;
             // An unknown TaskNo gives null and then a NullReferenceException on the next line.
-            TRC_WorkTask Needdata = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
-            Needdata.Status = int.Parse(state);
+            TRC_WorkTask task = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
+            task.Status = int.Parse(state);
             // The log is written before the status update.
             taskLog.AddWorkTaskLog(TaskNo, actionDesc, Decription);
-            int res = dbcontext.Update(Needdata);
+            int res = dbcontext.Update(task);
             dbcontext.Commit();
             return res;
         }
@@ -706,9 +700,9 @@ namespace Mirara.Business
         {
             // The row is read through base.Database, but the update goes through the passed
             // database within isOpenTrans.
-            TRC_WorkTask Needdata = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
-            Needdata.Status = int.Parse(state);
-            database.Update(Needdata, isOpenTrans);
+            TRC_WorkTask task = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
+            task.Status = int.Parse(state);
+            database.Update(task, isOpenTrans);
         }
 
         /// <summary>
@@ -719,9 +713,9 @@ namespace Mirara.Business
         public void ChangeWorkTaskStuteNew(string TaskNo, string state)
         {
             // Updates without a transaction. An unknown TaskNo throws NullReferenceException.
-            TRC_WorkTask Needdata = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
-            Needdata.Status = int.Parse(state);
-            base.Database.Update(Needdata);
+            TRC_WorkTask task = base.Database.FindEntity<TRC_WorkTask>("TaskNo", TaskNo);
+            task.Status = int.Parse(state);
+            base.Database.Update(task);
         }
 
         /// <summary>
@@ -762,7 +756,7 @@ namespace Mirara.Business
                 pr.Add(DbFactory.CreateDbParameter("@taskID2", MergerTaskNo));
                 // The procedure runs after the count update in the same transaction, so both
                 // commit together.
-                int res = base.Database.ExecuteByProc("usp_WorkTaskCombo", pr.ToArray(), isOpenTrans);
+                base.Database.ExecuteByProc("usp_WorkTaskCombo", pr.ToArray(), isOpenTrans);
 
                 dbcontext.Commit();
             }
@@ -786,13 +780,13 @@ namespace Mirara.Business
                 var model = GetWorkTask(TaskNo).FirstOrDefault();
                 // Status 1 is logged as a rollback, status 4 as a completion rollback, and any
                 // other status with the generic status text.
-                int tmpTasKState = Convert.ToInt32(model.Status);
+                int taskState = Convert.ToInt32(model.Status);
                 string tmpRemark = lang.TRC_WorkTaskForSqlBll_状态;
-                if (tmpTasKState == 1)
+                if (taskState == 1)
                 {
                     tmpRemark = lang.TRC_WorkTaskForSqlBll_回滚;
                 }
-                else if (tmpTasKState == 4)
+                else if (taskState == 4)
                 {
                     tmpRemark = lang.TRC_WorkTaskForSqlBll_完工回滚;
                 }
@@ -802,7 +796,7 @@ namespace Mirara.Business
                 pr.Add(DbFactory.CreateDbParameter("@user", Utilities.ManageProvider.Provider.Current().UserName));
                 pr.Add(DbFactory.CreateDbParameter("@AssociateType", "0"));
                 // The reset procedure and the log entry share one transaction.
-                int res = base.Database.ExecuteByProc("usp_WorkTask_Reset", pr.ToArray(), isOpenTrans);
+                base.Database.ExecuteByProc("usp_WorkTask_Reset", pr.ToArray(), isOpenTrans);
 
                 taskLog.AddWorkTaskLog(TaskNo, tmpRemark, lang.TRC_WorkTaskForSqlBll_任务返工, isOpenTrans);
                 dbcontext.Commit();

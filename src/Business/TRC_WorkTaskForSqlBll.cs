@@ -228,27 +228,27 @@ namespace Mirara.Business
                 // cover the whole day.
                 parameter.Add(DbFactory.CreateDbParameter("@StrDate", StrDate + " 00:00:00.000"));
             }
-            if (!string.IsNullOrEmpty((EndDate)))
+            if (!string.IsNullOrEmpty(EndDate))
             {
                 strSql.Append(" and w.AddOn <=@EndDate");
                 parameter.Add(DbFactory.CreateDbParameter("@EndDate", EndDate + " 23:59:59.000"));
             }
-            if (!string.IsNullOrEmpty((ProductOnS)))
+            if (!string.IsNullOrEmpty(ProductOnS))
             {
                 strSql.Append(" and w.ProductOn >=@ProductOnS");
                 parameter.Add(DbFactory.CreateDbParameter("@ProductOnS", ProductOnS + " 00:00:00.000"));
             }
-            if (!string.IsNullOrEmpty((ProductOnE)))
+            if (!string.IsNullOrEmpty(ProductOnE))
             {
                 strSql.Append(" and w.ProductOn <=@ProductOnE");
                 parameter.Add(DbFactory.CreateDbParameter("@ProductOnE", ProductOnE + " 23:59:59.000"));
             }
-            if(!string.IsNullOrEmpty((OverdueDateS)))
+            if(!string.IsNullOrEmpty(OverdueDateS))
             {
                 strSql.Append(" and w.OverdueDate >=@OverdueDateS");
                 parameter.Add(DbFactory.CreateDbParameter("@OverdueDateS", OverdueDateS + " 00:00:00.000"));
             }
-            if(!string.IsNullOrEmpty((OverdueDateE)))
+            if(!string.IsNullOrEmpty(OverdueDateE))
             {
                 strSql.Append(" and  w.OverdueDate  <=@OverdueDateE");
                 parameter.Add(DbFactory.CreateDbParameter("@OverdueDateE", OverdueDateE + " 23:59:59.000"));
@@ -277,7 +277,6 @@ namespace Mirara.Business
             // A value of -1 for @PackFlag or @verNo turns that filter off. A null VerNo is read
             // and compared as 0, and the scan window includes both of its ends.
             string strSql = @"Select c.id, c.JCode,C.[Level],C.BoxNo boxno,C.EditOn,C.PackFlag,isnull(c.VerNo,0) VerNo From TRC_TrackCode_Export c WITH(Nolock) where c.TaskNo=@TaskNo AND c.[Level]=@MaxLevel and (-1=@PackFlag or PackFlag=@PackFlag) and (-1=@verNo or isnull(verNo,0)=@verNo) and EditOn>=@dtScanBegin and EditOn<=@dtScanEnd";
-            StringBuilder strWhere = new StringBuilder();
             List<DbParameter> parameter = new List<DbParameter>();
             parameter.Add(DbFactory.CreateDbParameter("@TaskNo", TaskNo));
             // The scalar from strMax is used as the level to list, so only codes at the outermost
@@ -322,7 +321,6 @@ namespace Mirara.Business
             // Loose codes are those with PackFlag 1 and no parent code. A null ParentJCode and an
             // empty one both count as having no parent.
             string strSql = @"Select c.id, c.JCode,C.[Level],C.BoxNo boxno,C.EditOn,C.PackFlag From TRC_TrackCode c WITH(Nolock) where c.TaskNo=@TaskNo AND c.PackFlag=1 and isnull(ParentJCode,'')=''";
-            StringBuilder strWhere = new StringBuilder();
             List<DbParameter> parameter = new List<DbParameter>();
 
             parameter.Add(DbFactory.CreateDbParameter("@TaskNo", TaskNo));
@@ -427,24 +425,24 @@ namespace Mirara.Business
                 strSql.Append(" AND 班组 Like @WorkGroup");
                 parameter.Add(DbFactory.CreateDbParameter("@WorkGroup", '%' + WorkGroup + '%'));
             }
-            if (!string.IsNullOrEmpty((ProductOnS)) && viewColumns[view].Contains("生产日期"))
+            if (!string.IsNullOrEmpty(ProductOnS) && viewColumns[view].Contains("生产日期"))
             {
                 strSql.Append(" and 生产日期 >=@ProductOnS");
                 parameter.Add(DbFactory.CreateDbParameter("@ProductOnS", ProductOnS + " 00:00:00.000"));
             }
-            if (!string.IsNullOrEmpty((ProductOnE)) && viewColumns[view].Contains("生产日期"))
+            if (!string.IsNullOrEmpty(ProductOnE) && viewColumns[view].Contains("生产日期"))
             {
                 strSql.Append(" and 生产日期 <=@ProductOnE");
                 parameter.Add(DbFactory.CreateDbParameter("@ProductOnE", ProductOnE + " 23:59:59.000"));
             }
             // For a view that has 校验时间, the production date range given by the caller filters on
             // check time instead.
-            if (!string.IsNullOrEmpty((ProductOnS)) && viewColumns[view].Contains("校验时间"))
+            if (!string.IsNullOrEmpty(ProductOnS) && viewColumns[view].Contains("校验时间"))
             {//大表校验时间
                 strSql.Append(" and 校验时间 >=@ProductOnS");
                 parameter.Add(DbFactory.CreateDbParameter("@ProductOnS", ProductOnS + " 00:00:00.000"));
             }
-            if (!string.IsNullOrEmpty((ProductOnE)) && viewColumns[view].Contains("校验时间"))
+            if (!string.IsNullOrEmpty(ProductOnE) && viewColumns[view].Contains("校验时间"))
             {
                 strSql.Append(" and 校验时间 <=@ProductOnE");
                 parameter.Add(DbFactory.CreateDbParameter("@ProductOnE", ProductOnE + " 23:59:59.000"));
@@ -495,8 +493,8 @@ namespace Mirara.Business
                 // the same task and line pair from being inserted twice.
                 if (oldEntity.Source == 0 && !string.IsNullOrEmpty(oldEntity.WorkLineNo))
                 {
-                    var wt_lid = db.FindTableBySql($"Select count(*) From TRC_WorkTask_Line WITH(nolock) where TaskNo='{SqlEscape(oldEntity.TaskNo)}' AND [LineNo]='{SqlEscape(oldEntity.WorkLineNo)}'");
-                    if (Convert.ToInt32(wt_lid.Rows[0][0]) == 0)
+                    var taskLineCount = db.FindTableBySql($"Select count(*) From TRC_WorkTask_Line WITH(nolock) where TaskNo='{SqlEscape(oldEntity.TaskNo)}' AND [LineNo]='{SqlEscape(oldEntity.WorkLineNo)}'");
+                    if (Convert.ToInt32(taskLineCount.Rows[0][0]) == 0)
                     {
                         //绑定工厂和产线关系
                         var newTaskLine = new TRC_WorkTask_Line() { LineNo = oldEntity.WorkLineNo, TaskNo = oldEntity.TaskNo };
