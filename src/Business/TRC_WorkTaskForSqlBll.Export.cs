@@ -134,7 +134,7 @@ namespace Mirara.Business
             PackSpecCount = (int)PackSpec.LevelCount;
             // True for a single-level package. It adds drugType "A" to the Relation and changes
             // how mixed codes are written.
-            bool comboBox_PackLevel_Text = PackSpecCount == 1;
+            bool isSingleLevel = PackSpecCount == 1;
             #endregion
 
             string saveDir = trcParaSet_FileName.ParaValue;
@@ -213,7 +213,7 @@ namespace Mirara.Business
             xmlRelation.SetAttribute("packageSpec", PackageSpec);
             // An empty remark is replaced with a default text, so comment is never empty.
             xmlRelation.SetAttribute("comment", string.IsNullOrEmpty(TaskInfo.Remark) ? "默认备注" : TaskInfo.Remark);
-            if (comboBox_PackLevel_Text) xmlRelation.SetAttribute("drugType", "A");
+            if (isSingleLevel) xmlRelation.SetAttribute("drugType", "A");
             // A sub-batch is appended to the batch number in brackets. For example, batch "B1"
             // with sub-batch "S2" gives "B1(分装批号S2)".
             string trcBatchNo = string.IsNullOrEmpty(TaskInfo.SubBatchNo)
@@ -239,20 +239,20 @@ namespace Mirara.Business
             int Count = 0;
             int FileCount = 1;
             string IsCustomize = ConfigHelper.AppSettings("CustomizeRelationFormat");
-            bool isHaoHiUDI = false;
+            bool isHaoHaiUDI = false;
             // The setting must match the enum name exactly, including case.
             if (!string.IsNullOrEmpty(IsCustomize) && IsCustomize == Enum.GetName(typeof(RelationFormatEnum), RelationFormatEnum.HaoHaiUDI))
             {
-                isHaoHiUDI = true;
+                isHaoHaiUDI = true;
             }
             List<TrackCodeExport> trc_tracecodelist = TrackCodeExportToCITIC(TaskInfo.TaskNo, SelectCodes);
             int bytCount = 1;
             //获取数量层数
-            foreach (var GetExit_Track in trc_tracecodelist)
+            foreach (var exportCode in trc_tracecodelist)
             {
                 try
                 {
-                    int Level = GetExit_Track.Level;
+                    int Level = exportCode.Level;
 
                     #region 是否是托盘模式
                     if (lastIsPallet > 0)
@@ -307,19 +307,19 @@ namespace Mirara.Business
 
 
                     XmlElement xmlSellPackage = xmlDoc.CreateElement("Code");
-                    xmlSellPackage.SetAttribute("curCode", GetExit_Track.JCode);
+                    xmlSellPackage.SetAttribute("curCode", exportCode.JCode);
 
-                    if (isHaoHiUDI)//加一个UDI码属性
+                    if (isHaoHaiUDI)//加一个UDI码属性
                     {
                         // Both attributes are always present in this format and stay empty unless
                         // a level-1 code carries an AppendCode.
                         xmlSellPackage.SetAttribute("traceCode", "");
                         xmlSellPackage.SetAttribute("RFIDcode", "");
-                        if (!string.IsNullOrEmpty(GetExit_Track.AppendCode) && GetExit_Track.Level == 1)
+                        if (!string.IsNullOrEmpty(exportCode.AppendCode) && exportCode.Level == 1)
                         {
                             // AppendCode is "trace|RFID". The part after "|" is optional and
                             // becomes an empty RFIDcode when absent.
-                            string[] arryAppendCode = GetExit_Track.AppendCode.Split('|');
+                            string[] arryAppendCode = exportCode.AppendCode.Split('|');
                             xmlSellPackage.SetAttribute("traceCode", arryAppendCode[0]);
                             xmlSellPackage.SetAttribute("RFIDcode", arryAppendCode.Length > 1 ? arryAppendCode[1] : "");
                         }
@@ -333,16 +333,16 @@ namespace Mirara.Business
                     //当存在包装层级是追溯码
                     if (!isHaveBandLayer)
                     {
-                        string parentCode = GetExit_Track.ParentJCode;
+                        string parentCode = exportCode.ParentJCode;
                         if (!string.IsNullOrEmpty(parentCode))
                             xmlSellPackage.SetAttribute("parentCode", parentCode);
                     }
 
-                    xmlSellPackage.SetAttribute("flag", GetExit_Track.PackFlag.ToString());
+                    xmlSellPackage.SetAttribute("flag", exportCode.PackFlag.ToString());
 
                     if (bytCount > 0)
                     {
-                        int BatchNum1 = GetExit_Track.BatchNum1;
+                        int BatchNum1 = exportCode.BatchNum1;
                         // batchNum is written only when it is positive.
                         if (BatchNum1 > 0) xmlSellPackage.SetAttribute("batchNum", BatchNum1.ToString());
                     }
@@ -387,17 +387,17 @@ namespace Mirara.Business
 
                     xmlRelation.AppendChild(task_batchElementNode);
 
-                    foreach (var GetExit_Track in trc_trackcodelist_mixed)
+                    foreach (var exportCode in trc_trackcodelist_mixed)
                     {
-                        int Level = GetExit_Track.Level;
+                        int Level = exportCode.Level;
 
                         XmlElement xmlSellPackage = xmlDoc.CreateElement("Code");
-                        xmlSellPackage.SetAttribute("curCode", GetExit_Track.JCode);
+                        xmlSellPackage.SetAttribute("curCode", exportCode.JCode);
 
-                        if (isHaoHiUDI)//加一个UDI码属性
+                        if (isHaoHaiUDI)//加一个UDI码属性
                         {
                             // A mixed code without an AppendCode gets empty values.
-                            string[] arryAppendCode = (GetExit_Track.AppendCode ?? "").Split('|');
+                            string[] arryAppendCode = (exportCode.AppendCode ?? "").Split('|');
                             xmlSellPackage.SetAttribute("traceCode", arryAppendCode[0]);
                             xmlSellPackage.SetAttribute("RFIDcode", arryAppendCode.Length > 1 ? arryAppendCode[1] : "");
                         }
@@ -408,27 +408,27 @@ namespace Mirara.Business
                         //当存在包装层级是追溯码
                         if (!isHaveBandLayer)
                         {
-                            string parentCode = GetExit_Track.ParentJCode;
+                            string parentCode = exportCode.ParentJCode;
                             if (!string.IsNullOrEmpty(parentCode))
                                 xmlSellPackage.SetAttribute("parentCode", parentCode);
                         }
                         // For a single-level package, a code with a BatchNum1 is written twice.
                         // One copy, carrying BatchNum1, goes into the main batch node. The other,
                         // carrying BatchNum2 if set, goes into the mixed task's batch node.
-                        if (comboBox_PackLevel_Text)
+                        if (isSingleLevel)
                         {
                             xmlSellPackage.SetAttribute("flag", "1");
                             int BatchNum1 = 0, BatchNum2 = 0;
                             if (bytCount > 0)
                             {
-                                BatchNum1 = GetExit_Track.BatchNum1;
-                                BatchNum2 = GetExit_Track.BatchNum2;
+                                BatchNum1 = exportCode.BatchNum1;
+                                BatchNum2 = exportCode.BatchNum2;
                                 if (BatchNum1 > 0)
                                 {
                                     XmlElement xmlSellPackage1 = xmlDoc.CreateElement("Code");
-                                    xmlSellPackage1.SetAttribute("curCode", GetExit_Track.JCode);
+                                    xmlSellPackage1.SetAttribute("curCode", exportCode.JCode);
                                     xmlSellPackage1.SetAttribute("packLayer", Level.ToString());
-                                    xmlSellPackage1.SetAttribute("flag", GetExit_Track.PackFlag.ToString());
+                                    xmlSellPackage1.SetAttribute("flag", exportCode.PackFlag.ToString());
                                     xmlSellPackage1.SetAttribute("batchNum", BatchNum1.ToString());
                                     batchElementNode.AppendChild(xmlSellPackage1);
                                 }
@@ -438,7 +438,7 @@ namespace Mirara.Business
                         }
                         else
                         {
-                            xmlSellPackage.SetAttribute("flag", GetExit_Track.PackFlag.ToString());
+                            xmlSellPackage.SetAttribute("flag", exportCode.PackFlag.ToString());
                         }
 
                         task_batchElementNode.AppendChild(xmlSellPackage);                      

@@ -39,7 +39,7 @@ namespace Mirara.Business
                 return 0;
             }
 
-            int IsAppendCode = 0;
+            int lastIsPallet = 0;
             string TaskNumber = taskinfo.TaskNo;
             string _packageSpec = "";
 
@@ -89,7 +89,7 @@ namespace Mirara.Business
             if (string.IsNullOrEmpty(_packageSpec))
             {
                 _packageSpec = product.PackageSpec;
-                IsAppendCode = packspecentity.LastIsPallet == null ? 0 : packspecentity.LastIsPallet.Value;
+                lastIsPallet = packspecentity.LastIsPallet == null ? 0 : packspecentity.LastIsPallet.Value;
             }
             int MaxRowNumber = 0;//默认值
             MaxRowNumber = GetPackSpecCountByTaskNo(TaskNumber);
@@ -262,7 +262,7 @@ namespace Mirara.Business
                     // With LastIsPallet set, top-level rows are written with AppendCode instead of
                     // JCode, and any child pointing at a top-level parent is rewritten the same
                     // way below, so parent links still resolve inside the file.
-                    if (IsAppendCode > 0)
+                    if (lastIsPallet > 0)
                     {
                         if(_level == layerCount)
                             code.SetAttribute("curCode", exportDto.AppendCode);
@@ -286,7 +286,7 @@ namespace Mirara.Business
                     string ParentJcode = exportDto.ParentJCode;
                     if (!string.IsNullOrEmpty(ParentJcode))
                     {
-                        if (IsAppendCode > 0)
+                        if (lastIsPallet > 0)
                         {
                             // Only the level just under the top has its parent written as
                             // AppendCode; that parent is looked up by JCode in the full input
@@ -331,63 +331,63 @@ namespace Mirara.Business
 
             // Codes from a mixed task are written under a second Batch node carrying that task's
             // own batch and dates, while the line details still come from this task's line.
-            List<TRC_TrackCode> taskList = this.TrackCode_Export_Mixed(TaskNo);
+            List<TRC_TrackCode> mixedCodes = this.TrackCode_Export_Mixed(TaskNo);
             circleNum = 1;
-            if (taskList != null && taskList.Count > 0)
+            if (mixedCodes != null && mixedCodes.Count > 0)
             {
-                List<TRC_WorkTask> TaskingContionlist = this.GetWorkTask(taskList[0].TaskNo1, "", "");
-                if (TaskingContionlist.Count > 0)
+                List<TRC_WorkTask> mixedTasks = this.GetWorkTask(mixedCodes[0].TaskNo1, "", "");
+                if (mixedTasks.Count > 0)
                 {
-                    TRC_WorkTask _info = TaskingContionlist[0];
+                    TRC_WorkTask mixedTask = mixedTasks[0];
                     XmlElement taskNode = document.CreateElement("Batch");
-                    string subBatchNo = string.IsNullOrEmpty(_info.SubBatchNo) ? _info.BatchNo : string.Format("{0}(分装批号{1})",_info.BatchNo, _info.SubBatchNo);
+                    string subBatchNo = string.IsNullOrEmpty(mixedTask.SubBatchNo) ? mixedTask.BatchNo : string.Format("{0}(分装批号{1})",mixedTask.BatchNo, mixedTask.SubBatchNo);
                     taskNode.SetAttribute("batchNo", subBatchNo);
-                    taskNode.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", _info.ProductOn));
-                    taskNode.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(_info.OverdueDate)));
-                    taskNode.SetAttribute("workshop", _info.WorkGroup);
+                    taskNode.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", mixedTask.ProductOn));
+                    taskNode.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(mixedTask.OverdueDate)));
+                    taskNode.SetAttribute("workshop", mixedTask.WorkGroup);
                     taskNode.SetAttribute("lineName", workline.LineName);
                     taskNode.SetAttribute("lineManager", workline.LineNo);
-                    taskNode.SetAttribute("TaskNo", _info.TaskNo);
+                    taskNode.SetAttribute("TaskNo", mixedTask.TaskNo);
                     RelationNode.AppendChild(taskNode);
-                    foreach (TRC_TrackCode item in taskList)
+                    foreach (TRC_TrackCode item in mixedCodes)
                     {
                         int _level = item.Level;
-                        XmlElement code1 = document.CreateElement("Code");
-                        code1.SetAttribute("curCode", item.JCode);
-                        code1.SetAttribute("packLayer", _level.ToString());
+                        XmlElement codeElement = document.CreateElement("Code");
+                        codeElement.SetAttribute("curCode", item.JCode);
+                        codeElement.SetAttribute("packLayer", _level.ToString());
                         string ParentJcode = item.ParentJCode;
                         if (!string.IsNullOrEmpty(ParentJcode))
-                            code1.SetAttribute("parentCode", ParentJcode);
-                        code1.SetAttribute("flag", item.PackFlag.ToString());
+                            codeElement.SetAttribute("parentCode", ParentJcode);
+                        codeElement.SetAttribute("flag", item.PackFlag.ToString());
                         // For a single-level spec every mixed code is flagged "1". When BatchNum1
                         // is positive, an extra Code with BatchNum2 goes into the main batch node,
                         // and the mixed code takes BatchNum1 when BatchNum2 is positive, so the
                         // numbers are crossed.
                         if (isSingleCode)
                         {
-                            code1.SetAttribute("flag", "1");
+                            codeElement.SetAttribute("flag", "1");
                             if (circleNum > 0)
                             {
-                                int num1 = 0;
-                                int num2 = 0;
-                                num1 = item.BatchNum1;
-                                num2 = item.BatchNum2;
-                                if (num1 > 0)
+                                int batchNum1 = 0;
+                                int batchNum2 = 0;
+                                batchNum1 = item.BatchNum1;
+                                batchNum2 = item.BatchNum2;
+                                if (batchNum1 > 0)
                                 {
-                                    XmlElement code2 = document.CreateElement("Code");
-                                    code2.SetAttribute("curCode", item.JCode);
-                                    code2.SetAttribute("packLayer", _level.ToString());
-                                    code2.SetAttribute("flag", item.PackFlag.ToString());
-                                    code2.SetAttribute("batchNum", num2.ToString());
-                                    batchNode.AppendChild(code2);
+                                    XmlElement secondCodeElement = document.CreateElement("Code");
+                                    secondCodeElement.SetAttribute("curCode", item.JCode);
+                                    secondCodeElement.SetAttribute("packLayer", _level.ToString());
+                                    secondCodeElement.SetAttribute("flag", item.PackFlag.ToString());
+                                    secondCodeElement.SetAttribute("batchNum", batchNum2.ToString());
+                                    batchNode.AppendChild(secondCodeElement);
                                 }
-                                if (num2 > 0)
-                                    code1.SetAttribute("batchNum", num1.ToString());
+                                if (batchNum2 > 0)
+                                    codeElement.SetAttribute("batchNum", batchNum1.ToString());
                             }
                         }
                         else
-                            code1.SetAttribute("flag", item.PackFlag.ToString());
-                        taskNode.AppendChild(code1);
+                            codeElement.SetAttribute("flag", item.PackFlag.ToString());
+                        taskNode.AppendChild(codeElement);
                     }
                 }
             }
@@ -458,7 +458,7 @@ namespace Mirara.Business
                 return 0;
             }
 
-            int IsAppendCode = 0;
+            int lastIsPallet = 0;
             string TaskNumber = taskinfo.TaskNo;
             string _packageSpec = "";
 
@@ -503,7 +503,7 @@ namespace Mirara.Business
             if (string.IsNullOrEmpty(_packageSpec))
             {
                 _packageSpec = product.PackageSpec;
-                IsAppendCode = packspecentity.LastIsPallet == null ? 0 : packspecentity.LastIsPallet.Value;
+                lastIsPallet = packspecentity.LastIsPallet == null ? 0 : packspecentity.LastIsPallet.Value;
             }
             int MaxRowNumber = 0;//默认值
             MaxRowNumber = GetPackSpecCountByTaskNo(TaskNumber);
@@ -634,7 +634,7 @@ namespace Mirara.Business
                     }
 
                     XmlElement code = document.CreateElement("Code");
-                    if (IsAppendCode > 0)
+                    if (lastIsPallet > 0)
                     {
                         if (_level == layerCount)
                             code.SetAttribute("JCode", exportDto.AppendCode);
@@ -651,7 +651,7 @@ namespace Mirara.Business
                     string ParentJcode = exportDto.ParentJCode;
                     if (!string.IsNullOrEmpty(ParentJcode))
                     {
-                        if (IsAppendCode > 0)
+                        if (lastIsPallet > 0)
                         {
                             if (_level == layerCount - 1)
                             {
@@ -683,59 +683,59 @@ namespace Mirara.Business
 
             pageindex = 0;
 
-            List<TRC_TrackCode> taskList = this.TrackCode_Export_Mixed(TaskNo);
+            List<TRC_TrackCode> mixedCodes = this.TrackCode_Export_Mixed(TaskNo);
             circleNum = 1;
-            if (taskList != null && taskList.Count > 0)
+            if (mixedCodes != null && mixedCodes.Count > 0)
             {
-                List<TRC_WorkTask> TaskingContionlist = this.GetWorkTask(taskList[0].TaskNo1, "", "");
-                if (TaskingContionlist.Count > 0)
+                List<TRC_WorkTask> mixedTasks = this.GetWorkTask(mixedCodes[0].TaskNo1, "", "");
+                if (mixedTasks.Count > 0)
                 {
-                    TRC_WorkTask _info = TaskingContionlist[0];
+                    TRC_WorkTask mixedTask = mixedTasks[0];
                     XmlElement taskNode = document.CreateElement("Batch");
-                    string subBatchNo = string.IsNullOrEmpty(_info.SubBatchNo) ? _info.BatchNo : string.Format("{0}(分装批号{1})", _info.BatchNo, _info.SubBatchNo);
+                    string subBatchNo = string.IsNullOrEmpty(mixedTask.SubBatchNo) ? mixedTask.BatchNo : string.Format("{0}(分装批号{1})", mixedTask.BatchNo, mixedTask.SubBatchNo);
                     taskNode.SetAttribute("batchNo", subBatchNo);
-                    taskNode.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", _info.ProductOn));
-                    taskNode.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(_info.OverdueDate)));
-                    taskNode.SetAttribute("workshop", _info.WorkGroup);
+                    taskNode.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", mixedTask.ProductOn));
+                    taskNode.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(mixedTask.OverdueDate)));
+                    taskNode.SetAttribute("workshop", mixedTask.WorkGroup);
                     taskNode.SetAttribute("lineName", workline.LineName);
                     taskNode.SetAttribute("lineManager", workline.LineNo);
-                    taskNode.SetAttribute("TaskNo", _info.TaskNo);
+                    taskNode.SetAttribute("TaskNo", mixedTask.TaskNo);
                     RelationNode.AppendChild(taskNode);
-                    foreach (TRC_TrackCode item in taskList)
+                    foreach (TRC_TrackCode item in mixedCodes)
                     {
                         int _level = item.Level;
-                        XmlElement code1 = document.CreateElement("Code");
-                        code1.SetAttribute("curCode", item.JCode);
-                        code1.SetAttribute("packLayer", _level.ToString());
+                        XmlElement codeElement = document.CreateElement("Code");
+                        codeElement.SetAttribute("curCode", item.JCode);
+                        codeElement.SetAttribute("packLayer", _level.ToString());
                         string ParentJcode = item.ParentJCode;
                         if (!string.IsNullOrEmpty(ParentJcode))
-                            code1.SetAttribute("parentCode", ParentJcode);
-                        code1.SetAttribute("flag", item.PackFlag.ToString());
+                            codeElement.SetAttribute("parentCode", ParentJcode);
+                        codeElement.SetAttribute("flag", item.PackFlag.ToString());
                         if (isSingleCode)
                         {
-                            code1.SetAttribute("flag", "1");
+                            codeElement.SetAttribute("flag", "1");
                             if (circleNum > 0)
                             {
-                                int num1 = 0;
-                                int num2 = 0;
-                                num1 = item.BatchNum1;
-                                num2 = item.BatchNum2;
-                                if (num1 > 0)
+                                int batchNum1 = 0;
+                                int batchNum2 = 0;
+                                batchNum1 = item.BatchNum1;
+                                batchNum2 = item.BatchNum2;
+                                if (batchNum1 > 0)
                                 {
-                                    XmlElement code2 = document.CreateElement("Code");
-                                    code2.SetAttribute("curCode", item.JCode);
-                                    code2.SetAttribute("packLayer", _level.ToString());
-                                    code2.SetAttribute("flag", item.PackFlag.ToString());
-                                    code2.SetAttribute("batchNum", num2.ToString());
-                                    RelationNode.AppendChild(code2);
+                                    XmlElement secondCodeElement = document.CreateElement("Code");
+                                    secondCodeElement.SetAttribute("curCode", item.JCode);
+                                    secondCodeElement.SetAttribute("packLayer", _level.ToString());
+                                    secondCodeElement.SetAttribute("flag", item.PackFlag.ToString());
+                                    secondCodeElement.SetAttribute("batchNum", batchNum2.ToString());
+                                    RelationNode.AppendChild(secondCodeElement);
                                 }
-                                if (num2 > 0)
-                                    code1.SetAttribute("batchNum", num1.ToString());
+                                if (batchNum2 > 0)
+                                    codeElement.SetAttribute("batchNum", batchNum1.ToString());
                             }
                         }
                         else
-                            code1.SetAttribute("flag", item.PackFlag.ToString());
-                        taskNode.AppendChild(code1);
+                            codeElement.SetAttribute("flag", item.PackFlag.ToString());
+                        taskNode.AppendChild(codeElement);
                     }
                 }
             }

@@ -39,10 +39,10 @@ namespace Mirara.Business
             TRC_WorkTask task = new TRC_WorkTask();
             files = "";
             msg = "";
-            List<Trc_WorkTaskLie> le = GetWorkTask("", TaskNo);
+            List<Trc_WorkTaskLie> tasks = GetWorkTask("", TaskNo);
             // Each early exit returns 0 with a message and writes no file.
-            if (le.Count > 0)
-                task = le[0];
+            if (tasks.Count > 0)
+                task = tasks[0];
             else
             {
                 msg = "该任务【" + TaskNo + "】信息不完善,不能导出关联关系,请仔细检查任务关联信息是否丢失";
@@ -50,7 +50,7 @@ namespace Mirara.Business
             }
             int lastIsPallet = 0;
             var taskNo = task.TaskNo;
-            string m = "";
+            string packageSpec = "";
             if (string.IsNullOrEmpty(task.WorkGroup))
                 task.WorkGroup = "默认生产车间";
             var products = trcProduct.GetProductToTypeNo(task.TypeNo);
@@ -89,11 +89,11 @@ namespace Mirara.Business
             //是否一次性导出多个XML文件
             TRC_ParaSet ParaSetOneExport = trcparaset.GetParaSetInfo("", "MoreFiles");
         
-            // m is still empty at this point, so this block always runs. It sets the packageSpec
+            // packageSpec is still empty at this point, so this block always runs. It sets the packageSpec
             // text and the pallet flag.
-            if (string.IsNullOrEmpty(m))
+            if (string.IsNullOrEmpty(packageSpec))
             {
-                m = curProduct.PackageSpec;
+                packageSpec = curProduct.PackageSpec;
                 // A null LastIsPallet counts as 0, which means no pallet strategy.
                 lastIsPallet = PackSpec.LastIsPallet == null ? 0 : (int)PackSpec.LastIsPallet;
                 if (lastIsPallet > 0)
@@ -120,7 +120,7 @@ namespace Mirara.Business
             maxCount = (int)PackSpec.LevelCount;
             // A single-level spec marks the relation as drugType "A". It also forces flag "1" on
             // mixed-batch codes.
-            bool beiZhong = (maxCount == 1);
+            bool isSingleLevel = (maxCount == 1);
             //定义规则
             string _fileName = ParaSetFormat.ParaValue;
             if (_fileName.Contains("[产品]"))
@@ -144,28 +144,28 @@ namespace Mirara.Business
             // Separator and special characters are removed from the resolved name before it
             // becomes a file path, including characters that came from product or batch data. The
             // underscore is also removed. For example, "A_B:1" becomes "AB1".
-            var reg_str = _fileName;
-            reg_str = reg_str.Replace("%", "");
-            reg_str = reg_str.Replace("/", "");
-            reg_str = reg_str.Replace("|", "");
-            reg_str = reg_str.Replace("\\", "");
-            reg_str = reg_str.Replace("!", "");
-            reg_str = reg_str.Replace("~", "");
-            reg_str = reg_str.Replace("@", "");
-            reg_str = reg_str.Replace("#", "");
-            reg_str = reg_str.Replace("$", "");
-            reg_str = reg_str.Replace("%", "");
-            reg_str = reg_str.Replace("^", "");
-            reg_str = reg_str.Replace("&", "");
-            reg_str = reg_str.Replace("*", "");
-            reg_str = reg_str.Replace("<", "");
-            reg_str = reg_str.Replace(">", "");
-            reg_str = reg_str.Replace(":", "");
-            reg_str = reg_str.Replace("+", "");
-            reg_str = reg_str.Replace("_", "");
+            var safeName = _fileName;
+            safeName = safeName.Replace("%", "");
+            safeName = safeName.Replace("/", "");
+            safeName = safeName.Replace("|", "");
+            safeName = safeName.Replace("\\", "");
+            safeName = safeName.Replace("!", "");
+            safeName = safeName.Replace("~", "");
+            safeName = safeName.Replace("@", "");
+            safeName = safeName.Replace("#", "");
+            safeName = safeName.Replace("$", "");
+            safeName = safeName.Replace("%", "");
+            safeName = safeName.Replace("^", "");
+            safeName = safeName.Replace("&", "");
+            safeName = safeName.Replace("*", "");
+            safeName = safeName.Replace("<", "");
+            safeName = safeName.Replace(">", "");
+            safeName = safeName.Replace(":", "");
+            safeName = safeName.Replace("+", "");
+            safeName = safeName.Replace("_", "");
             if (!Directory.Exists(outputPath))
                 Directory.CreateDirectory(outputPath);
-            string fileWithoutExtension = Path.Combine(outputPath, reg_str);
+            string fileWithoutExtension = Path.Combine(outputPath, safeName);
             //定义一个集合用来装路径所有的xml文件
             List<string> lslist = new List<string>();
 
@@ -178,15 +178,15 @@ namespace Mirara.Business
             root.SetAttribute("xsi:noNamespaceSchemaLocation", "关联关系XML Schema-1.4.xsd");
             root.SetAttribute("License", "");
             xmlDoc.AppendChild(root);
-            XmlElement element1 = xmlDoc.CreateElement("Events");
-            element1.SetAttribute("version", "3.0");
-            root.AppendChild(element1);
-            XmlElement element2 = xmlDoc.CreateElement("Event");
-            element2.SetAttribute("name", "RelationCreate");
-            XmlElement element3 = xmlDoc.CreateElement("Relation");
-            element3.SetAttribute("productCode", curProduct.ProductNo);
-            element3.SetAttribute("subTypeNo", curProduct.TypeNo);
-            element3.SetAttribute("cascade", PackSpec.PackageCascade);
+            XmlElement eventsElement = xmlDoc.CreateElement("Events");
+            eventsElement.SetAttribute("version", "3.0");
+            root.AppendChild(eventsElement);
+            XmlElement eventElement = xmlDoc.CreateElement("Event");
+            eventElement.SetAttribute("name", "RelationCreate");
+            XmlElement relationElement = xmlDoc.CreateElement("Relation");
+            relationElement.SetAttribute("productCode", curProduct.ProductNo);
+            relationElement.SetAttribute("subTypeNo", curProduct.TypeNo);
+            relationElement.SetAttribute("cascade", PackSpec.PackageCascade);
 
             #region UDI上传时替换包装级联
             string _IsHUAXIUDIUpload = ConfigHelper.AppSettings("IsHUAXIUDIUpload");
@@ -194,34 +194,34 @@ namespace Mirara.Business
             {
                 // When the UDI replacement returns null, the cascade computed above is kept.
                 string _cascadeStr = ConvertPackSpecForJalbeRioUDI(task.PackSpecNo) ?? PackSpec.PackageCascade;
-                element3.SetAttribute("cascade", _cascadeStr);
+                relationElement.SetAttribute("cascade", _cascadeStr);
             }
             #endregion
 
 
-            element3.SetAttribute("packageSpec", m);
-            element3.SetAttribute("comment", string.IsNullOrEmpty(task.Remark) ? "默认备注" : task.Remark);
-            if (beiZhong)
-                element3.SetAttribute("drugType", "A");
+            relationElement.SetAttribute("packageSpec", packageSpec);
+            relationElement.SetAttribute("comment", string.IsNullOrEmpty(task.Remark) ? "默认备注" : task.Remark);
+            if (isSingleLevel)
+                relationElement.SetAttribute("drugType", "A");
             var batchNoV = string.IsNullOrEmpty(task.SubBatchNo) ? task.BatchNo : string.Format("{0}(分装批号{1})", task.BatchNo, task.SubBatchNo);
-            XmlElement element4 = xmlDoc.CreateElement("Batch");
-            element4.SetAttribute("batchNo", batchNoV);//批次批号
-            element4.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
-            element4.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
-            element4.SetAttribute("workshop", task.WorkGroup);//生产车间
-            element4.SetAttribute("lineName", workline.LineName);//生产线名称
-            element4.SetAttribute("lineManager", workline.LineNo);//生产线编码
-            element3.AppendChild(element4);
-            element2.AppendChild(element3);
-            element1.AppendChild(element2);
+            XmlElement batchElement = xmlDoc.CreateElement("Batch");
+            batchElement.SetAttribute("batchNo", batchNoV);//批次批号
+            batchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
+            batchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
+            batchElement.SetAttribute("workshop", task.WorkGroup);//生产车间
+            batchElement.SetAttribute("lineName", workline.LineName);//生产线名称
+            batchElement.SetAttribute("lineManager", workline.LineNo);//生产线编码
+            relationElement.AppendChild(batchElement);
+            eventElement.AppendChild(relationElement);
+            eventsElement.AppendChild(eventElement);
             int count = 0;
-            bool isFormatFileName = false;//是否自定义格式文件
+            bool isHaoHaiUDI = false;//是否自定义格式文件
             string _CustomizeRelationFormat = ConfigHelper.AppSettings("CustomizeRelationFormat");
             // This is true only when the setting equals the enum member name exactly, including
             // case.
             if (!string.IsNullOrEmpty(_CustomizeRelationFormat) && _CustomizeRelationFormat == System.Enum.GetName(typeof(RelationFormatEnum), RelationFormatEnum.HaoHaiUDI))
             {
-                isFormatFileName = true;
+                isHaoHaiUDI = true;
             }
             List<TrackCodeExport> trackList = TrackCodeExportToCITIC(task.TaskNo, "");
             int fileIndex = 1;
@@ -259,34 +259,34 @@ namespace Mirara.Business
                             lslist.Add(_Tempfilename);
                             xmlDoc.Save(_Tempfilename);
                             //remove元素
-                            element4.RemoveAll();
-                            element4.SetAttribute("batchNo", batchNoV);//批次批号
-                            element4.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
-                            element4.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
-                            element4.SetAttribute("workshop", task.WorkGroup);//生产车间
-                            element4.SetAttribute("lineName", workline.LineName);//生产线名称
-                            element4.SetAttribute("lineManager", workline.LineNo);//生产线编码
-                            element4.SetAttribute("TaskNo", task.TaskNo);//增加任务号作为备注
+                            batchElement.RemoveAll();
+                            batchElement.SetAttribute("batchNo", batchNoV);//批次批号
+                            batchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
+                            batchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
+                            batchElement.SetAttribute("workshop", task.WorkGroup);//生产车间
+                            batchElement.SetAttribute("lineName", workline.LineName);//生产线名称
+                            batchElement.SetAttribute("lineManager", workline.LineNo);//生产线编码
+                            batchElement.SetAttribute("TaskNo", task.TaskNo);//增加任务号作为备注
 
                             fileIndex++;
                         }
                     }
-                    XmlElement element5 = xmlDoc.CreateElement("Code");
-                    element5.SetAttribute("curCode", code.JCode);
-                    if (isFormatFileName)
+                    XmlElement codeElement = xmlDoc.CreateElement("Code");
+                    codeElement.SetAttribute("curCode", code.JCode);
+                    if (isHaoHaiUDI)
                     {
-                        element5.SetAttribute("traceCode", "");
-                        element5.SetAttribute("RFIDcode", "");
+                        codeElement.SetAttribute("traceCode", "");
+                        codeElement.SetAttribute("RFIDcode", "");
                         // Only level-1 codes carry trace and RFID values, taken from AppendCode
                         // split on '|'. Other codes get empty strings.
                         if (!(string.IsNullOrEmpty(code.AppendCode)) && code.Level == 1)
                         {
                             string[] arrayCode = code.AppendCode.Split('|');
-                            element5.SetAttribute("traceCode", arrayCode[0]);
-                            element5.SetAttribute("RFIDcode", arrayCode.Length > 1 ? arrayCode[1] : "");
+                            codeElement.SetAttribute("traceCode", arrayCode[0]);
+                            codeElement.SetAttribute("RFIDcode", arrayCode.Length > 1 ? arrayCode[1] : "");
                         }
                     }
-                    element5.SetAttribute("packLayer", level.ToString());
+                    codeElement.SetAttribute("packLayer", level.ToString());
                     // Under the pallet strategy, codes at the top two levels get no parentCode
                     // attribute.
                     bool flagWithParent = (lastIsPallet > 0 && (level == maxCount || level == maxCount - 1));//混合组策略情况下最后一级产品统一与二级产品关联
@@ -294,16 +294,16 @@ namespace Mirara.Business
                     {
                         string parentCode = code.ParentJCode;
                         if (!string.IsNullOrEmpty(parentCode))
-                            element5.SetAttribute("parentCode", parentCode);
+                            codeElement.SetAttribute("parentCode", parentCode);
                     }
-                    element5.SetAttribute("flag", code.PackFlag.ToString());
+                    codeElement.SetAttribute("flag", code.PackFlag.ToString());
                     if (count1 > 0)
                     {
                         int batchNum = code.BatchNum1;
                         if (batchNum > 0)
-                            element5.SetAttribute("batchNum", batchNum.ToString());
+                            codeElement.SetAttribute("batchNum", batchNum.ToString());
                     }
-                    element4.AppendChild(element5);
+                    batchElement.AppendChild(codeElement);
 
                 }
                 catch (Exception e)
@@ -328,70 +328,70 @@ namespace Mirara.Business
                 if (tasklist1.Count > 0)
                 {
                     TRC_WorkTask task1 = tasklist1[0];
-                    XmlElement element44 = xmlDoc.CreateElement("Batch");
+                    XmlElement mixedBatchElement = xmlDoc.CreateElement("Batch");
                     var batchNoV1 = string.IsNullOrEmpty(task1.SubBatchNo) ? task1.BatchNo : string.Format("{0}(分装批号{1})", task1.BatchNo, task1.SubBatchNo);
-                    element44.SetAttribute("batchNo", batchNoV1);//批次批号
-                    element44.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task1.ProductOn));
-                    element44.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(task1.OverdueDate)));
-                    element44.SetAttribute("workshop", task1.WorkGroup);//生产车间
-                    element44.SetAttribute("lineName", workline.LineName);//生产线名称
-                    element44.SetAttribute("lineManager", workline.LineNo);//生产线编码
-                    element44.SetAttribute("TaskNo", task1.TaskNo);//增加任务号作为备注
-                    element3.AppendChild(element44);
+                    mixedBatchElement.SetAttribute("batchNo", batchNoV1);//批次批号
+                    mixedBatchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task1.ProductOn));
+                    mixedBatchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(task1.OverdueDate)));
+                    mixedBatchElement.SetAttribute("workshop", task1.WorkGroup);//生产车间
+                    mixedBatchElement.SetAttribute("lineName", workline.LineName);//生产线名称
+                    mixedBatchElement.SetAttribute("lineManager", workline.LineNo);//生产线编码
+                    mixedBatchElement.SetAttribute("TaskNo", task1.TaskNo);//增加任务号作为备注
+                    relationElement.AppendChild(mixedBatchElement);
                     foreach (var code in trackList1)
                     {
                         int level = code.Level;
-                        XmlElement element55 = xmlDoc.CreateElement("Code");
-                        element55.SetAttribute("curCode", code.JCode);
-                        if (isFormatFileName)
+                        XmlElement mixedCodeElement = xmlDoc.CreateElement("Code");
+                        mixedCodeElement.SetAttribute("curCode", code.JCode);
+                        if (isHaoHaiUDI)
                         {
                             string[] arrayCode = (code.AppendCode ?? "").Split('|');
-                            element55.SetAttribute("traceCode", arrayCode[0]);
-                            element55.SetAttribute("RFIDcode", arrayCode.Length > 1 ? arrayCode[1] : "");
+                            mixedCodeElement.SetAttribute("traceCode", arrayCode[0]);
+                            mixedCodeElement.SetAttribute("RFIDcode", arrayCode.Length > 1 ? arrayCode[1] : "");
                         }
-                        element55.SetAttribute("packLayer", level.ToString());
+                        mixedCodeElement.SetAttribute("packLayer", level.ToString());
                         bool flagWithParent = (lastIsPallet > 0 && (level == maxCount || level == maxCount - 1));//混合组策略情况下最后一级产品统一与二级产品关联
                         if (!flagWithParent)
                         {
                             string parentCode = code.ParentJCode;
                             if (!string.IsNullOrEmpty(parentCode))
-                                element55.SetAttribute("parentCode", parentCode);
+                                mixedCodeElement.SetAttribute("parentCode", parentCode);
                         }
-                        element55.SetAttribute("flag", code.PackFlag.ToString());
-                        if (beiZhong)
+                        mixedCodeElement.SetAttribute("flag", code.PackFlag.ToString());
+                        if (isSingleLevel)
                         {
-                            element55.SetAttribute("flag", "1");
-                            int _num1 = 0;
-                            int _num2 = 0;
+                            mixedCodeElement.SetAttribute("flag", "1");
+                            int batchNum1 = 0;
+                            int batchNum2 = 0;
                             if (count1 > 0)
                             {
-                                _num1 = code.BatchNum1;
-                                _num2 = code.BatchNum2;
-                                if (_num1 > 0)
+                                batchNum1 = code.BatchNum1;
+                                batchNum2 = code.BatchNum2;
+                                if (batchNum1 > 0)
                                 {
 
                                     // For single-level specs, each mixed-batch code whose
                                     // BatchNum1 is positive is written a second time. The copy
                                     // goes into the main Batch element and carries BatchNum2. The
                                     // original carries BatchNum1 only when BatchNum2 is positive.
-                                    XmlElement element555 = xmlDoc.CreateElement("Code");
-                                    element555.SetAttribute("curCode", code.JCode);
-                                    element555.SetAttribute("packLayer", level.ToString());
-                                    element555.SetAttribute("flag", code.PackFlag.ToString());
-                                    element555.SetAttribute("batchNum", _num2.ToString());
-                                    element4.AppendChild(element555);
+                                    XmlElement secondCodeElement = xmlDoc.CreateElement("Code");
+                                    secondCodeElement.SetAttribute("curCode", code.JCode);
+                                    secondCodeElement.SetAttribute("packLayer", level.ToString());
+                                    secondCodeElement.SetAttribute("flag", code.PackFlag.ToString());
+                                    secondCodeElement.SetAttribute("batchNum", batchNum2.ToString());
+                                    batchElement.AppendChild(secondCodeElement);
                                 }
-                                if (_num2 > 0)
-                                    element55.SetAttribute("batchNum", _num1.ToString());
+                                if (batchNum2 > 0)
+                                    mixedCodeElement.SetAttribute("batchNum", batchNum1.ToString());
 
                             }
 
                         }
                         else
                         {
-                            element55.SetAttribute("flag", code.PackFlag.ToString());
+                            mixedCodeElement.SetAttribute("flag", code.PackFlag.ToString());
                         }
-                        element44.AppendChild(element55);
+                        mixedBatchElement.AppendChild(mixedCodeElement);
                     }
                 }
             }
