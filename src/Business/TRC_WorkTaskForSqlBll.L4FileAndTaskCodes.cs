@@ -81,11 +81,11 @@ namespace Mirara.Business {
                 }
 
 
-                var epcClass = objectEvent.Element(tracelinkNs + "filterValue");
+                var filterValueElement = objectEvent.Element(tracelinkNs + "filterValue");
                 string filterValue = null;
-                if (epcClass != null)
+                if (filterValueElement != null)
                 {
-                    filterValue = epcClass.Value;
+                    filterValue = filterValueElement.Value;
                 }
 
 
@@ -157,12 +157,12 @@ namespace Mirara.Business {
 
                 //L4事件码,插入到数据库中
                 var epcs = objectEvent.Descendants("epc");
-                int icount = 0;
-                foreach (var myEpc in epcs)
+                int checkedCount = 0;
+                foreach (var epcElement in epcs)
                 {
                     var epcTrackCode = new E9_TrcModule.TRC_TrackCode()
                     {
-                        JCode = myEpc.Value,
+                        JCode = epcElement.Value,
                         Level=currentLevel,
                         RCode=currentRCode,
                         AddOn=eventTime
@@ -191,7 +191,7 @@ namespace Mirara.Business {
 
 
                     //21是SN后续要添加
-                    if (icount < 5)
+                    if (checkedCount < 5)
                     {
                         var sql =
                             "Select count(*) from Trc_TrackCode_Export with(nolock) where JCode=@JCode";
@@ -201,7 +201,7 @@ namespace Mirara.Business {
                         {
                             throw new Exception("文件中的码" + epcTrackCode.JCode + "已经解析过，文件不能重复导入！");
                         }
-                        icount++;
+                        checkedCount++;
                     }
 
                 }
@@ -263,9 +263,9 @@ namespace Mirara.Business {
             #region 处理生产任务，如果不做生产，则自动创建一个此批次
             // The task is matched on the batch and product code taken from the last event that
             // carried them.
-            var li = GetWorkTaskByBatchNo(batchNo,productMainCode);
-            bool isCreateTx = false;
-            if (li == null || li.Count == 0)
+            var tasks = GetWorkTaskByBatchNo(batchNo,productMainCode);
+            bool isNewTask = false;
+            if (tasks == null || tasks.Count == 0)
             { 
                 //生成生产任务
                 //查询药品信息
@@ -306,12 +306,12 @@ namespace Mirara.Business {
 
                 };
 
-                isCreateTx = true;
+                isNewTask = true;
 
             }
             else
             {
-                workTask = li[0];
+                workTask = tasks[0];
             }
 
             #endregion
@@ -375,11 +375,11 @@ namespace Mirara.Business {
                 else
                 {
                     var sbCmd = new StringBuilder("SELECT TOP 1 PackRoleNo From TRC_Product_PackSpec where ProductID=@ProductID ");
-                    var itNo = Database.FindTableBySql(sbCmd.ToString(),
+                    var packRoles = Database.FindTableBySql(sbCmd.ToString(),
                         new DbParameter[] { DbFactory.CreateDbParameter("@ProductID", workTask.ProductId) });
-                    if (itNo != null && itNo.Rows.Count > 0)
+                    if (packRoles != null && packRoles.Rows.Count > 0)
                     {
-                        workTask.PackSpecNo = itNo.Rows[0][0].ToString();
+                        workTask.PackSpecNo = packRoles.Rows[0][0].ToString();
                     }
                 }
             }
@@ -467,7 +467,7 @@ namespace Mirara.Business {
             BatchAddCodesToExportTable(exportTab,requestId);
             #endregion
 
-            if (isCreateTx == true)
+            if (isNewTask == true)
             {
                 var line = new TRC_WorkTask_Line()
                 {

@@ -73,18 +73,18 @@ namespace Mirara.Business
 
             #region 2.导出
             // Only codes with Status 1 or 2 are exported.
-            string sqlp2 = "Select JCode,[Level],ParentJCode,TaskNo from TRC_TrackCode_Export with(nolock) " +
+            string exportSql = "Select JCode,[Level],ParentJCode,TaskNo from TRC_TrackCode_Export with(nolock) " +
             "Where TaskNo = @TaskNo and [Status] in(1,2)";
             List<DbParameter> exportParams = new List<DbParameter>();
             exportParams.Add(DbFactory.CreateDbParameter("@TaskNo", workTask.TaskNo ?? string.Empty));
-            List<TRC_TrackCode_Export> listJcodeExport = this.Database.FindListBySql<TRC_TrackCode_Export>(sqlp2, exportParams.ToArray());
-            foreach (TRC_TrackCode_Export dt in listJcodeExport)
+            List<TRC_TrackCode_Export> listJcodeExport = this.Database.FindListBySql<TRC_TrackCode_Export>(exportSql, exportParams.ToArray());
+            foreach (TRC_TrackCode_Export exportCode in listJcodeExport)
             {
                 XmlElement dataNode = myXmlDoc.CreateElement("TRACECODE");
-                dataNode.SetAttribute("VALUE", dt?.JCode);
+                dataNode.SetAttribute("VALUE", exportCode?.JCode);
                 dataNode.SetAttribute("PACKUNIT", product.PackUnit);
-                dataNode.SetAttribute("LEVEL", Convert.ToString(dt?.Level));
-                dataNode.SetAttribute("PACKCODE", dt?.ParentJCode);
+                dataNode.SetAttribute("LEVEL", Convert.ToString(exportCode?.Level));
+                dataNode.SetAttribute("PACKCODE", exportCode?.ParentJCode);
                 datas.AppendChild(dataNode);
             }
             #endregion
