@@ -65,23 +65,17 @@ namespace Mirara.Business
 			string FileName = "";
 			try
 			{
-				Hashtable condition = new Hashtable();
-				condition.Add("TaskNo", TaskNo);
-
 				TRC_WorkTask workTask = this.GetWorkTask("", TaskNo)[0];
-
-				//生产单位名称
-				string corpName = corpNames;
 
 				//获取文件导出格式
 				TRC_ParaSet formatFileName = trcparaset.GetParaSetInfo("", "FormatFileName");
 
-				List<TRC_Product> product = trcProduct.GetProductToTypeNo(workTask.TypeNo);
+				List<TRC_Product> productList = trcProduct.GetProductToTypeNo(workTask.TypeNo);
 
-				TRC_Product products = new TRC_Product();
+				TRC_Product product = new TRC_Product();
 
-				if (product.Count == 1)
-					products = product[0];
+				if (productList.Count == 1)
+					product = productList[0];
 
 				if (formatFileName == null)
 				{
@@ -92,8 +86,8 @@ namespace Mirara.Business
 				string newFileName = formatFileName.ParaValue;
 
 				if (newFileName.Contains("[产品]")) newFileName = newFileName.Replace("[产品]", workTask.lb_Product);
-				if (newFileName.Contains("[产品编号]")) newFileName = newFileName.Replace("[产品编号]", products.ProductNo);
-				if (newFileName.Contains("[子类编码]")) newFileName = newFileName.Replace("[子类编码]", products.TypeNo);
+				if (newFileName.Contains("[产品编号]")) newFileName = newFileName.Replace("[产品编号]", product.ProductNo);
+				if (newFileName.Contains("[子类编码]")) newFileName = newFileName.Replace("[子类编码]", product.TypeNo);
 				if (newFileName.Contains("[批次]")) newFileName = newFileName.Replace("[批次]", workTask.BatchNo);
 				if (newFileName.Contains("[任务号]")) newFileName = newFileName.Replace("[任务号]", workTask.TaskNo);
 				if (newFileName.Contains("[包装规格]")) newFileName = newFileName.Replace("[包装规格]", "");
@@ -101,31 +95,31 @@ namespace Mirara.Business
 				if (newFileName.Contains("[生产线]")) newFileName = newFileName.Replace("[生产线]", "");
 				if (newFileName.Contains("[生产日期]")) newFileName = newFileName.Replace("[生产日期]", workTask.ProductOn.Value.ToString("yyyyMMdd"));
 
-				string str = newFileName;
-				str = str.Replace("%", "");
-				str = str.Replace("/", "");
-				str = str.Replace("|", "");
-				str = str.Replace("\\", "");
-				str = str.Replace("!", "");
-				str = str.Replace("~", "");
-				str = str.Replace("@", "");
-				str = str.Replace("#", "");
-				str = str.Replace("$", "");
-				str = str.Replace("%", "");
-				str = str.Replace("^", "");
-				str = str.Replace("&", "");
-				str = str.Replace("*", "");
-				str = str.Replace("<", "");
-				str = str.Replace(">", "");
-				str = str.Replace(":", "");
-				str = str.Replace("+", "");
-				str = str.Replace("_", "");
-				str = str.Replace(",", "");
+				string safeName = newFileName;
+				safeName = safeName.Replace("%", "");
+				safeName = safeName.Replace("/", "");
+				safeName = safeName.Replace("|", "");
+				safeName = safeName.Replace("\\", "");
+				safeName = safeName.Replace("!", "");
+				safeName = safeName.Replace("~", "");
+				safeName = safeName.Replace("@", "");
+				safeName = safeName.Replace("#", "");
+				safeName = safeName.Replace("$", "");
+				safeName = safeName.Replace("%", "");
+				safeName = safeName.Replace("^", "");
+				safeName = safeName.Replace("&", "");
+				safeName = safeName.Replace("*", "");
+				safeName = safeName.Replace("<", "");
+				safeName = safeName.Replace(">", "");
+				safeName = safeName.Replace(":", "");
+				safeName = safeName.Replace("+", "");
+				safeName = safeName.Replace("_", "");
+				safeName = safeName.Replace(",", "");
 				//生成路径
 				path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"exportFile\inv\");
 				if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 				//生成文件名称
-				FileName = Path.Combine(path, string.Format("{0}.xml", str));
+				FileName = Path.Combine(path, string.Format("{0}.xml", safeName));
 				if (File.Exists(FileName))
 				{
 					//文件已存在则删除
@@ -142,7 +136,7 @@ namespace Mirara.Business
 				data = GetTaskJcode(workTask.TaskNo, maxLevel.ToString());
 
 				//构建XmlDocument
-				XNamespace xsiNS = (XNamespace)"http://www.w3.org/2001/XMLSchema-instance";
+				XNamespace xsiNS = "http://www.w3.org/2001/XMLSchema-instance";
 				XDocument xmlDoc = new XDocument();
 				xmlDoc.Declaration = new XDeclaration("1.0", "UTF-8", "yes");
 				XElement root = new XElement("Document");
@@ -173,9 +167,9 @@ namespace Mirara.Business
 				XElement DataField = new XElement("DataField");
 				Event.Add(DataField);
 				string date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-				foreach (TRC_TrackCode_Export tx in data)
+				foreach (TRC_TrackCode_Export exportCode in data)
 				{
-					DataField.Add(new XElement("Data", new XAttribute("Code", tx.JCode), new XAttribute("CorpOrderID", workTask.TaskNo), new XAttribute("Actor", ""), new XAttribute("ActDate", date)));
+					DataField.Add(new XElement("Data", new XAttribute("Code", exportCode.JCode), new XAttribute("CorpOrderID", workTask.TaskNo), new XAttribute("Actor", ""), new XAttribute("ActDate", date)));
 				}
 				xmlDoc.Save(FileName);
 
@@ -187,7 +181,7 @@ namespace Mirara.Business
 					ActionType = "状态"
 				};
 				rMsg = "任务【" + workTask.TaskNo + "】导出成功";
-				return string.Format("{0}.xml", str);
+				return string.Format("{0}.xml", safeName);
 			}
 			catch (Exception ex)
 			{
@@ -443,12 +437,12 @@ namespace Mirara.Business
 				//生产单位名称
 				string corpName = corpNames;
 
-				List<TRC_Product> product = trcProduct.GetProductToTypeNo(workTask.TypeNo);
+				List<TRC_Product> productList = trcProduct.GetProductToTypeNo(workTask.TypeNo);
 
-				TRC_Product products = new TRC_Product();
+				TRC_Product product = new TRC_Product();
 
-				if (product.Count == 1)
-					products = product[0];
+				if (productList.Count == 1)
+					product = productList[0];
 				//获取文件导出格式
 				TRC_ParaSet formatFileName = trcparaset.GetParaSetInfo("", "FormatFileName");
 
@@ -461,8 +455,8 @@ namespace Mirara.Business
 				string newFileName = formatFileName.ParaValue;
 
 				if (newFileName.Contains("[产品]")) newFileName = newFileName.Replace("[产品]", workTask.lb_Product);
-				if (newFileName.Contains("[产品编号]")) newFileName = newFileName.Replace("[产品编号]", products.ProductNo);
-				if (newFileName.Contains("[子类编码]")) newFileName = newFileName.Replace("[子类编码]", products.TypeNo);
+				if (newFileName.Contains("[产品编号]")) newFileName = newFileName.Replace("[产品编号]", product.ProductNo);
+				if (newFileName.Contains("[子类编码]")) newFileName = newFileName.Replace("[子类编码]", product.TypeNo);
 				if (newFileName.Contains("[批次]")) newFileName = newFileName.Replace("[批次]", workTask.BatchNo);
 				if (newFileName.Contains("[任务号]")) newFileName = newFileName.Replace("[任务号]", workTask.TaskNo);
 				if (newFileName.Contains("[包装规格]")) newFileName = newFileName.Replace("[包装规格]", "");
@@ -477,37 +471,37 @@ namespace Mirara.Business
 
 				if (MoreFiles != null) SMoreFiles = Convert.ToInt32(MoreFiles.ParaValue);
 
-				string str = newFileName;
-				str = str.Replace("%", "");
-				str = str.Replace("/", "");
-				str = str.Replace("|", "");
-				str = str.Replace("\\", "");
-				str = str.Replace("!", "");
-				str = str.Replace("~", "");
-				str = str.Replace("@", "");
-				str = str.Replace("#", "");
-				str = str.Replace("$", "");
-				str = str.Replace("%", "");
-				str = str.Replace("^", "");
-				str = str.Replace("&", "");
-				str = str.Replace("*", "");
-				str = str.Replace("<", "");
-				str = str.Replace(">", "");
-				str = str.Replace(":", "");
-				str = str.Replace("+", "");
-				str = str.Replace("_", "");
+				string safeName = newFileName;
+				safeName = safeName.Replace("%", "");
+				safeName = safeName.Replace("/", "");
+				safeName = safeName.Replace("|", "");
+				safeName = safeName.Replace("\\", "");
+				safeName = safeName.Replace("!", "");
+				safeName = safeName.Replace("~", "");
+				safeName = safeName.Replace("@", "");
+				safeName = safeName.Replace("#", "");
+				safeName = safeName.Replace("$", "");
+				safeName = safeName.Replace("%", "");
+				safeName = safeName.Replace("^", "");
+				safeName = safeName.Replace("&", "");
+				safeName = safeName.Replace("*", "");
+				safeName = safeName.Replace("<", "");
+				safeName = safeName.Replace(">", "");
+				safeName = safeName.Replace(":", "");
+				safeName = safeName.Replace("+", "");
+				safeName = safeName.Replace("_", "");
 				//生成路径
 				path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"exportFile\inv\");
 				if (!Directory.Exists(path)) Directory.CreateDirectory(path);
 				//生成文件名称
-				string XmlNewFileName = string.IsNullOrEmpty(InvNo) ? str : InvNo;
+				string XmlNewFileName = string.IsNullOrEmpty(InvNo) ? safeName : InvNo;
 				FileName = GetPathInside(path, XmlNewFileName);
 
 				string manCode = ConfigHelper.AppSettings("manCode");
 				//构建XmlDocument
 				System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
-				System.Xml.XmlDeclaration root = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
-				xmlDoc.AppendChild(root);
+				System.Xml.XmlDeclaration declaration = xmlDoc.CreateXmlDeclaration("1.0", "UTF-8", "yes");
+				xmlDoc.AppendChild(declaration);
 				System.Xml.XmlElement traceData = xmlDoc.CreateElement("DataList");
 				traceData.SetAttribute("corpName", corpName);
 				traceData.SetAttribute("toUnitType", toUnitType);
@@ -521,8 +515,8 @@ namespace Mirara.Business
 
 				xmlDoc.AppendChild(traceData);
 				System.Xml.XmlElement Product = xmlDoc.CreateElement("Product");
-				Product.SetAttribute("productName", products.ProductName);
-				Product.SetAttribute("pzwh", products.AuthorizedNo);
+				Product.SetAttribute("productName", product.ProductName);
+				Product.SetAttribute("pzwh", product.AuthorizedNo);
 				traceData.AppendChild(Product);
 				if (string.IsNullOrEmpty(InvNo))
 				{
@@ -550,10 +544,10 @@ namespace Mirara.Business
 					IList<TRC_TrackCode_Export> data = trackCodeBll.VeterinaryExport(workTask.TaskNo, "", null, false);
 
 					//生成二级流通结构
-					foreach (TRC_TrackCode_Export tx in data)
+					foreach (TRC_TrackCode_Export exportCode in data)
 					{
-						if (tx.Level <= maxLevel - isPallet && tx.PackFlag == 3) continue;
-						level2.AddCode(tx.JCode, tx.ParentJCode, (int)tx.Level, 2);
+						if (exportCode.Level <= maxLevel - isPallet && exportCode.PackFlag == 3) continue;
+						level2.AddCode(exportCode.JCode, exportCode.ParentJCode, (int)exportCode.Level, 2);
 					}
 					//发货数据
 					foreach (CodeEntity c in level2.Root)
