@@ -77,13 +77,6 @@ namespace Mirara.Business
                 int iYear = Convert.ToInt32("20" + strOverdueDate.Substring(0, 2));
                 DateTime overdueDate = new DateTime(iYear, iMonth, iDay);
 
-                List<String> LT_TrackCodes=new List<string>();
-                for (int j = 1; j < dtExportFile.Rows.Count; j++)
-                {
-                     LT_TrackCodes.Add(dtExportFile.Rows[j][0].ToString());
-                    
-                }
-                
                 Common common = new Common();
 
                 string strTaskNo = common.GetAuto("WorkTask");
@@ -326,29 +319,29 @@ namespace Mirara.Business
             //原追溯码不存在或新追溯码状态不是1时不能替换
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                string orgiJCode = E9.OP.DataHelper.ReadString(dt.Rows[i], 1);
+                string originalJCode = E9.OP.DataHelper.ReadString(dt.Rows[i], 1);
                 string newJCode = E9.OP.DataHelper.ReadString(dt.Rows[i], 2);
-                if (string.IsNullOrEmpty(orgiJCode) && string.IsNullOrEmpty(newJCode))
+                if (string.IsNullOrEmpty(originalJCode) && string.IsNullOrEmpty(newJCode))
                 {
                     continue;
                 }
                 int RowIndex = E9.OP.DataHelper.ReadInt(dt.Rows[i], 0);
-                int orgiExport = base.Database.FindCount<TRC_TrackCode_Export>("JCode", orgiJCode);
-                if (orgiExport == 0)
+                int originalCount = base.Database.FindCount<TRC_TrackCode_Export>("JCode", originalJCode);
+                if (originalCount == 0)
                 {
-                    string message = "原追溯码 '" + orgiJCode + "' 不存在系统中";
+                    string message = "原追溯码 '" + originalJCode + "' 不存在系统中";
                     messageList.Add(new JsonMessage() { Code = RowIndex.ToString(), Message = message });
                     continue;
                 }
 
-                int newCode = base.Database.FindCountBySql("Select Count(1) From TRC_TrackCode Where JCode = '"+ SqlEscape(newJCode) + "' and [Status] = 1 ");
-                if (newCode == 0)
+                int newCodeCount = base.Database.FindCountBySql("Select Count(1) From TRC_TrackCode Where JCode = '"+ SqlEscape(newJCode) + "' and [Status] = 1 ");
+                if (newCodeCount == 0)
                 {
                     string message = "新追溯码 '" + newJCode + "' 不存在或已扫描，不能替换";
                     messageList.Add(new JsonMessage() { Code = RowIndex.ToString(), Message = message });
                     continue;
                 }
-                listRes.Add(orgiJCode, newJCode);
+                listRes.Add(originalJCode, newJCode);
             }
 
             if (messageList.Count > 0)
