@@ -191,14 +191,14 @@ namespace Mirara.Business
         {
             // An existing code row is found by the TypeNo and RCode pair, which decides between
             // update and insert.
-            TRC_Product_RCode product = new RepositoryFactory<TRC_Product_RCode>().Repository().FindEntityBySql("Select * from TRC_Product_RCode with(nolock) Where TypeNo = '" + EscapeSql(entity.TypeNo) + "' and RCode= '" + EscapeSql(entity.RCode) + "'");
+            TRC_Product_RCode existingRCode = new RepositoryFactory<TRC_Product_RCode>().Repository().FindEntityBySql("Select * from TRC_Product_RCode with(nolock) Where TypeNo = '" + EscapeSql(entity.TypeNo) + "' and RCode= '" + EscapeSql(entity.RCode) + "'");
             //获取事务
             IDatabase database = base.Database;
             DbTransaction trans = database.BeginTrans();
             try
             {
                 // The code treats a null ID as no match, which means insert.
-                if (product.ID == null)
+                if (existingRCode.ID == null)
                 {
                     database.Insert(entity, trans);
                 }
@@ -206,7 +206,7 @@ namespace Mirara.Business
                 {
                     // Copying the found ID makes Update overwrite the existing row with every
                     // field of the incoming entity.
-                    entity.ID = product.ID;
+                    entity.ID = existingRCode.ID;
                     database.Update(entity, trans);
                 }
                 database.Commit();
@@ -227,7 +227,7 @@ namespace Mirara.Business
             DataTable dt = ExcelHelper.ExcelToDataTable(filePathName);
             List<Trc_MidSkuData_FromRENRIZA> listAdd = new List<Trc_MidSkuData_FromRENRIZA>();
             List<Trc_MidSkuData_FromRENRIZA> listUpdate = new List<Trc_MidSkuData_FromRENRIZA>();
-            int currencount = 0;
+            int affectedCount = 0;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 DataRow dr = dt.Rows[i];
@@ -284,7 +284,7 @@ namespace Mirara.Business
                 if (dataExist.ID != null)
                 {
                     trcMidSkuEntity.ID = dataExist.ID;
-                    currencount += new RepositoryFactory<Trc_MidSkuData_FromRENRIZA>().Repository().Update(trcMidSkuEntity);
+                    affectedCount += new RepositoryFactory<Trc_MidSkuData_FromRENRIZA>().Repository().Update(trcMidSkuEntity);
                     listUpdate.Add(trcMidSkuEntity);
                 }
                 else
@@ -292,13 +292,13 @@ namespace Mirara.Business
                     // The ID is cleared so the insert creates a new row.
                     trcMidSkuEntity.ID = null;
                     listAdd.Add(trcMidSkuEntity);
-                    currencount += new RepositoryFactory<Trc_MidSkuData_FromRENRIZA>().Repository().Insert(trcMidSkuEntity);
+                    affectedCount += new RepositoryFactory<Trc_MidSkuData_FromRENRIZA>().Repository().Insert(trcMidSkuEntity);
                 }
 
             }
             // Success depends on the summed affected-row counts, while the totals come from the
             // list sizes and the sheet row count.
-            return currencount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, listAdd.Count, listUpdate.Count) : "导入失败";
+            return affectedCount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, listAdd.Count, listUpdate.Count) : "导入失败";
         }
 
         //导入序列化产品Excel格式导入方式
@@ -311,7 +311,7 @@ namespace Mirara.Business
             DataTable dtDetail = ExcelHelper.ExcelToDataTable(filePathName, 1);
             List<TRC_Product> listAdd = new List<TRC_Product>();
             List<TRC_Product> listUpdate = new List<TRC_Product>();
-            int currencount = 0;
+            int affectedCount = 0;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 var typeno = DataHelper.ReadString(dt.Rows[i], 0);
@@ -341,49 +341,49 @@ namespace Mirara.Business
                 };
                 // Products are matched by TypeNo. The spreadsheet's first column fills both TypeNo
                 // and ProductNo.
-                TRC_Product cusp = Repository().FindEntity("TypeNo", typeno);
-                if (cusp.ID != null)
+                TRC_Product storedProduct = Repository().FindEntity("TypeNo", typeno);
+                if (storedProduct.ID != null)
                 {
-                    trcproduct.ID = cusp.ID;
-                    currencount += Repository().Update(trcproduct);
+                    trcproduct.ID = storedProduct.ID;
+                    affectedCount += Repository().Update(trcproduct);
                     listUpdate.Add(trcproduct);
                 }
                 else
                 {
                     listAdd.Add(trcproduct);
-                    currencount += Repository().Insert(trcproduct);
+                    affectedCount += Repository().Insert(trcproduct);
                 }
 
                 // The product is reloaded so a newly inserted row's ID is available for its code
                 // rows.
-                cusp = Repository().FindEntity("TypeNo", typeno);
+                storedProduct = Repository().FindEntity("TypeNo", typeno);
                 // The type number is placed in the DataTable filter inside single quotes. Only
                 // rows whose NDC column matches exactly are picked up.
                 DataRow[] drDetail = dtDetail.Select("NDC = '" + typeno + "' ");
-                foreach (System.Data.DataRow drDetaili in drDetail)
+                foreach (System.Data.DataRow detailRow in drDetail)
                 {
-                    TRC_Product_RCode trcProdIdenti = new TRC_Product_RCode()
+                    TRC_Product_RCode productRCode = new TRC_Product_RCode()
                     {
                         TypeNo = typeno,
-                        ProductID = cusp.ID,
-                        RCode = drDetaili["GTIN"].ToString(),
-                        Version = drDetaili["版本号"].ToString(),
-                        Level = int.Parse(drDetaili["级别"].ToString()),
-                        IdentityType = drDetaili["码标识类"].ToString() == "GTIN" ? 0 : (drDetaili["码标识类"].ToString() == "NTIN" ? 1 : 6),
-                        SnSource = drDetaili["SN来源"].ToString() == "散列码" ? 0 : (drDetaili["SN来源"].ToString() == "序号" ? 1 : 2),
-                        PackingType = drDetaili["包装类型"].ToString(),
-                        Filter = drDetaili["Filter"].ToString(),
-                        SeedTemplateNo = drDetaili["种子模板1"].ToString(),
-                        SeedTemplateNo2 = drDetaili["种子模板2"].ToString(),
-                        GCP = drDetaili["GCP"].ToString(),
+                        ProductID = storedProduct.ID,
+                        RCode = detailRow["GTIN"].ToString(),
+                        Version = detailRow["版本号"].ToString(),
+                        Level = int.Parse(detailRow["级别"].ToString()),
+                        IdentityType = detailRow["码标识类"].ToString() == "GTIN" ? 0 : (detailRow["码标识类"].ToString() == "NTIN" ? 1 : 6),
+                        SnSource = detailRow["SN来源"].ToString() == "散列码" ? 0 : (detailRow["SN来源"].ToString() == "序号" ? 1 : 2),
+                        PackingType = detailRow["包装类型"].ToString(),
+                        Filter = detailRow["Filter"].ToString(),
+                        SeedTemplateNo = detailRow["种子模板1"].ToString(),
+                        SeedTemplateNo2 = detailRow["种子模板2"].ToString(),
+                        GCP = detailRow["GCP"].ToString(),
                         AddBy = ManageProvider.Provider.Current().Account,
                     };
                     // Each code row gets its own transaction, so a failure leaves the earlier rows
                     // in place.
-                    BatchAddProRCode(trcProdIdenti);
+                    BatchAddProRCode(productRCode);
                 }
             }
-            return currencount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, listAdd.Count, listUpdate.Count) : "导入失败";
+            return affectedCount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, listAdd.Count, listUpdate.Count) : "导入失败";
         }
         public DataTable GetPageList(string keyword, string ContactNo, string PackageSpec, string Spec, string PhysicDetailType, string ParameterJson, ref JqGridParam jqgridparam)
         {
@@ -705,16 +705,16 @@ namespace Mirara.Business
         //是否启用产品多层级包装
         private bool IsStartProductPackSet()
         {
-            bool b = false;
+            bool isEnabled = false;
             // Multi-level packaging counts as enabled only when a row with value '1' exists. A
             // missing row or any other value means disabled.
             string strSql = "Select * From TRC_ParaSet WITH(nolock) where ParaCode='IsProductPackSetEnable' AND ParaValue='1'";
             var dt = this.Database.FindTableBySql(strSql);
             if (dt != null && dt.Rows.Count > 0)
             {
-                b = true;
+                isEnabled = true;
             }
-            return b;
+            return isEnabled;
         }
         /// <summary>
         /// Replaces the line's product links with the selected IDs. Empty entries in the array are
@@ -771,7 +771,7 @@ namespace Mirara.Business
                     dt.TableName = "TRC_Line_Product";
                     // All products are loaded once, keyed by ID, so each selected ID costs no
                     // extra query.
-                    var dicproductPackNo = GetAllProductData2();
+                    var productsById = GetAllProductData2();
                     foreach (var objectId in arrayObjectId)
                     {
                         if (objectId.Length > 0)
@@ -780,10 +780,10 @@ namespace Mirara.Business
                             // A non-numeric ID throws here. An ID missing from the table throws at
                             // the dictionary lookup, before anything is written.
                             int pid = Convert.ToInt32(objectId);
-                            var p = dicproductPackNo[pid];
+                            var productRow = productsById[pid];
                             dr["ProductID"] = pid;
                             dr["LineNo"] = LineNo;
-                            dr["TypeNo"] = p["TypeNo"].ToString();
+                            dr["TypeNo"] = productRow["TypeNo"].ToString();
                             dr["AddBy"] = ManageProvider.Provider.Current().UserId;
                             dr["AddOn"] = DateTime.Now;
                             dr["FlagDelete"] = 0;
@@ -814,7 +814,7 @@ namespace Mirara.Business
         /// <param name="columnName"></param>
         /// <param name="value"></param>
         /// <returns></returns>
-        private bool CP(DataRow dr, string columnName, string value)
+        private bool IsColumnChanged(DataRow dr, string columnName, string value)
         {
             string s = string.Empty;
             // DBNull and null or empty values are all treated as an empty string. The method
@@ -1183,7 +1183,7 @@ END";
         {
             // TOP 0 fetches only the table's columns.
             DataTable dt = Database.FindTableBySql("Select TOP 0 * From TRC_Product_PackSpec WITH(nolock)");
-            var dicproductPackNo = GetAllProductData2();
+            var productsById = GetAllProductData2();
             foreach (var objectId in arrayObjectId)
             {
                 // A non-numeric ID or an ID missing from the product table throws before the
@@ -1193,7 +1193,7 @@ END";
                 dr["ProductID"] = pid;
                 dr["PackRoleNo"] = PackNo;
                 dr["FlagDelete"] = 0;
-                dr["TypeNo"] = dicproductPackNo[pid]["TypeNo"];
+                dr["TypeNo"] = productsById[pid]["TypeNo"];
                 dr["AddBy"] = ManageProvider.Provider.Current().UserId;
                 dr["AddOn"] = DateTime.Now;
                 dt.Rows.Add(dr);
@@ -1266,20 +1266,20 @@ END";
         {
             StringBuilder strSql = new StringBuilder();
             List<DbParameter> parameter = new List<DbParameter>();
-            var p = new RepositoryFactory<TRC_Product>().Repository().FindEntity("TypeNo", typeno);
+            var product = new RepositoryFactory<TRC_Product>().Repository().FindEntity("TypeNo", typeno);
             strSql.Append(@"select id,typeno,rcode,version,level,pkgratio,PackageSpec,IdentityType,Filter,PackingType,SnSource,SubRCode,SubRCodeCount from TRC_Product_RCode WHERE FlagDelete=0");
             strSql.Append(" AND typeno = @typeno ");
             TRC_ParaSetBll tps = new TRC_ParaSetBll();
-            var b = tps.GetParaSetInfo("", "IsShowAllProductDetailWithoutCode");
-            bool flag = false;
+            var showAllSetting = tps.GetParaSetInfo("", "IsShowAllProductDetailWithoutCode");
+            bool useImportLevels = false;
             // Unless IsShowAllProductDetailWithoutCode is set to "1", products with
             // PhysicDetailType below 7 switch to a query joined to imported track codes, where the
             // level comes from tc.
-            if (string.IsNullOrEmpty(b.ParaValue) || b.ParaValue != "1")
+            if (string.IsNullOrEmpty(showAllSetting.ParaValue) || showAllSetting.ParaValue != "1")
             {
-                flag = p != null && p.PhysicDetailType < 7;
+                useImportLevels = product != null && product.PhysicDetailType < 7;
             }
-            if (flag)
+            if (useImportLevels)
             {
                 // The switched query drops the FlagDelete filter and the typeno column of the base
                 // query.
@@ -1297,12 +1297,12 @@ END";
             var CodeExportLevelScope = ConfigHelper.AppSettings("CodeExportLevelScope");
             if (!string.IsNullOrWhiteSpace(CodeExportLevelScope))
             {
-                if (flag)
+                if (useImportLevels)
                     strSql.Append(" AND tc.level in (" + CodeExportLevelScope + ")");
                 else
                     strSql.Append(" AND level in (" + CodeExportLevelScope + ")");
             }
-            if (flag)
+            if (useImportLevels)
             {
                 // The GROUP BY collapses the repeated code rows produced by the join with imported
                 // track codes into one row per code and level.
@@ -1392,7 +1392,7 @@ END";
 
             if (string.IsNullOrEmpty(Convert.ToString(MainProductId)))
             {
-                throw new Exception($"参数{MainProductId}不能为空"); ;
+                throw new Exception($"参数{MainProductId}不能为空");
             }
 
             strSql.Append(" AND ps.MainProductId = @MainProductId ");
@@ -1454,7 +1454,7 @@ END";
                 // times.
                 string[] dbProductNos = Repository().FindTableBySql("Select Distinct ProductNo From TRC_Product with(nolock)").AsEnumerable().Select(x => x.Field<string>("ProductNo")).ToArray();
 
-                var productRepo = new RepositoryFactory<TRC_Product_RCode>().Repository();
+                var rcodeRepo = new RepositoryFactory<TRC_Product_RCode>().Repository();
                 var seedRepo = new RepositoryFactory<TRC_Seed>().Repository();
                 string message = string.Empty;
                 string messageInfo = string.Empty;
@@ -1487,7 +1487,7 @@ END";
                             }
                             // All of this product's keys are checked in a single IN query against
                             // every product's codes.
-                            var prodRCodes = productRepo.FindListBySql(" Select * from TRC_Product_RCode with(nolock) Where RCode in (" + string.Join(",", rcodes) + ")");
+                            var prodRCodes = rcodeRepo.FindListBySql(" Select * from TRC_Product_RCode with(nolock) Where RCode in (" + string.Join(",", rcodes) + ")");
                             //该产品的资源码若有其他产品使用则不同步该产品
                             if (prodRCodes.Count > 0)
                             {
@@ -1539,7 +1539,7 @@ END";
                             };
 
                             newProdRCode.Create();
-                            productRepo.Insert(newProdRCode, trans);
+                            rcodeRepo.Insert(newProdRCode, trans);
 
                             // Only one seed row is kept per packaging key. An existing seed is
                             // reused, never overwritten.
@@ -1575,7 +1575,7 @@ END";
                         //重新关联产品及其资源码的产品ID
                         //将本地旧的没有具体产品信息的资源码补充上具体产品ID
                         var sqlBuilder = new StringBuilder("Update pr Set pr.ProductID = p.ID From TRC_Product_RCode pr Left Join TRC_Product p On pr.TypeNo = p.TypeNo Where pr.TypeNo in(" + string.Join(",", proNos) + ")");
-                        productRepo.ExecuteBySql(sqlBuilder);
+                        rcodeRepo.ExecuteBySql(sqlBuilder);
                     }
                 }
                 catch (Exception e)
@@ -1600,7 +1600,6 @@ END";
                         var prodEntity = Repository().FindEntityBySql("Select * from TRC_Product with(nolock) Where ProductNo = '" + EscapeSql(updateProd?.sku) + "'");
 
                         prodEntity.ProductName = updateProd?.productCname;
-                        prodEntity.ProductName = updateProd?.productCname;
                         prodEntity.PackUnit = updateProd?.packageUnit;
                         prodEntity.PackageSpec = updateProd?.packageSpec;
                         prodEntity.Spec = updateProd?.spec;
@@ -1615,10 +1614,10 @@ END";
 
                         foreach (var updateProdRCode in updateProd.udiPackageList)
                         {
-                            var prodRCodes = productRepo.FindListBySql(" Select * from TRC_Product_RCode with(nolock) Where RCode = '" + EscapeSql(updateProdRCode?.productKey) + "'");
+                            var prodRCodes = rcodeRepo.FindListBySql(" Select * from TRC_Product_RCode with(nolock) Where RCode = '" + EscapeSql(updateProdRCode?.productKey) + "'");
                             //获取的资源码属于其他产品，不修改
-                            var lastProd = prodRCodes.Count > 0 && prodRCodes.FirstOrDefault(x => x.TypeNo != updateProd?.sku) != null;
-                            if (lastProd)
+                            var usedByOtherProduct = prodRCodes.Count > 0 && prodRCodes.FirstOrDefault(x => x.TypeNo != updateProd?.sku) != null;
+                            if (usedByOtherProduct)
                             {
                                 messageInfo += "产品" + updateProd?.sku + "更新失败，失败原因：资源码" + updateProdRCode?.productKey + "已存在系统中且不属于此产品。";
                                 continue;
@@ -1628,13 +1627,12 @@ END";
                             {
                                 var prodRCode = prodRCodes.FirstOrDefault();
                                 var level = Convert.ToInt32(updateProdRCode.packageLevel);
-                                var prodEn = Repository().FindEntityBySql("Select * from TRC_Product with(nolock) Where ProductNo = '" + EscapeSql(prodRCode?.TypeNo) + "'");
                                 prodRCode.Level = level;
                                 prodRCode.PackingType = Enum.GetName(typeof(PackTypeEnum), level);
                                 prodRCode.SeedTemplateNo = level == 1 ? "小盒UDI码" : "大箱UDI码";
                                 prodRCode.SeedTemplateNo2 = level == 1 ? "小盒UDI码" : "大箱UDI码";
                                 prodRCode.Modify(prodRCode.ID.ToString());
-                                productRepo.Update(prodRCode, updateTrans);
+                                rcodeRepo.Update(prodRCode, updateTrans);
                             }
                             //添加产品资源码
                             if (prodRCodes.Count == 0)
@@ -1652,7 +1650,7 @@ END";
                                     SnSource = 0,
                                 };
                                 newProdRCode.Create();
-                                productRepo.Insert(newProdRCode, updateTrans);
+                                rcodeRepo.Insert(newProdRCode, updateTrans);
                                 // As in the insert path, a seed is created only when none exists
                                 // for this key.
                                 if (seedRepo.FindCountBySql("Select Count(1) from TRC_Seed with(nolock) Where BatchNo = '" + EscapeSql(updateProdRCode?.productKey) + "'") == 0)
@@ -1717,16 +1715,16 @@ END";
             // The join uses ProductID, so code rows still holding ProductID 0 from the sync never
             // match here.
             string sql = "Select p.* From TRC_Product p WITH(nolock) JOIN TRC_Product_RCode r WITH(nolock) ON p.ID=r.ProductID where r.RCode='" + EscapeSql(gtin) + "'";
-            TRC_Product db = this.Database.FindEntityBySql<TRC_Product>(sql);
-            return db;
+            TRC_Product product = this.Database.FindEntityBySql<TRC_Product>(sql);
+            return product;
         }
 
         public TRC_Product GetProductById(int productId)
         {
             // productId is an int, so it can only be formatted into the SQL as a number.
             string sql = string.Format("Select * From TRC_Product p WITH(nolock) where Id={0}", productId);
-            var db = this.Database.FindEntityBySql<TRC_Product>(sql);
-            return db;
+            var product = this.Database.FindEntityBySql<TRC_Product>(sql);
+            return product;
         }
         public List<TRC_Product> GetNtProduct(string ids = null, string productNos = null)
         {
