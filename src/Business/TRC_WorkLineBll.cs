@@ -62,7 +62,7 @@ namespace Mirara.Business
             String EnableDataPermission = Mirara.Utilities.ConfigHelper.AppSettings("EnableDataPermission");
             // A missing or empty EnableDataPermission setting means off; any other value must
             // parse as a boolean or Convert.ToBoolean throws.
-            bool enableDataPermission = !String.IsNullOrEmpty(EnableDataPermission) && Convert.ToBoolean(EnableDataPermission) ? true : false;
+            bool enableDataPermission = !String.IsNullOrEmpty(EnableDataPermission) && Convert.ToBoolean(EnableDataPermission);
             if (string.IsNullOrEmpty(CompanyId) && string.IsNullOrEmpty(DepartmentId) && !ManageProvider.Provider.Current().IsSystem && enableDataPermission)
             {
                 // Only applies when no company or department filter was given, the current user is

@@ -397,7 +397,7 @@ namespace Mirara.Business
 
             // The sub-batch number is folded into batchNo. Example: BatchNo "B01" with SubBatchNo
             // "S1" gives "B01(分装批号S1)".
-            string batch = string.IsNullOrEmpty(task.SubBatchNo) == true ? task.BatchNo : string.Format("{0}(分装批号{1})", task.BatchNo, task.SubBatchNo);
+            string batch = string.IsNullOrEmpty(task.SubBatchNo) ? task.BatchNo : string.Format("{0}(分装批号{1})", task.BatchNo, task.SubBatchNo);
             XmlElement batchElem = doc.CreateElement("Batch");
             batchElem.SetAttribute("batchNo", batch);
             batchElem.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));//正式版批生产记录中查
@@ -582,10 +582,10 @@ namespace Mirara.Business
             // The result is the first two characters of the code plus the first RCode found at
             // position 2. Product detail order decides ties. Example: "AB12345678" with RCode
             // "123" gives "AB123".
-            TRC_ProductBll PBll = new TRC_ProductBll();
-            List<TRC_Product_RCode> productList = PBll.GetProductDetilList(ProductNo);
+            TRC_ProductBll productBll = new TRC_ProductBll();
+            List<TRC_Product_RCode> rcodes = productBll.GetProductDetilList(ProductNo);
             string JcodeType = string.Empty;
-            foreach (var item in productList)
+            foreach (var item in rcodes)
             {
                 // Substring throws if Jcode has fewer than 10 characters. An empty RCode matches
                 // any code.
@@ -756,24 +756,24 @@ namespace Mirara.Business
   from trc_packspec_Detail p join trc_worktask w on p.PackSpecNo=w.PackSpecNo
 where w.TaskNo=@TaskNo and p.Level={0};", level);
 
-            DataTable currFlagTable = this.Database.FindTableBySql(strSql, new DbParameter[] { DbFactory.CreateDbParameter("@TaskNo", taskNo) });
+            DataTable packCountTable = this.Database.FindTableBySql(strSql, new DbParameter[] { DbFactory.CreateDbParameter("@TaskNo", taskNo) });
             // With no spec row, packCount is 0. Then no parent qualifies in the next query and
             // nothing is filled.
-            int packCount = currFlagTable.Rows.Count > 0 ? currFlagTable.Rows[0].ReadInt(0) : 0;
+            int packCount = packCountTable.Rows.Count > 0 ? packCountTable.Rows[0].ReadInt(0) : 0;
 
-            Dictionary<string, int> hasdtl = new Dictionary<string, int>();
+            Dictionary<string, int> partialParents = new Dictionary<string, int>();
             // cc is how many children each parent is short. Example: packCount 10 and a parent
             // with 7 children gives cc 3. GROUP BY makes each parent unique, so the dictionary Add
             // cannot meet a duplicate.
-            DataTable curData = this.Database.FindTableBySql(string.Format(
+            DataTable partialParentTable = this.Database.FindTableBySql(string.Format(
 @"  select ParentJCode,{1}- Count(*) as cc
   from trc_trackCode
   where TaskNo=@TaskNo  and  Level={0}  and ParentJCode is not null
   group by ParentJCode
   having count(*)<{1}  ", level, packCount), new DbParameter[] { DbFactory.CreateDbParameter("@TaskNo", taskNo) });//子码数量未满包装规格的父码
-            foreach (DataRow row in curData.Rows)
+            foreach (DataRow row in partialParentTable.Rows)
             {
-                hasdtl.Add(row.ReadString("ParentJCode"), row.ReadInt("cc"));
+                partialParents.Add(row.ReadString("ParentJCode"), row.ReadInt("cc"));
             }
 
 
@@ -792,7 +792,7 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
             // Codes given a parent this way are marked Fuzzy=1, so they can be told apart from
             // scanned relations.
             string sqlFormat = "update trc_trackCode set ParentJCode=@ParentJCode, Fuzzy=1 where JCode in ({0})";
-            foreach (var pair in hasdtl)
+            foreach (var pair in partialParents)
             {
                 // The loop stops once the orphans run out. Parents that are still short stay
                 // short, and any orphans left over keep a null parent.
@@ -923,15 +923,15 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
                 {
                     throw new Exception("生产系统中此SAP产品" + sapTask.Material_No + "不存在");
                 }
-                var sapProduct2 = this.Database.FindEntity<TRC_MaterielProduct>("MaterielID", sapProduct.ID);
-                if (string.IsNullOrEmpty(sapProduct2.ProductID.ToString()))
+                var materielProduct = this.Database.FindEntity<TRC_MaterielProduct>("MaterielID", sapProduct.ID);
+                if (string.IsNullOrEmpty(materielProduct.ProductID.ToString()))
                 {
                     throw new Exception("生产系统中此SAP产品" + sapTask.Material_No + "未关联药监产品");
                 }
-                var proName = this.Database.FindEntity<TRC_Product>("ID", sapProduct2.ProductID);
+                var taskProduct = this.Database.FindEntity<TRC_Product>("ID", materielProduct.ProductID);
                 TRC_WorkTask workTask = new TRC_WorkTask();
-                workTask.ProductId = sapProduct2.ProductID.ToString();
-                workTask.TypeNo = proName.TypeNo;
+                workTask.ProductId = materielProduct.ProductID.ToString();
+                workTask.TypeNo = taskProduct.TypeNo;
                 workTask.ProductOn = sapTask.Produce_date;
                 workTask.OverdueDate = sapTask.Shelelife;
                 workTask.BatchNo = sapTask.Gmp_batch;
@@ -970,7 +970,7 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
                     }
                     Base_SysLogBll.Instance.WriteLog(workTask.TaskNo, OperationType.other, "1", "任务" + findTask.TaskNo + "更新成功", "", true);
                     idatabase.Commit();
-                    return new JsonMessage { Success = modType > 0 ? true : false, Code = modType.ToString(), Message = modType > 0 ? "任务" + findTask.TaskNo + "更新成功" : "任务" + findTask.TaskNo + "更新失败" };
+                    return new JsonMessage { Success = modType > 0, Code = modType.ToString(), Message = modType > 0 ? "任务" + findTask.TaskNo + "更新成功" : "任务" + findTask.TaskNo + "更新失败" };
                 }
                 else
                 {
@@ -988,8 +988,8 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
                         // A line link is created only when the line exists in Trc_WorkLine.
                         // Otherwise the task is saved with no line, and it will not appear in the
                         // joined lists above.
-                        var flag = this.Database.FindCountBySql("Select * From Trc_WorkLine Where [LineNo] = @LineNo", new DbParameter[] { DbFactory.CreateDbParameter("@LineNo", sapTask.Production_Line) }) > 0 ? true : false;
-                        if (flag)
+                        var lineExists = this.Database.FindCountBySql("Select * From Trc_WorkLine Where [LineNo] = @LineNo", new DbParameter[] { DbFactory.CreateDbParameter("@LineNo", sapTask.Production_Line) }) > 0;
+                        if (lineExists)
                         {
                             TRC_WorkTask_Line worktaskLine = new TRC_WorkTask_Line()
                             {
@@ -1006,7 +1006,7 @@ where w.TaskNo=@TaskNo and p.Level={0};", level);
                     idatabase.Dispose();
                     //记录新增任务日志
                     Base_SysLogBll.Instance.WriteLog(workTask.TaskNo, OperationType.create, "1", Desc, "", true);
-                    return new JsonMessage { Success = modType > 0 ? true : false, Code = "1", Message = Desc };
+                    return new JsonMessage { Success = modType > 0, Code = "1", Message = Desc };
                 }
             }
             catch (Exception ex)

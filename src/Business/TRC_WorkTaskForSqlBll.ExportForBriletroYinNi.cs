@@ -190,7 +190,7 @@ namespace Mirara.Business
 
             #region UDI上传时替换包装级联
             string _IsHUAXIUDIUpload = ConfigHelper.AppSettings("IsHUAXIUDIUpload");
-            if (!string.IsNullOrEmpty(_IsHUAXIUDIUpload) && Convert.ToBoolean(_IsHUAXIUDIUpload) == true)
+            if (!string.IsNullOrEmpty(_IsHUAXIUDIUpload) && Convert.ToBoolean(_IsHUAXIUDIUpload))
             {
                 // When the UDI replacement returns null, the cascade computed above is kept.
                 string _cascadeStr = ConvertPackSpecForJalbeRioUDI(task.PackSpecNo) ?? PackSpec.PackageCascade;

@@ -467,7 +467,7 @@ namespace Mirara.Business {
             BatchAddCodesToExportTable(exportTab,requestId);
             #endregion
 
-            if (isNewTask == true)
+            if (isNewTask)
             {
                 var line = new TRC_WorkTask_Line()
                 {
