@@ -172,18 +172,18 @@ namespace Mirara.Business
         public string TrackCodeClear(string printBatchNo,string Idlist)
         {
             IDatabase db = base.Database;
-            DbTransaction db2 = db.BeginTrans();
+            DbTransaction transaction = db.BeginTrans();
             try
             {
                 StringBuilder sqlparams = new StringBuilder("delete TRC_TrackCode where printBatchNo in("+ ToSqlInList(printBatchNo) + ")");
-                int LogCount = base.Database.ExecuteBySql(sqlparams,db2);
+                int LogCount = base.Database.ExecuteBySql(sqlparams,transaction);
 
                 string[] idlist = Idlist.Split(',');
                 for (int i = 0; i < idlist.Length; i++)
                 {
                     var entity = base.Database.FindEntity<TRC_TrackCode_Trans_Log>(idlist[i]);
                     entity.ActionCount = 0;
-                    base.Database.Update(entity, db2);
+                    base.Database.Update(entity, transaction);
                 }
              
                 TRC_TrackCode_Trans_Log log = new TRC_TrackCode_Trans_Log()
@@ -195,7 +195,7 @@ namespace Mirara.Business
                     AddBy = ManageProvider.Provider.Current().UserId,
                     AddOn = DateTime.Now
                 };
-                db.Insert(log, db2);
+                db.Insert(log, transaction);
                 db.Commit();
                 return "清除成功";
             }
@@ -234,10 +234,10 @@ namespace Mirara.Business
                 parameter.Add(DbFactory.CreateDbParameter("@JCode", list[3]));
             }
             IDatabase db = base.Database;
-            DbTransaction db2 = db.BeginTrans();
+            DbTransaction transaction = db.BeginTrans();
             try
             {
-                int LogCount = base.Database.ExecuteBySql(strSql, parameter.ToArray(), db2);
+                int LogCount = base.Database.ExecuteBySql(strSql, parameter.ToArray(), transaction);
                 TRC_TrackCode_Trans_Log log = new TRC_TrackCode_Trans_Log()
                 {
                     TransType = "取消状态",
@@ -247,7 +247,7 @@ namespace Mirara.Business
                     AddOn = DateTime.Now,
                     Remark = Parm
                 };
-                db.Insert(log, db2);
+                db.Insert(log, transaction);
                 db.Commit();
                 return "取消成功";
             }
@@ -752,11 +752,11 @@ END
             foreach (var item in arr)
             {
                 var list = jsonCol.FindAll(t => t.name == item);
-                foreach (var cloumn in list)
+                foreach (var column in list)
                 {
-                    if (cloumn.hidden.ToLower() == "false" && cloumn.label != null)
+                    if (column.hidden.ToLower() == "false" && column.label != null)
                     {
-                        sb.AppendLine("<td style=\"width:" + cloumn.width + "px;text-align:" + cloumn.align + "\">" + cloumn.label + "</td>");
+                        sb.AppendLine("<td style=\"width:" + column.width + "px;text-align:" + column.align + "\">" + column.label + "</td>");
                     }
                 }
             }
@@ -769,12 +769,12 @@ END
                     foreach (var item in arr)
                     {
                         var list = jsonCol.FindAll(t => t.name == item);
-                        foreach (var cloumn in list)
+                        foreach (var column in list)
                         {
-                            if (cloumn.hidden.ToLower() == "false" && cloumn.label != null)
+                            if (column.hidden.ToLower() == "false" && column.label != null)
                             {
-                                object obj = row[cloumn.name];
-                                sb.Append("<td style=\"width:" + cloumn.width + "px;text-align:" + cloumn.align + ";vnd.ms-excel.numberformat:@\">").Append(obj).Append("</td>");
+                                object obj = row[column.name];
+                                sb.Append("<td style=\"width:" + column.width + "px;text-align:" + column.align + ";vnd.ms-excel.numberformat:@\">").Append(obj).Append("</td>");
                             }
                         }
                     }
@@ -818,11 +818,11 @@ END
             foreach (var item in arr)
             {
                 var list = jsonCol.FindAll(t => t.name == item);
-                foreach (var cloumn in list)
+                foreach (var column in list)
                 {
-                    if (cloumn.hidden.ToLower() == "false" && cloumn.label != null)
+                    if (column.hidden.ToLower() == "false" && column.label != null)
                     {
-                        sb.AppendLine("<td style=\"width:" + cloumn.width + "px;text-align:" + cloumn.align + "\">" + cloumn.label + "</td>");
+                        sb.AppendLine("<td style=\"width:" + column.width + "px;text-align:" + column.align + "\">" + column.label + "</td>");
                     }
                 }
             }
@@ -836,12 +836,12 @@ END
                     foreach (var item in arr)
                     {
                         var list = jsonCol.FindAll(t => t.name == item);
-                        foreach (var cloumn in list)
+                        foreach (var column in list)
                         {
-                            if (cloumn.hidden.ToLower() == "false" && cloumn.label != null)
+                            if (column.hidden.ToLower() == "false" && column.label != null)
                             {
-                                object obj = row[cloumn.name];
-                                sb.Append("<td style=\"width:" + cloumn.width + "px;text-align:" + cloumn.align + ";vnd.ms-excel.numberformat:@\">").Append(obj).Append("</td>");
+                                object obj = row[column.name];
+                                sb.Append("<td style=\"width:" + column.width + "px;text-align:" + column.align + ";vnd.ms-excel.numberformat:@\">").Append(obj).Append("</td>");
                             }
                         }
                     }

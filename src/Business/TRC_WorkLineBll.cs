@@ -440,11 +440,11 @@ END ";
         /// <returns></returns>  
         public long GetTimestamp(string time)
         {
-            DateTime dts = Convert.ToDateTime(time);
+            DateTime date = Convert.ToDateTime(time);
             // Milliseconds since local midnight on 1 January 1985, not the Unix epoch; for example
             // 1985-01-02 00:00 gives 86400000, and earlier dates give negative values.
             // Convert.ToDateTime uses the current culture and throws on text it cannot parse.
-            long timestamp = (long)(dts - new DateTime(1985, 1, 1)).TotalMilliseconds;
+            long timestamp = (long)(date - new DateTime(1985, 1, 1)).TotalMilliseconds;
             return timestamp;
         }
 

@@ -262,14 +262,14 @@ namespace Mirara.Business
                             continue;
                         }
 
-                        Trc_Contact mCustomer = new Trc_Contact()
+                        Trc_Contact newContact = new Trc_Contact()
                         {
                             ContactName = contactName,
                             FullName = fullName,
                             Category = 10, 
                             ContactNo = ContactNo,
                         };
-                        this.Database.Insert(mCustomer);
+                        this.Database.Insert(newContact);
 
                         countS++;
                     }
@@ -330,10 +330,10 @@ namespace Mirara.Business
                 }
                 else ListAdd.Add(contact);
             }
-            int Ucount = this.Repository().Update(ListEdit);
-            int Icount = this.Repository().Insert(ListAdd);
+            int updatedCount = this.Repository().Update(ListEdit);
+            int insertedCount = this.Repository().Insert(ListAdd);
             // Success is judged by the rows inserted and updated together.
-            return Icount + Ucount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, ListAdd.Count, ListEdit.Count) : "导入失败";
+            return insertedCount + updatedCount > 0 ? string.Format("导入成功，总数量：{0}，导入新增：{1}，导入更新：{2}", dt.Rows.Count, ListAdd.Count, ListEdit.Count) : "导入失败";
         }
         #endregion
 
@@ -341,11 +341,11 @@ namespace Mirara.Business
         private DataTable GetTableFromExcel(string fileName)
         {
             List<ISheet> lstiSheet = ExcelToISheetList(fileName);
-            List<DataTable> LstDT = ReLstDataTable(lstiSheet);
-            // If no sheet has a data row, LstDT is empty and this index throws.
-            DataTable dt1 = LstDT[0];
+            List<DataTable> tables = ReLstDataTable(lstiSheet);
+            // If no sheet has a data row, tables is empty and this index throws.
+            DataTable firstTable = tables[0];
 
-            return dt1;
+            return firstTable;
         }
         private List<DataTable> ReLstDataTable(List<ISheet> lstISheet)
         {

@@ -569,11 +569,11 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
                     foreach (L4FileObject f in files)
                     {
                         //获取文件路径
-                        String rFile = GetUploadTempFilePath(dirLocalTemp, f.FileName2);
+                        String tempFile = GetUploadTempFilePath(dirLocalTemp, f.FileName2);
                         //清除文件
-                        if (rFile != null)
+                        if (tempFile != null)
                         {
-                            System.IO.File.Delete(rFile);
+                            System.IO.File.Delete(tempFile);
                         }
                     }
                 }
@@ -604,33 +604,33 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
         private String AnalyseShippingFile(String realFile, String requestId)
         {
             String account = ManageProvider.Provider.Current().Account;
-            XElement xe;
+            XElement document;
             using (XmlReader xmlReader = XmlReader.Create(realFile, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null }))
             {
-                xe = XElement.Load(xmlReader);
+                document = XElement.Load(xmlReader);
             }
             XNamespace nsm = "urn:tracelink:mapper:sl:serialized_operations_manager";
             XNamespace nss = "urn:tracelink:mapper:sl:commontypes";
 
-            var txOrderDetails = xe.Descendants(nsm + "OrderDetails").First();
-            XElement eFile = txOrderDetails.Descendants(nss + "OrderItem").First();
-            XElement fSender = txOrderDetails.Descendants(nss + "SenderInfo").First();
-            XElement gReceiver = txOrderDetails.Descendants(nss + "ReceiverInfo").First();
-            var txPickedItems = xe.Descendants(nsm + "AddPickedItems");
-            XElement thrdPartyZhiling = txOrderDetails.Descendants(nss + "TransactionIdentifier").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "PO").First();
-            XElement fDateNode = txOrderDetails.Descendants(nss + "TransactionDate").First();
-            XElement fTimeNode = txOrderDetails.Descendants(nss + "TransactionTime").First();
-            DateTime dDateTime = Convert.ToDateTime(fDateNode.Value + " " + fTimeNode.Value);
+            var txOrderDetails = document.Descendants(nsm + "OrderDetails").First();
+            XElement orderItem = txOrderDetails.Descendants(nss + "OrderItem").First();
+            XElement senderInfo = txOrderDetails.Descendants(nss + "SenderInfo").First();
+            XElement receiverInfo = txOrderDetails.Descendants(nss + "ReceiverInfo").First();
+            var txPickedItems = document.Descendants(nsm + "AddPickedItems");
+            XElement poIdentifier = txOrderDetails.Descendants(nss + "TransactionIdentifier").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "PO").First();
+            XElement dateNode = txOrderDetails.Descendants(nss + "TransactionDate").First();
+            XElement timeNode = txOrderDetails.Descendants(nss + "TransactionTime").First();
+            DateTime shippingOn = Convert.ToDateTime(dateNode.Value + " " + timeNode.Value);
 
             Trc_ContactBll contactBll = new Trc_ContactBll();
             //发件方查询
-            XElement senderGln = fSender.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "GLN").First();
-            XElement senderSgln = fSender.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "SGLN").First();
+            XElement senderGln = senderInfo.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "GLN").First();
+            XElement senderSgln = senderInfo.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "SGLN").First();
 
             Trc_Contact sender = contactBll.GetContactByGLN(senderGln.Value, senderSgln.Value);
             //收件人查询
-            XElement reGln = gReceiver.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "GLN").First();
-            XElement reSgln = gReceiver.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "SGLN").First();
+            XElement reGln = receiverInfo.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "GLN").First();
+            XElement reSgln = receiverInfo.Descendants(nss + "BusinessId").Where(item => E9.Util.XElementHelper.GetAttributeString(item, "type") == "SGLN").First();
 
             var reReceiver = contactBll.GetContactByGLN(reGln.Value, reSgln.Value);
 
@@ -640,8 +640,8 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             invEntity.InvType = 1;
             invEntity.Sender = sender.ContactNo;
             invEntity.Reciever = reReceiver.ContactNo;
-            invEntity.PO = thrdPartyZhiling.Value;
-            invEntity.ShippingOn = dDateTime;
+            invEntity.PO = poIdentifier.Value;
+            invEntity.ShippingOn = shippingOn;
             invEntity.AddOn = DateTime.Now;
             invEntity.IsDeleted = false;
             invEntity.AddBy = account;
@@ -658,9 +658,9 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
 
             //添加出库单明细
             //遍历文档打包项内容
-            string txRefNum = eFile.Element(nss + "PackagingItemCode").Value;//包装项GTIN
-            string batchNo = eFile.Element(nss + "LotNumber").Value;//lot号
-            int iQuantity = Convert.ToInt32(eFile.Element(nss + "Quantity").Value);//PlannedQuantity计划数量
+            string txRefNum = orderItem.Element(nss + "PackagingItemCode").Value;//包装项GTIN
+            string batchNo = orderItem.Element(nss + "LotNumber").Value;//lot号
+            int iQuantity = Convert.ToInt32(orderItem.Element(nss + "Quantity").Value);//PlannedQuantity计划数量
             WMS_InvDetail invDetail = new WMS_InvDetail
             {
                 BatchNo = batchNo,
@@ -673,9 +673,9 @@ inner join temp on a.[ParentJCode] = temp.[JCode]
             TRC_ProductBll productBll = new TRC_ProductBll();
             TRC_Product product = productBll.GetProductByGtin(txRefNum);
 
-            TRC_Product_RCodeBll tpr = new TRC_Product_RCodeBll();
+            TRC_Product_RCodeBll rcodeBll = new TRC_Product_RCodeBll();
 
-            TRC_Product_RCode productRCode = tpr.GetRCodeEntyByRCode(txRefNum);
+            TRC_Product_RCode productRCode = rcodeBll.GetRCodeEntyByRCode(txRefNum);
 
             if (product != null && !String.IsNullOrEmpty(product.TypeNo))
             {
