@@ -32,8 +32,8 @@ namespace Mirara.Business
         {
             // Only the order header's TaskNo is read here. It decides which of the two query
             // shapes runs below.
-            var t = new RepositoryFactory<TRC_CheckOrder>().Repository().FindEntity("CheckNo", KeyValue);
-            string TaskNo = t == null ? "" : t.TaskNo;
+            var checkOrder = new RepositoryFactory<TRC_CheckOrder>().Repository().FindEntity("CheckNo", KeyValue);
+            string TaskNo = checkOrder == null ? "" : checkOrder.TaskNo;
             System.Text.StringBuilder strSql = new System.Text.StringBuilder();
             if (!string.IsNullOrEmpty(TaskNo))
             {

@@ -87,17 +87,17 @@ namespace Mirara.Business
                 // Each detail code, its descendants and itself get Status 3. Its ancestors get
                 // PackFlag 3. The guards skip the statements when a list is empty, because "in()"
                 // is invalid SQL.
-                StringBuilder d = new StringBuilder("update TRC_TrackCode set Status=3 where JCode in(" + GetStrByList(CodeListDown) + ")");
+                StringBuilder statusSql = new StringBuilder("update TRC_TrackCode set Status=3 where JCode in(" + GetStrByList(CodeListDown) + ")");
                 if (CodeListDown.Count > 0)
                 {
-                    count = count + database.ExecuteBySql(d, msgForm);
+                    count = count + database.ExecuteBySql(statusSql, msgForm);
                 }
-                StringBuilder d2 = new StringBuilder("update TRC_TrackCode set PackFlag=3 where JCode in(" + GetStrByList(CodeListUp) + ")");
+                StringBuilder packFlagSql = new StringBuilder("update TRC_TrackCode set PackFlag=3 where JCode in(" + GetStrByList(CodeListUp) + ")");
                 if (CodeListUp.Count > 0)
                 {
                     // Only rows changed by the Status update are counted. This count is never
                     // returned.
-                    database.ExecuteBySql(d2, msgForm);
+                    database.ExecuteBySql(packFlagSql, msgForm);
                 }
 
                 foreach (var jj in CodeListTrac)
@@ -105,8 +105,8 @@ namespace Mirara.Business
                     //改编码状态，false表示取消包装
                     bll.SaveCheckCodeState(KeyValue, jj, false);
                 }
-                StringBuilder d3 = new StringBuilder("update TRC_PrintCheck set Status=1 where CheckNo='" + EscapeSql(KeyValue) + "'");
-                database.ExecuteBySql(d3, msgForm);
+                StringBuilder checkSql = new StringBuilder("update TRC_PrintCheck set Status=1 where CheckNo='" + EscapeSql(KeyValue) + "'");
+                database.ExecuteBySql(checkSql, msgForm);
                 database.Commit();
                 return "审核成功";
             }

@@ -148,17 +148,17 @@ namespace Mirara.Business
 
                         IList<Trc_Agent> listcusId = new List<Trc_Agent>();
 
-                        Trc_Agent trc_id = GetAgnetInfo(AgentNo); 
+                        Trc_Agent existingAgent = GetAgnetInfo(AgentNo); 
 
 
-                        if (trc_id.AgnetNo != null)
+                        if (existingAgent.AgnetNo != null)
                         {
                             count_xc++;
                             continue;
                         }
 
-                        Trc_Agent trc = new Trc_Agent();
-                        trc = new Trc_Agent()
+                        Trc_Agent agent = new Trc_Agent();
+                        agent = new Trc_Agent()
                         {
                             Name=Name,
                             Memo = Memo,
@@ -167,7 +167,7 @@ namespace Mirara.Business
                         };
                          
 
-                        list.Add(trc);
+                        list.Add(agent);
                         count_cg = list.Count;
 
                     }

@@ -31,9 +31,9 @@ namespace Mirara.Business
                 List<DbParameter> parameter = new List<DbParameter>();
                 parameter.Add(DbFactory.CreateDbParameter("@Status", Status));
                 parameter.Add(DbFactory.CreateDbParameter("@KeyValue", KeyValue));
-                int b = db.ExecuteBySql(str, parameter.ToArray(), Trans);
+                int affectedRows = db.ExecuteBySql(str, parameter.ToArray(), Trans);
                 db.Commit();
-                return b;
+                return affectedRows;
             }
             catch (Exception)
             {
