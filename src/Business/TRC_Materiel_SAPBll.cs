@@ -57,9 +57,9 @@ namespace Mirara.Business
         //批量添加
         public int BatchAddMaterielPro(string MaterielID, string[] arrayObjectId)
         {
-            int msg;
+            int result;
             var database = this.Database;                    
-            var msgForm = database.BeginTrans();
+            var trans = database.BeginTrans();
             try
             {
                 if (arrayObjectId != null && arrayObjectId.Length > 0)
@@ -76,41 +76,41 @@ namespace Mirara.Business
 
                 // The delete always runs. A null or empty id array therefore removes all of the
                 // material's links and still returns 1.
-                database.Delete("TRC_MaterielProduct", "MaterielID", MaterielID, msgForm);//先删除该记录对应的所有记录
+                database.Delete("TRC_MaterielProduct", "MaterielID", MaterielID, trans);//先删除该记录对应的所有记录
 
                 if (arrayObjectId != null && arrayObjectId.Length > 0)
                 {
-                    foreach (var _objectId in arrayObjectId)
+                    foreach (var objectId in arrayObjectId)
                     {
-                        if (_objectId.Length > 0)
+                        if (objectId.Length > 0)
                         {
                             // MaterielID and each id must be integer strings, or Convert throws
                             // and the transaction rolls back. Empty ids are skipped.
-                            TRC_MaterielProduct MaterielProduct = new TRC_MaterielProduct() { MaterielID = Convert.ToInt32(MaterielID), ProductID = Convert.ToInt32(_objectId) };
-                            int r = database.Insert(MaterielProduct, msgForm);
+                            TRC_MaterielProduct MaterielProduct = new TRC_MaterielProduct() { MaterielID = Convert.ToInt32(MaterielID), ProductID = Convert.ToInt32(objectId) };
+                            int r = database.Insert(MaterielProduct, trans);
 
-                            var E9Product = database.FindEntity<TRC_Product>(_objectId);
-                            var E9Materiel = database.FindEntity<TRC_Materiel_SAP>(MaterielID);
+                            var product = database.FindEntity<TRC_Product>(objectId);
+                            var materiel = database.FindEntity<TRC_Materiel_SAP>(MaterielID);
                             // The product row is modified and updated for every link added,
                             // through the same transaction.
-                            E9Product.Modify(_objectId);
-                            database.Update(E9Product, msgForm);
+                            product.Modify(objectId);
+                            database.Update(product, trans);
 
 
-                            Base_SysLogBll.Instance.WriteLog(E9Materiel.ProductNo, Mirara.DataAccess.OperationType.InsertAndGetID, r.ToString(), "关联ESC产品成功");
+                            Base_SysLogBll.Instance.WriteLog(materiel.ProductNo, Mirara.DataAccess.OperationType.InsertAndGetID, r.ToString(), "关联ESC产品成功");
                         }
 
                     }
                 }
                 database.Commit();
-                msg = 1;
+                result = 1;
             }
             catch
             {
                 database.Rollback();
                 throw;
             }
-            return msg;
+            return result;
         }
         #endregion
 

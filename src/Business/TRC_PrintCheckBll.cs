@@ -63,7 +63,7 @@ namespace Mirara.Business
         {
             TRC_CheckOrderBll bll = new TRC_CheckOrderBll();
             var database = this.Database;
-            var msgForm = database.BeginTrans();
+            var trans = database.BeginTrans();
             try
             {
                 int count = 0;
@@ -90,14 +90,14 @@ namespace Mirara.Business
                 StringBuilder statusSql = new StringBuilder("update TRC_TrackCode set Status=3 where JCode in(" + GetStrByList(CodeListDown) + ")");
                 if (CodeListDown.Count > 0)
                 {
-                    count = count + database.ExecuteBySql(statusSql, msgForm);
+                    count = count + database.ExecuteBySql(statusSql, trans);
                 }
                 StringBuilder packFlagSql = new StringBuilder("update TRC_TrackCode set PackFlag=3 where JCode in(" + GetStrByList(CodeListUp) + ")");
                 if (CodeListUp.Count > 0)
                 {
                     // Only rows changed by the Status update are counted. This count is never
                     // returned.
-                    database.ExecuteBySql(packFlagSql, msgForm);
+                    database.ExecuteBySql(packFlagSql, trans);
                 }
 
                 foreach (var jj in CodeListTrac)
@@ -106,7 +106,7 @@ namespace Mirara.Business
                     bll.SaveCheckCodeState(KeyValue, jj, false);
                 }
                 StringBuilder checkSql = new StringBuilder("update TRC_PrintCheck set Status=1 where CheckNo='" + EscapeSql(KeyValue) + "'");
-                database.ExecuteBySql(checkSql, msgForm);
+                database.ExecuteBySql(checkSql, trans);
                 database.Commit();
                 return "审核成功";
             }

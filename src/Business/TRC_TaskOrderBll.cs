@@ -106,14 +106,14 @@ namespace Mirara.Business
             // batch. An empty Values list therefore just clears them.
             StringBuilder sbSQL = new StringBuilder("Delete from TRC_TaskOrder_Extend where OrderNo=@OrderNo;");
             int index = 0;
-            foreach (Trc_WorkTaskExtendObj obj2 in objDic.Values)
+            foreach (Trc_WorkTaskExtendObj item in objDic.Values)
             {
                 // Each insert gets numbered parameters, such as @ExtendName0 and @ExtendName1, so
                 // the names stay unique within the single batch. IsDisplay is written as a literal
                 // 1 or 0.
-                sbSQL.AppendLine(string.Format("INSERT INTO TRC_TaskOrder_Extend(OrderNo,ExtendName,ExtendValue,IsDisplay)VALUES (@OrderNo,@ExtendName{0},@ExtendValue{0},{1});", index, obj2.IsDisplay ? "1" : "0"));
-                dbParameter.Add(DbFactory.CreateDbParameter("@ExtendName" + index, obj2.Name));
-                dbParameter.Add(DbFactory.CreateDbParameter("@ExtendValue" + index, obj2.Value ?? ""));
+                sbSQL.AppendLine(string.Format("INSERT INTO TRC_TaskOrder_Extend(OrderNo,ExtendName,ExtendValue,IsDisplay)VALUES (@OrderNo,@ExtendName{0},@ExtendValue{0},{1});", index, item.IsDisplay ? "1" : "0"));
+                dbParameter.Add(DbFactory.CreateDbParameter("@ExtendName" + index, item.Name));
+                dbParameter.Add(DbFactory.CreateDbParameter("@ExtendValue" + index, item.Value ?? ""));
                 index++;
             }
             base.Database.ExecuteBySql(sbSQL, dbParameter.ToArray());

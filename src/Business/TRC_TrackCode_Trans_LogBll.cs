@@ -124,12 +124,12 @@ namespace Mirara.Business
                         // the log is then filtered by that batch number.
                         if (itemArr[0] == "jcode")
                         {
-                            string strtaskno = string.Empty;
-                            strtaskno = GetPrintBatchNoByTrackCode(itemArr[1]);
-                            if (strtaskno != string.Empty)
+                            string printBatchNo = string.Empty;
+                            printBatchNo = GetPrintBatchNoByTrackCode(itemArr[1]);
+                            if (printBatchNo != string.Empty)
                             {
                                 strSql.Append(" and BatchNo =@BatchNo");
-                                lp.Add(DbFactory.CreateDbParameter("@BatchNo", strtaskno));
+                                lp.Add(DbFactory.CreateDbParameter("@BatchNo", printBatchNo));
                             }
                             else
                             {
@@ -256,7 +256,7 @@ namespace Mirara.Business
         /// </summary>
         private string GetPrintBatchNoByTrackCode(string jcode)
         {
-            string taskno = string.Empty;
+            string printBatchNo = string.Empty;
             string strtableinfo = "TRC_TrackCode#TRC_TrackCode_Import#TRC_TrackCode_Export#TRC_TrackCode_Actived";
             string[] arrtableinfo = strtableinfo.Split('#');
             DataTable dt = new DataTable();
@@ -270,12 +270,12 @@ namespace Mirara.Business
                 {
                     // Only the first matching row is used; if a table holds several rows for the
                     // code, the row chosen depends on the database's row order.
-                    taskno = dt.Rows[0][0].ToString();
+                    printBatchNo = dt.Rows[0][0].ToString();
                     break;
                 }
 
             }
-            return taskno;
+            return printBatchNo;
         }
 
 

@@ -51,7 +51,7 @@ namespace Mirara.Business
         /// <returns></returns>
         public DataTable GetPageListByOnLineCount()
         {
-            List<string> wranInfo = new List<string>();  //预警信息
+            List<string> warnInfo = new List<string>();  //预警信息
             DataTable datatable = new DataTable();
             var strSql = new StringBuilder();
             strSql.Append(@"select w.RID,w.Status,w.rcode,r.level,CAST(w.warncount as varchar(10)) as warncount,w.applyqcount,(p.ProductName+' '+p.Spec+' '+p.PackageSpec) as ProductName,d.FullName as Statusn,p.typeno,c.contactno,c.contactname  from Trc_WarnSet as w LEFT JOIN TRC_Product as p ON w.typeno=p.typeno  left join TRC_Product_RCode as r on r.RCode=w.rcode and r.typeno=w.typeno left join Trc_Contact c On p.contactno = c.contactno  ");
@@ -89,7 +89,7 @@ namespace Mirara.Business
                     newrow["ContactName"] = "";
                     // The key "rcode,level,status" is recorded so the seed pass below does not
                     // report the same code a second time.
-                    wranInfo.Add(newrow["rcode"]?.ToString() + "," + newrow["level"]?.ToString() + "," + newrow["status"]?.ToString());
+                    warnInfo.Add(newrow["rcode"]?.ToString() + "," + newrow["level"]?.ToString() + "," + newrow["status"]?.ToString());
                 }
             }
 
@@ -121,7 +121,7 @@ namespace Mirara.Business
                     // code at status 0.
                     var str = row["rcode"]?.ToString() + "," + row["level"]?.ToString() + "," + 0;
                     //如果数量小于预警值 则获取该行值
-                    if (realcount < warncount && !wranInfo.Contains(str))
+                    if (realcount < warncount && !warnInfo.Contains(str))
                     {
                         DataRow newrow = dataTable.NewRow();
                         newrow["ContactName"] = row["ContactName"].ToString();
