@@ -70,13 +70,13 @@ namespace Mirara.Business {
                 switch (epcisElementLevel.Value)
                 {
                     case "PL":
-                        currentLevel = 3;
+                        currentLevel = (int)PackTypeEnum.PL;
                         break;
                     case "CA":
-                        currentLevel = 2;
+                        currentLevel = (int)PackTypeEnum.CA;
                         break;
                     case "EA":
-                        currentLevel = 1;
+                        currentLevel = (int)PackTypeEnum.EA;
                         break;
                 }
 
