@@ -143,8 +143,8 @@ namespace Mirara.Business
                 + "left join {0} ido On i.RecNo = ido.RecNo left join TRC_TrackCode_Export te On ido.JCode = te.JCode "
                 + "Where i.RecNo = '{1}'" // RecNo 入库单单号   CAJCode  大箱码   AppendCode 物流码
                 + "And dd.DataDictionaryId = '{2}'";
-            WMS_InvBll InvBll = new WMS_InvBll();
-            InvBll.ExportAppendCode(RecNos, ExportFieldArr, LabelArr, WidthArr, "RecType", "入库单", sql);
+            WMS_InvBll invBll = new WMS_InvBll();
+            invBll.ExportAppendCode(RecNos, ExportFieldArr, LabelArr, WidthArr, "RecType", "入库单", sql);
 
 
         }
@@ -167,15 +167,15 @@ namespace Mirara.Business
             var recdto = E9.Util.JsonHelper.Deserialize<RecDto>(strJson);
 
 
-            var existrecNo = base.Repository().FindCount("RecNo", recdto?.RecTaskNo) > 0;
+            var recExists = base.Repository().FindCount("RecNo", recdto?.RecTaskNo) > 0;
 
-            if(existrecNo) throw new Exception($"文件内入库单号'{recdto?.RecTaskNo}'已存在系统中，无法进行导入！"); 
+            if(recExists) throw new Exception($"文件内入库单号'{recdto?.RecTaskNo}'已存在系统中，无法进行导入！"); 
                 if (recdto?.RecScanQueryDtoList == null || recdto.RecScanQueryDtoList.Count == 0)
             {
                 throw new Exception("入库文件内不存在追溯码信息！");
             }
            
-            var jcodeArr = recdto.RecScanQueryDtoList.Select(x => x.JCode = x.JCode);
+            var jcodeArr = recdto.RecScanQueryDtoList.Select(x => x.JCode);
             var jcodeStr = string.Join(",", jcodeArr).Replace("'", "''").Replace(",", "','");
 
             var sql =
@@ -221,7 +221,7 @@ namespace Mirara.Business
 
                     // 从表 集合
                    
-                    var getid = base.Database.FindEntityBySql<WMS_RecDetail>(" Select * from WMS_RecDetail with(nolock) Where RecNo = '" + recDetailEntity.RecNo?.Replace("'", "''") + "' and BatchNo = '" + recDetailEntity.BatchNo?.Replace("'", "''") + "' ");
+                    var savedDetail = base.Database.FindEntityBySql<WMS_RecDetail>(" Select * from WMS_RecDetail with(nolock) Where RecNo = '" + recDetailEntity.RecNo?.Replace("'", "''") + "' and BatchNo = '" + recDetailEntity.BatchNo?.Replace("'", "''") + "' ");
                    
                     List<WMS_RecDetailObj> recDetailObjEntityList = new List<WMS_RecDetailObj>();
                     foreach (var code in dr)
@@ -234,7 +234,7 @@ namespace Mirara.Business
                             ParentJCode = code.ParentJCode,
                             Level = code.Level,
                             AddOn = Convert.ToDateTime(item?.ScanTime),
-                            RecDetailID = getid?.ID
+                            RecDetailID = savedDetail?.ID
                         };
                         recDetailObjEntityList.Add(recDetailObjEntity);
                     }
