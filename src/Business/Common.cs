@@ -25,13 +25,13 @@ namespace Mirara.Business
                 dbParameters.Add(DbFactory.CreateDbParameter("@key", Key));
                 dbParameters.Add(DbFactory.CreateDbParameter("@out", _out));
                 DataSet ds = this.Database.FindDataSetByProc("usp_CreateAutoNo", dbParameters.ToArray());
-                DataTable dtto = new DataTable();
+                DataTable resultTable = new DataTable();
                 if (ds.Tables.Count > 0)
                 {
-                    dtto = ds.Tables[0];
+                    resultTable = ds.Tables[0];
                 } 
-                if (dtto.Rows.Count > 0)
-                    no = dtto.Rows[0][0].ToString().Replace("\"", "");
+                if (resultTable.Rows.Count > 0)
+                    no = resultTable.Rows[0][0].ToString().Replace("\"", "");
                 db.Commit();
             }
             catch (Exception)
@@ -126,19 +126,19 @@ namespace Mirara.Business
         public string GetExtJS(string areaName, string controllerName, string action)
         {
             string areaController = areaName + "_" + controllerName + "_" + action;
-            DataTable dt_b_e = Database.FindTableBySql("select * from sys.objects where type='U' and name='Base_ExtJS'");
-            if (dt_b_e == null || dt_b_e.Rows.Count == 0)
+            DataTable extJsTable = Database.FindTableBySql("select * from sys.objects where type='U' and name='Base_ExtJS'");
+            if (extJsTable == null || extJsTable.Rows.Count == 0)
             {
                 return string.Empty;
             }
             List<DbParameter> dbParameter = new List<DbParameter>() {
                 DbFactory.CreateDbParameter("@JSIndex", areaController)
             };
-            DataTable dt_js = Database.FindTableBySql("select JSPath from Base_ExtJS with(nolock) where JSIndex=@JSIndex", dbParameter.ToArray());
+            DataTable jsPathTable = Database.FindTableBySql("select JSPath from Base_ExtJS with(nolock) where JSIndex=@JSIndex", dbParameter.ToArray());
             string jsPath = string.Empty;
-            if (dt_js != null && dt_js.Rows.Count > 0)
+            if (jsPathTable != null && jsPathTable.Rows.Count > 0)
             {
-                jsPath = dt_js.Rows[0][0].ToString();
+                jsPath = jsPathTable.Rows[0][0].ToString();
                 jsPath = jsPath.TrimStart(new char[] { '\\', '/' });
                 string filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, jsPath);
                 if (!File.Exists(filePath))

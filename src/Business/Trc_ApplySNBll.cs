@@ -69,7 +69,7 @@ namespace Mirara.Business
         /// </summary>
         public Tuple<int, string> ImportSN(HttpPostedFileBase Filedata)
         {
-            DataProvider DataProvider = DataProvider.GetNewProvider("ConnectionString_Track");
+            DataProvider provider = DataProvider.GetNewProvider("ConnectionString_Track");
             try
             {
                 string gtin = string.Empty;
@@ -110,7 +110,7 @@ namespace Mirara.Business
                 {
                     sns = ReadAndSaveSNForSpecial1(reader, arrstrheadLine, gtin, sns);
                 }
-                return CheckAndInsertSNData(DataProvider, sns, productrcode, gtin, Filedata.FileName);
+                return CheckAndInsertSNData(provider, sns, productrcode, gtin, Filedata.FileName);
 
             }
             catch (Exception ex)
@@ -157,7 +157,7 @@ namespace Mirara.Business
             }
             return sns;
         }
-        public Tuple<int, string> CheckAndInsertSNData(DataProvider DataProvider, List<string> sns, TRC_Product_RCode productrcode, string gtin, string FileName)
+        public Tuple<int, string> CheckAndInsertSNData(DataProvider provider, List<string> sns, TRC_Product_RCode productrcode, string gtin, string FileName)
         {
             if (sns.Count == 0)
             {
@@ -167,7 +167,7 @@ namespace Mirara.Business
             // the minimum and maximum values.
             string sn1 = sns[0];
             string sn2 = sns[sns.Count - 1];
-            bool existFile = DataProvider.ExecuteScalar<int>("select count(1) from trc_ApplySN where RCode=@RCode and SN1=@SN1 and SN2=@SN2", new SqlParameter[] {
+            bool existFile = provider.ExecuteScalar<int>("select count(1) from trc_ApplySN where RCode=@RCode and SN1=@SN1 and SN2=@SN2", new SqlParameter[] {
                 new SqlParameter("@RCode", string.Format("{0}", gtin)),
                 new SqlParameter("@SN1", string.Format("{0}", sn1)),
                 new SqlParameter("@SN2", string.Format("{0}", sn2)) }) > 0;
@@ -181,15 +181,15 @@ namespace Mirara.Business
             File.WriteAllLines(newpath, sns);
 
             // Runs before the bulk load into TRC_Tmp.
-            DataProvider.ExecuteNonQuery("usp_TrackCode_BeforeImport", new SqlParameter[0]);
-            bool isbatchimportsuccess = DataProvider.BatchImport(newpath, "TRC_Tmp", new string[] { "PackCode" });
+            provider.ExecuteNonQuery("usp_TrackCode_BeforeImport", new SqlParameter[0]);
+            bool isbatchimportsuccess = provider.BatchImport(newpath, "TRC_Tmp", new string[] { "PackCode" });
             if (!isbatchimportsuccess)
             {
                 return new Tuple<int, string>(-1, "SN导入失败");
             }
             else
             {
-                DataProvider.ExecuteNonQuery(
+                provider.ExecuteNonQuery(
                         " exec USP_TrackCode_Import @ProductID, @RCode, @Level, @BatchNo, @SNLength, @UserName",
                         new SqlParameter[] {
                             new SqlParameter("@ProductID", string.Format("{0}", productrcode.ProductID)),

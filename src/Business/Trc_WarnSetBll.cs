@@ -52,19 +52,19 @@ namespace Mirara.Business
         public DataTable GetPageListByOnLineCount()
         {
             List<string> warnInfo = new List<string>();  //预警信息
-            DataTable datatable = new DataTable();
+            DataTable warnSetTable = new DataTable();
             var strSql = new StringBuilder();
             strSql.Append(@"select w.RID,w.Status,w.rcode,r.level,CAST(w.warncount as varchar(10)) as warncount,w.applyqcount,(p.ProductName+' '+p.Spec+' '+p.PackageSpec) as ProductName,d.FullName as Statusn,p.typeno,c.contactno,c.contactname  from Trc_WarnSet as w LEFT JOIN TRC_Product as p ON w.typeno=p.typeno  left join TRC_Product_RCode as r on r.RCode=w.rcode and r.typeno=w.typeno left join Trc_Contact c On p.contactno = c.contactno  ");
             strSql.Append(@" left join " + ConfigHelper.AppSettings("DB_BaseName") + ".dbo.Base_DataDictionary as h on  h.Code='TrackCode_Status'");
             strSql.Append(@" left join " + ConfigHelper.AppSettings("DB_BaseName") + ".dbo.Base_DataDictionaryDetail as d on d.Code =w.Status and h.DataDictionaryId=d.DataDictionaryId ");
-            datatable = this.Repository().FindTableBySql(strSql.ToString());
+            warnSetTable = this.Repository().FindTableBySql(strSql.ToString());
             // The result copies the first query's columns and adds realcount and ContactName, so
             // all three groups can be appended to one table.
-            DataTable dataTable = datatable.Clone();
+            DataTable dataTable = warnSetTable.Clone();
             dataTable.Columns.Add("realcount", typeof(string));
             dataTable.Columns.Add("ContactName", typeof(string));
 
-            foreach (DataRow row in datatable.Rows)
+            foreach (DataRow row in warnSetTable.Rows)
             {
                 DbParameter[] parameter = { DbFactory.CreateDbParameter("@RID", row["RID"]?.ToString() ?? string.Empty) };
                 // Status selects the counter column, so status 3 reads S3 from
@@ -103,12 +103,12 @@ namespace Mirara.Business
                             left join Trc_Sta_JCode as j on s.BatchNo=j.RCode
                             left join TRC_ParaSet as ps on ps.ParaCode='WarnSetCountSN'
                             where 1=1 and CodeType ='追溯码'");
-            DataTable dataTable2 = new DataTable();
-            dataTable2 = this.Repository().FindTableBySql(strSql2.ToString());
+            DataTable seedTable = new DataTable();
+            seedTable = this.Repository().FindTableBySql(strSql2.ToString());
             var model = new RepositoryFactory<TRC_ParaSet>().Database.FindEntity<TRC_ParaSet>("ParaCode", "ApplySNCount");
 
 
-            foreach (DataRow row in dataTable2.Rows)
+            foreach (DataRow row in seedTable.Rows)
             {
                 if (row["realcount"] != DBNull.Value && row["LastImportCount"] != DBNull.Value && row["productname"] != DBNull.Value && row["statusn"] != DBNull.Value && row["warncount"] != DBNull.Value && row["realcount"] != DBNull.Value && row["rcode"] != DBNull.Value && Convert.ToDecimal(row["LastImportCount"]) != 0)
                 {
@@ -150,14 +150,14 @@ namespace Mirara.Business
                               Union All
                               Select COUNT(*) as realcount, h.level, (Case [Level] When 1 Then '药品一级码' When 2 Then '药品二级码' Else '药品三级码' End) as 'name', '5000' as 'warncount' 
                               From Trc_TrackCode_FromJalberio as h with(nolock) Where LEN(h.Code) != 18 Group By h.[Level] ");
-                DataTable dataTable3 = new DataTable();
-                dataTable3 = Database.FindTableBySql(strSql3.ToString());
+                DataTable udiCountTable = new DataTable();
+                udiCountTable = Database.FindTableBySql(strSql3.ToString());
                 // Walking backwards while inserting each row at index 0 puts these rows at the top
                 // in the order the query returned them.
-                for (int i = dataTable3.Rows.Count - 1; i > -1; i--)
+                for (int i = udiCountTable.Rows.Count - 1; i > -1; i--)
                 {
                     DataRow newrow = dataTable.NewRow();
-                    var row = dataTable3.Rows[i];
+                    var row = udiCountTable.Rows[i];
                     newrow["realcount"] = row["realcount"].ToString();
                     newrow["warncount"] = row["warncount"].ToString();
                     newrow["level"] = row["level"].ToString();
@@ -185,37 +185,37 @@ namespace Mirara.Business
 
                 // The product is looked up by typeno, but UDI rows have no typeno, and this
                 // dereferences the result without a null check.
-                TRC_Product TRC_Product = new RepositoryFactory<TRC_Product>().Database.FindEntity<TRC_Product>("typeno", row["typeno"]);
+                TRC_Product product = new RepositoryFactory<TRC_Product>().Database.FindEntity<TRC_Product>("typeno", row["typeno"]);
                 // Products with no brand-owner number are skipped and not counted.
-                if (string.IsNullOrEmpty(TRC_Product.ContactNo))
+                if (string.IsNullOrEmpty(product.ContactNo))
                 {
 
                     continue;
                 }
                 //品牌商资料
-                Trc_BrandOwner Trc_BrandOwner = new RepositoryFactory<Trc_BrandOwner>().Database.FindEntity<Trc_BrandOwner>("BrandOwnerNo", TRC_Product.ContactNo);
+                Trc_BrandOwner brandOwner = new RepositoryFactory<Trc_BrandOwner>().Database.FindEntity<Trc_BrandOwner>("BrandOwnerNo", product.ContactNo);
 
                 var msg = "创建成功";
-                Trc_ApplySN Trc_ApplySN = new Trc_ApplySN();
-                Trc_ApplySN.TypeNo = row["typeno"].ToString();
-                Trc_ApplySN.RCode = row["rcode"].ToString();
+                Trc_ApplySN applySn = new Trc_ApplySN();
+                applySn.TypeNo = row["typeno"].ToString();
+                applySn.RCode = row["rcode"].ToString();
 
                 // An applyqcount of 0 falls back to the ApplySNCount setting.
-                Trc_ApplySN.QCount = Convert.ToInt32(row["applyqcount"]) == 0 ? Convert.ToInt32(model.ParaValue) : Convert.ToInt32(row["applyqcount"]);
+                applySn.QCount = Convert.ToInt32(row["applyqcount"]) == 0 ? Convert.ToInt32(model.ParaValue) : Convert.ToInt32(row["applyqcount"]);
                 // Create() runs before the insert because the ApplyNo and Status logged below come
                 // from the created request.
-                Trc_ApplySN.Create();
-                var integer = new RepositoryFactory<Trc_ApplySN>().Database.Insert<Trc_ApplySN>(Trc_ApplySN);
-                Base_SysLogBll.Instance.WriteLog<Trc_ApplySN>(Trc_ApplySN, OperationType.Insert, integer.ToString(), msg, Trc_ApplySN.ApplyNo);
-                Trc_ApplySN_Log Trc_ApplySN_Log = new Trc_ApplySN_Log()
+                applySn.Create();
+                var affectedRows = new RepositoryFactory<Trc_ApplySN>().Database.Insert<Trc_ApplySN>(applySn);
+                Base_SysLogBll.Instance.WriteLog<Trc_ApplySN>(applySn, OperationType.Insert, affectedRows.ToString(), msg, applySn.ApplyNo);
+                Trc_ApplySN_Log applySnLog = new Trc_ApplySN_Log()
                 {
                     Action = "新申请",
-                    ApplyNo = Trc_ApplySN.ApplyNo,
+                    ApplyNo = applySn.ApplyNo,
                     Msg = msg,
                     AddOn = DateTime.Now,
-                    Status = Convert.ToInt32(Trc_ApplySN.Status)
+                    Status = Convert.ToInt32(applySn.Status)
                 };
-                new RepositoryFactory<Trc_ApplySN_Log>().Database.Insert<Trc_ApplySN_Log>(Trc_ApplySN_Log);
+                new RepositoryFactory<Trc_ApplySN_Log>().Database.Insert<Trc_ApplySN_Log>(applySnLog);
                 i++;
             }
             return i;
