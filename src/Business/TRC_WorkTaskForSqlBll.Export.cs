@@ -280,12 +280,12 @@ namespace Mirara.Business
                         // The count restarts at 1, not 0, because the code that triggered the
                         // split is the first entry of the new file.
                         Count = 1;
-                        string str = string.Format("{0}--0--{1}.xml", path_have_filename, FileCount);
-                        lstForOut.Add(str);
+                        string partFile = string.Format("{0}--0--{1}.xml", path_have_filename, FileCount);
+                        lstForOut.Add(partFile);
                         // This saves the whole document as it stands. That is the declaration,
                         // Relation and everything appended to the batch node so far, so each file
                         // is complete on its own.
-                        xmlDoc.Save(str);
+                        xmlDoc.Save(partFile);
                         // RemoveAll clears the attributes as well as the child codes, so the batch
                         // attributes must be set again below. Later files take workshop from the
                         // task's WorkGroup rather than the department name, and they also carry a
@@ -449,9 +449,9 @@ namespace Mirara.Business
 
             // The last file is always written, even when no split happened. Everything left in the
             // batch node goes into it, plus any mixed-task batch added to the Relation.
-            string str1 = string.Format("{0}--0--{1}.xml", path_have_filename, FileCount);
-            lstForOut.Add(str1);
-            xmlDoc.Save(str1);
+            string lastFile = string.Format("{0}--0--{1}.xml", path_have_filename, FileCount);
+            lstForOut.Add(lastFile);
+            xmlDoc.Save(lastFile);
 
             #region 重命名文件名称
             string files2 = "";

@@ -203,9 +203,9 @@ namespace Mirara.Business
             relationElement.SetAttribute("comment", string.IsNullOrEmpty(task.Remark) ? "默认备注" : task.Remark);
             if (isSingleLevel)
                 relationElement.SetAttribute("drugType", "A");
-            var batchNoV = string.IsNullOrEmpty(task.SubBatchNo) ? task.BatchNo : string.Format("{0}(分装批号{1})", task.BatchNo, task.SubBatchNo);
+            var trcBatchNo = string.IsNullOrEmpty(task.SubBatchNo) ? task.BatchNo : string.Format("{0}(分装批号{1})", task.BatchNo, task.SubBatchNo);
             XmlElement batchElement = xmlDoc.CreateElement("Batch");
-            batchElement.SetAttribute("batchNo", batchNoV);//批次批号
+            batchElement.SetAttribute("batchNo", trcBatchNo);//批次批号
             batchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
             batchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
             batchElement.SetAttribute("workshop", task.WorkGroup);//生产车间
@@ -260,7 +260,7 @@ namespace Mirara.Business
                             xmlDoc.Save(_Tempfilename);
                             //remove元素
                             batchElement.RemoveAll();
-                            batchElement.SetAttribute("batchNo", batchNoV);//批次批号
+                            batchElement.SetAttribute("batchNo", trcBatchNo);//批次批号
                             batchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task.ProductOn));
                             batchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", task.OverdueDate));
                             batchElement.SetAttribute("workshop", task.WorkGroup);//生产车间
@@ -317,28 +317,28 @@ namespace Mirara.Business
             }
             // The mixed-product Batch is added after the loop, so it appears only in the last file
             // written. It is attached to the Relation element, alongside the main Batch.
-            List<TRC_TrackCode> trackList1 = TrackCode_Export_Mixed(TaskNo);
+            List<TRC_TrackCode> mixedCodes = TrackCode_Export_Mixed(TaskNo);
 
-            if (trackList1 != null && trackList1.Count > 0)
+            if (mixedCodes != null && mixedCodes.Count > 0)
             {
                 //组装混合产品数据
-                List<TRC_WorkTask> tasklist1 = GetWorkTask(trackList1[0].TaskNo1, "", "");
+                List<TRC_WorkTask> mixedTasks = GetWorkTask(mixedCodes[0].TaskNo1, "", "");
                 // Only the task of the first mixed code supplies the batch attributes for all
                 // mixed codes.
-                if (tasklist1.Count > 0)
+                if (mixedTasks.Count > 0)
                 {
-                    TRC_WorkTask task1 = tasklist1[0];
+                    TRC_WorkTask mixedTask = mixedTasks[0];
                     XmlElement mixedBatchElement = xmlDoc.CreateElement("Batch");
-                    var batchNoV1 = string.IsNullOrEmpty(task1.SubBatchNo) ? task1.BatchNo : string.Format("{0}(分装批号{1})", task1.BatchNo, task1.SubBatchNo);
-                    mixedBatchElement.SetAttribute("batchNo", batchNoV1);//批次批号
-                    mixedBatchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", task1.ProductOn));
-                    mixedBatchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(task1.OverdueDate)));
-                    mixedBatchElement.SetAttribute("workshop", task1.WorkGroup);//生产车间
+                    var mixedBatchNo = string.IsNullOrEmpty(mixedTask.SubBatchNo) ? mixedTask.BatchNo : string.Format("{0}(分装批号{1})", mixedTask.BatchNo, mixedTask.SubBatchNo);
+                    mixedBatchElement.SetAttribute("batchNo", mixedBatchNo);//批次批号
+                    mixedBatchElement.SetAttribute("madeDate", string.Format("{0:yyyy-MM-dd}", mixedTask.ProductOn));
+                    mixedBatchElement.SetAttribute("validateDate", string.Format("{0:yyyy-MM-dd}", Convert.ToDateTime(mixedTask.OverdueDate)));
+                    mixedBatchElement.SetAttribute("workshop", mixedTask.WorkGroup);//生产车间
                     mixedBatchElement.SetAttribute("lineName", workline.LineName);//生产线名称
                     mixedBatchElement.SetAttribute("lineManager", workline.LineNo);//生产线编码
-                    mixedBatchElement.SetAttribute("TaskNo", task1.TaskNo);//增加任务号作为备注
+                    mixedBatchElement.SetAttribute("TaskNo", mixedTask.TaskNo);//增加任务号作为备注
                     relationElement.AppendChild(mixedBatchElement);
-                    foreach (var code in trackList1)
+                    foreach (var code in mixedCodes)
                     {
                         int level = code.Level;
                         XmlElement mixedCodeElement = xmlDoc.CreateElement("Code");
@@ -398,7 +398,7 @@ namespace Mirara.Business
             string _filename = string.Format("{0}--0--{1}.xml", fileWithoutExtension, fileIndex);
             lslist.Add(_filename);
             xmlDoc.Save(_filename);
-            string files1 = "";
+            string fileNames = "";
             foreach (var item in lslist)
             {
                 // "--0--" contains "-0-", so "name--0--2.xml" with 3 files becomes "name-3-2.xml".
@@ -408,13 +408,13 @@ namespace Mirara.Business
                 if (File.Exists(_newfilename))
                     File.Delete(_newfilename);
                 System.IO.File.Move(item, _newfilename);
-                FileInfo fileinfo1 = new FileInfo(_newfilename);
-                files1 = files1 + fileinfo1.Name + ";";
+                FileInfo fileInfo = new FileInfo(_newfilename);
+                fileNames = fileNames + fileInfo.Name + ";";
             }
-            // lslist always has at least the final file, so files1 is never empty here. This
+            // lslist always has at least the final file, so fileNames is never empty here. This
             // strips only the trailing ';'.
-            files1 = files1.Remove(files1.Length - 1);
-            files = files1;
+            fileNames = fileNames.Remove(fileNames.Length - 1);
+            files = fileNames;
 
 
             var database = Database;
@@ -443,9 +443,9 @@ namespace Mirara.Business
                 if (!string.IsNullOrEmpty(_IsRalationFileToWMS) && Boolean.Parse(_IsRalationFileToWMS))
                 {
                     //生成二级文件
-                    string msg1 = "";
-                    string files1_2 = "";
-                    ExportALL(TaskNo, outputPath, LineName, trackList, out msg1, out files1_2);
+                    string exportAllMsg = "";
+                    string exportAllFiles = "";
+                    ExportALL(TaskNo, outputPath, LineName, trackList, out exportAllMsg, out exportAllFiles);
                 }
                 //按项目配置生成条码文件
                 string _CurrentItem = ConfigHelper.AppSettings("CurrentItem");

@@ -75,8 +75,8 @@ namespace Mirara.Business
                 string gtin = string.Empty;
                 string headLine = string.Empty;
 
-                string spectpyesnfileformat = ConfigHelper.AppSettings("SNFileFormat");
-                string spectpyesnfileformat_2 = "GTIN,SN";
+                string snFileFormat = ConfigHelper.AppSettings("SNFileFormat");
+                string gtinSnFormat = "GTIN,SN";
                 StreamReader reader = new StreamReader(Filedata.InputStream);
                 
                 headLine = reader.ReadLine();
@@ -85,13 +85,13 @@ namespace Mirara.Business
                 // With no SNFileFormat the header must have more than two columns, and with
                 // "GTIN,SN" it must have no more than two. Any other configured value skips this
                 // check.
-                if ((string.IsNullOrEmpty(spectpyesnfileformat) && arrstrheadLine.Length == 2) || (spectpyesnfileformat == spectpyesnfileformat_2 && arrstrheadLine.Length > 2))
+                if ((string.IsNullOrEmpty(snFileFormat) && arrstrheadLine.Length == 2) || (snFileFormat == gtinSnFormat && arrstrheadLine.Length > 2))
                 {
                     return Tuple.Create(0, "请检查文件格式与配置格式(SNFileFormat)是否相符");
                 }
                 // The GTIN is in column 3 for the general layout and column 0 for "GTIN,SN". A
                 // short header throws here and is reported as an exception.
-                gtin = spectpyesnfileformat != spectpyesnfileformat_2 ? arrstrheadLine[3] : arrstrheadLine[0];
+                gtin = snFileFormat != gtinSnFormat ? arrstrheadLine[3] : arrstrheadLine[0];
 
                 TRC_Product_RCode productrcode = Database.FindEntity<TRC_Product_RCode>("RCode", gtin);
                 TRC_Product product = Database.FindEntityByWhere<TRC_Product>("and typeno = @typeno", new DbParameter[] { DbFactory.CreateDbParameter("@typeno", productrcode.TypeNo) });
@@ -102,7 +102,7 @@ namespace Mirara.Business
                     return new Tuple<int, string>(0, "产品或资源码不存在");
                 }
                 List<string> sns = new List<string>();
-                if (string.IsNullOrEmpty(spectpyesnfileformat))
+                if (string.IsNullOrEmpty(snFileFormat))
                 {
                     sns = ReadAndSaveSNForGeneral(reader, arrstrheadLine, gtin, sns);
                 }
